@@ -1,0 +1,31 @@
+using UnityEngine;
+
+namespace TORDATRA.TelbetorStarterKit
+{
+	[RequireComponent(typeof(Animator))]
+	public class PopupAnimationController : MonoBehaviour
+	{
+		[SerializeField]
+		private Animator _animator;
+
+		void Awake()
+		{
+			PopupView.onPopupShow += OnPopupShow;
+			PopupView.onButtonPressed += OnPopupButtonPressed;
+		}
+
+		void OnPopupShow()
+		{
+			if (_animator != null && _animator.isActiveAndEnabled)
+			{
+				_animator.SetBool("Close", false);
+				_animator.enabled = true;
+			}
+		}
+
+		void OnPopupButtonPressed (bool isMainButton)
+		{
+			_animator.SetBool("Close", true);
+		}
+	}
+}

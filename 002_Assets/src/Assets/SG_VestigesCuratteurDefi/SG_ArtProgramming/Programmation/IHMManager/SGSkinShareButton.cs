@@ -1,0 +1,45 @@
+using UnityEngine;
+using TORDATRA.TelbetorStarterKit;
+
+public class SGSkinShareButton : ShareButton
+{
+    protected SGSkinData _currentSkinData;
+
+    protected override string GetText()
+    {
+        string displayName = string.Empty;
+        string skinName = string.Empty;
+
+        var skinData = _currentSkinData;
+
+        if(skinData != null)
+        {
+            switch(skinData.Rarity)
+            {
+                case SkinRarity.Common:
+                    displayName = SingletonMB<LocalizationManager>.instance.HardGetLocalizedString((int)LocalizationKey._1016_RARITY_SKIN_COMMON);
+                    break;
+                case SkinRarity.Rare:
+                    displayName = SingletonMB<LocalizationManager>.instance.HardGetLocalizedString((int)LocalizationKey._1017_RARITY_SKIN_RARE);
+                    break;
+                case SkinRarity.Legendary:
+                    displayName = SingletonMB<LocalizationManager>.instance.HardGetLocalizedString((int)LocalizationKey._1018_RARITY_SKIN_LEGENDARY);
+                    break;
+                default:
+                    displayName = SingletonMB<LocalizationManager>.instance.HardGetLocalizedString((int)LocalizationKey._1015_RARITY_SKIN_DEFAULT);
+                    break;
+            }
+
+            skinName = SingletonMB<LocalizationManager>.instance.HardGetLocalizedString(skinData.displayNameKey);
+        }
+
+        var viral = SingletonMB<ViralityManager>.instance;
+        var text = string.Format(SingletonMB<LocalizationManager>.instance.HardGetLocalizedString(_shareLocalizationKey), displayName, skinName, viral.nonWsTitle, viral.storeUrl);
+        return text;
+    }
+
+    public void SetParameters(SGSkinData skinData)
+    {
+        _currentSkinData = skinData;
+    }
+}

@@ -1,0 +1,171 @@
+using UnityEngine;
+using UnityEngine.UI;
+using TORDATRA.TelbetorStarterKit;
+
+[CreateAssetMenu(fileName = "BossSecretStage", menuName = "SG/Boss Secret Stage", order = 2)]
+public class BossSecretStage : BossStage
+{
+    [Header("Unlock condition")]
+    public UnlockConditionBossSecret thisBossUnlockCondition;
+    public SkinRarity rarity;
+    public GunType typeGun;
+
+    [Header("Unlock condition arguments")]
+    public string arg = "none";
+
+    [Header("Others")]
+    [SerializeField] private LocalizationKey keyLocaBoss = LocalizationKey.NONE;
+    [SerializeField] private LocalizationKey readyToBeEncounteredLocalizationKey = LocalizationKey.BOSS_READY_TO_BE_ENCOUNTERED;
+
+    public bool IsThisBossMeetable(SGSkinData skin)
+    {
+        switch (thisBossUnlockCondition)
+        {
+            case UnlockConditionBossSecret.NONE:
+                Debug.Log("No Condition boss " + bossNameKey);
+                return true;
+            case UnlockConditionBossSecret.LEVEL:
+                var levelObj = int.Parse(arg);
+                return levelObj <= SingletonMB<ProgressionManager>.instance.GetLevel();
+            case UnlockConditionBossSecret.NUMBER_GUNS_UNLOCKED:
+                var gunUnlockedNumberObj = int.Parse(arg);
+                return gunUnlockedNumberObj <= SingletonMB<SkinManager>.instance.GetAllUnlockedSkinsCount();
+            case UnlockConditionBossSecret.GUN_EQUIPPED:
+                return arg == skin.id;
+            case UnlockConditionBossSecret.GUN_TYPE_RARITY_EQUIPED:
+                return skin.gunData.thisGunType.Contains(typeGun) && rarity == skin.Rarity;
+            case UnlockConditionBossSecret.NUMBER_BOSS_DEFEATED:
+                var bossDefeatedAchivement = SingletonMB<ProgressionManager>.instance.GetAchievement("DefeatBosses");
+                var percentageBossDefeatedAchivement = SingletonMB<ProgressionManager>.instance.GetAchievementProgression(bossDefeatedAchivement);
+                var bossDefeatedNumberObj = int.Parse(arg);
+                return bossDefeatedNumberObj <= percentageBossDefeatedAchivement;
+            case UnlockConditionBossSecret.NUMBER_GAME_PLAYED:
+                var playGamesAchievement = SingletonMB<ProgressionManager>.instance.GetAchievement("PlayGames");
+                var percentageGgamePlayAchivement = SingletonMB<ProgressionManager>.instance.GetAchievementProgression(playGamesAchievement);
+                var gamePlayNumberObj = int.Parse(arg);
+                return gamePlayNumberObj <= percentageGgamePlayAchivement;
+            case UnlockConditionBossSecret.HIGHSCORE:
+                var highScoreAchievement = SingletonMB<ProgressionManager>.instance.GetAchievement("Highscore");
+                var percentageHighScoreAchivement = SingletonMB<ProgressionManager>.instance.GetAchievementProgression(highScoreAchievement);
+                var highscoreObj = int.Parse(arg);
+                return highscoreObj <= percentageHighScoreAchivement;
+            case UnlockConditionBossSecret.NUMBER_MISSIONS_DONE:
+                var missionsAchivement = SingletonMB<ProgressionManager>.instance.GetAchievement("CompleteMissions");
+                var percentageMissionAchivement = SingletonMB<ProgressionManager>.instance.GetAchievementProgression(missionsAchivement);
+                var missionsNumberObj = int.Parse(arg);
+                return missionsNumberObj <= percentageMissionAchivement;
+            case UnlockConditionBossSecret.NUMBER_ACHIEVEMENTS_DONE:
+                var numberAchievment = 0;
+                for (var achievementIndex = 0; achievementIndex < SingletonMB<ProgressionManager>.instance.Data.Achievements.Length; achievementIndex++)
+                {
+                    var achievement = SingletonMB<ProgressionManager>.instance.Data.Achievements[achievementIndex];
+                    var progress = SingletonMB<ProgressionManager>.instance.GetAchievementProgression(achievement);
+                    for (var i = 0; i < achievement.Levels.Length; i++)
+                    {
+                        if (progress >= achievement.Levels[i].Objective || SingletonMB<ProgressionManager>.instance.GetAchievementSkipped(achievement, i))
+                        {
+                            if (SingletonMB<ProgressionManager>.instance.GetAchievementClaimed(achievement, i))
+                            {
+                                numberAchievment++;
+                            }
+                        }
+                    }
+                }
+
+                var NumberAchievmentObj = int.Parse(arg);
+                return NumberAchievmentObj <= numberAchievment;
+        }
+        return false;
+    }
+
+    public void SetUnlockConditionDescription(Text text)
+    {
+        int numberToHave = 0;
+        bool haveToBeUnlocked = false;
+
+        switch (thisBossUnlockCondition)
+        {
+            case UnlockConditionBossSecret.NONE:
+                return;
+            case UnlockConditionBossSecret.GUN_EQUIPPED:
+            case UnlockConditionBossSecret.GUN_TYPE_RARITY_EQUIPED:
+                haveToBeUnlocked = true;
+                break;
+            case UnlockConditionBossSecret.NUMBER_BOSS_DEFEATED:
+                var bossDefeatedAchivement = SingletonMB<ProgressionManager>.instance.GetAchievement("DefeatBosses");
+                var defeatedBoss = SingletonMB<ProgressionManager>.instance.GetAchievementProgression(bossDefeatedAchivement);
+                var bossDefeatedNumberObj = int.Parse(arg);
+                haveToBeUnlocked = bossDefeatedNumberObj > defeatedBoss;
+                numberToHave = bossDefeatedNumberObj - defeatedBoss;
+                break;
+            case UnlockConditionBossSecret.NUMBER_GAME_PLAYED:
+                var playGamesAchievement = SingletonMB<ProgressionManager>.instance.GetAchievement("PlayGames");
+                var gamePlayed = SingletonMB<ProgressionManager>.instance.GetAchievementProgression(playGamesAchievement);
+                var gamePlayNumberObj = int.Parse(arg);
+                haveToBeUnlocked = gamePlayNumberObj > gamePlayed;
+                numberToHave = gamePlayNumberObj - gamePlayed;
+                break;
+            case UnlockConditionBossSecret.NUMBER_GUNS_UNLOCKED:
+                var gunUnlockedNumberObj = int.Parse(arg);
+                var gunUnlockedNumber = SingletonMB<SkinManager>.instance.GetAllUnlockedSkinsCount();
+                haveToBeUnlocked = gunUnlockedNumberObj > gunUnlockedNumber;
+                numberToHave = gunUnlockedNumberObj - gunUnlockedNumber;
+                break;
+            case UnlockConditionBossSecret.NUMBER_MISSIONS_DONE:
+                var missionsAchivement = SingletonMB<ProgressionManager>.instance.GetAchievement("CompleteMissions");
+                var mission = SingletonMB<ProgressionManager>.instance.GetAchievementProgression(missionsAchivement);
+                var missionsNumberObj = int.Parse(arg);
+                haveToBeUnlocked = missionsNumberObj > mission;
+                numberToHave = missionsNumberObj - mission;
+                break;
+            case UnlockConditionBossSecret.NUMBER_ACHIEVEMENTS_DONE:
+                var numberAchievment = 0;
+                for (var achievementIndex = 0; achievementIndex < SingletonMB<ProgressionManager>.instance.Data.Achievements.Length; achievementIndex++)
+                {
+                    var achievement = SingletonMB<ProgressionManager>.instance.Data.Achievements[achievementIndex];
+                    var progress = SingletonMB<ProgressionManager>.instance.GetAchievementProgression(achievement);
+                    for (var i = 0; i < achievement.Levels.Length; i++)
+                    {
+                        if (progress >= achievement.Levels[i].Objective || SingletonMB<ProgressionManager>.instance.GetAchievementSkipped(achievement, i))
+                        {
+                            if (SingletonMB<ProgressionManager>.instance.GetAchievementClaimed(achievement, i))
+                            {
+                                numberAchievment++;
+                            }
+                        }
+                    }
+                }
+
+                var NumberAchievmentObj = int.Parse(arg);
+                haveToBeUnlocked = NumberAchievmentObj > numberAchievment;
+                numberToHave = NumberAchievmentObj - numberAchievment;
+                break;
+            case UnlockConditionBossSecret.LEVEL:
+                var levelObj = int.Parse(arg);
+                var level = SingletonMB<ProgressionManager>.instance.GetLevel();
+                haveToBeUnlocked = levelObj > level;
+                numberToHave = levelObj;
+                break;
+            case UnlockConditionBossSecret.HIGHSCORE:
+                var highScoreAchievement = SingletonMB<ProgressionManager>.instance.GetAchievement("Highscore");
+                var highscore = SingletonMB<ProgressionManager>.instance.GetAchievementProgression(highScoreAchievement);
+                var highscoreObj = int.Parse(arg);
+                haveToBeUnlocked = highscoreObj > highscore;
+                numberToHave = highscoreObj;
+                break;
+            default:
+                haveToBeUnlocked = true;
+                numberToHave = int.Parse(arg);
+                break;
+        }
+
+        if (haveToBeUnlocked)
+        {
+            SingletonMB<LocalizationManager>.instance.SetStringToText(keyLocaBoss, text, numberToHave);
+        }
+        else
+        {
+            SingletonMB<LocalizationManager>.instance.SetStringToText(readyToBeEncounteredLocalizationKey, text);
+        }
+    }
+}

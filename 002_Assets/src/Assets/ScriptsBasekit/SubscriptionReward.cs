@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public abstract class SubscriptionReward : ScriptableObject
+{
+
+    public abstract void GiveReward();
+}

@@ -1,0 +1,26 @@
+using TORDATRA.TelbetorStarterKit;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class DriftDailyGiftItem : DailyGiftItem
+{
+    [SerializeField] private Image _dayBulletBackground;
+    [SerializeField] private GameObject _secretBallz;
+    [SerializeField] private Color _todayColor = Color.green;
+    
+    public override void SetParameters(int day, DailyGiftReward reward, bool isToday)
+    {
+        base.SetParameters(day, reward, isToday);
+        if (isToday)
+        {
+            _dayBulletBackground.color = _todayColor;
+        }
+
+        var isSecretGiftReward = reward as SGSecretGiftReward;
+        if (isSecretGiftReward != null)
+        {
+            _secretBallz.SetActive(true);
+            _currencyText.gameObject.SetActive(false);
+        }
+    }
+}
