@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Rendering;
 using UnityEngine.UI;
+using TORDATRA.TelbetorStarterKit;
 
 
 public class FeverModeEffects : MonoBehaviour

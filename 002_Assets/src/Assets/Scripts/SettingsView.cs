@@ -10,15 +10,15 @@ public class SettingsView : View
 
   protected override void OnOpen()
   {
-    base.viewManager.Close<global::ScoreView>();
-    base.viewManager.Close<global::CurrencyView>();
-    base.viewManager.Open<global::BackgroundView>();
+    base._viewController.Close<global::ScoreView>();
+    base._viewController.Close<global::CurrencyView>();
+    base._viewController.Open<global::BackgroundView>();
   }
 
   protected override void OnClose()
   {
-    base.viewManager.Open<global::CurrencyView>();
-    base.viewManager.Close<global::BackgroundView>();
+    base._viewController.Open<global::CurrencyView>();
+    base._viewController.Close<global::BackgroundView>();
   }
 
 

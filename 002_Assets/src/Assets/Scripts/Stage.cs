@@ -38,7 +38,7 @@ public class Stage : ScriptableObject
                 targets[cptTarget].oldPrefab = SpinnyGunMode.GetRandomTarget(targets[cptTarget].sizeTarget);
                 save = true;
             }
-            else if (targets[cptTarget].oldPrefab != null && targets[cptTarget].typeTarget == Target.TargetType.RANDOM_BALL && targets[cptTarget].sizeTarget != SpinnyGunMode.TARGET_SIZE.NONE && targets[cptTarget].sizeTarget != targets[cptTarget].oldPrefab.GetSizeThisTarget())
+            else if (targets[cptTarget].oldPrefab != null && targets[cptTarget].typeTarget == Target.TargetType.RANDOM_BALL && targets[cptTarget].sizeTarget != Target.TargetSize.NONE && targets[cptTarget].sizeTarget != targets[cptTarget].oldPrefab.GetSizeThisTarget())
             {
                 targets[cptTarget].oldPrefab = SpinnyGunMode.GetRandomTarget(targets[cptTarget].sizeTarget);
                 save = true;

@@ -125,7 +125,7 @@ public class StageStaging : MonoBehaviour
         {
             _godRaysAnimators.SetBool("Hide", false);
             _bossScript.DeactivateEmote();
-            _bossScript.SetBoss(SGBossPage._currentSelectedBoss, null, forceLocked: true);
+            _bossScript.SetBoss(SGBossPage._currentSelectedBoss, null, isBossOnTop: true);
             SetPositionGunCameraNoAnim(_bossListBossPosition);
             SetAlphaGun(1f);
             SetAlphaBoss(0f);
@@ -180,7 +180,7 @@ public class StageStaging : MonoBehaviour
                 break;
             case (int)CoreMode.BossSelect:
                 _godRaysAnimators.SetBool("Hide", false);
-                _bossScript.SetBoss(SGBossPage._currentSelectedBoss, null, forceLocked: true);
+                _bossScript.SetBoss(SGBossPage._currentSelectedBoss, null, isBossOnTop: true);
                 GodRaysHandler.ColorGodray(SGBossPage._currentSelectedBoss);
                 SetPositionGunCameraNoAnim(_bossListBossPosition);
                 SetAlphaGun(0f);

@@ -10,6 +10,7 @@ public class Target : MonoBehaviour
     public enum TargetSize
     {
         NONE = 0,
+        RANDOM = NONE,
         VERY_SMALL,
         SMALL,
         MIDDLE,
@@ -82,13 +83,13 @@ public class Target : MonoBehaviour
     
     private float _speed;
     
-    public void SetTpPhase(BossPhase tpBossPhase = null)
+    public void SetTpPhase(BossPhase tpBossPhase = default)
     {
         _isTpPhase = true;
         _bossPhase = tpBossPhase;
     }
 
-    public void SetTurnAround(BossPhase tpBossPhase = null)
+    public void SetTurnAround(BossPhase tpBossPhase = default)
     {
         _isTurnAroundPhase = true;
         _bossPhase = tpBossPhase;

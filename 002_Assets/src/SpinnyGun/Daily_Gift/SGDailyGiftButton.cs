@@ -30,7 +30,7 @@ public class SGDailyGiftButton : DailyGiftButton<SGDailyGiftPopup>
 
     private bool shouldOpenPremium = false;
 
-    public void UpdateText()
+    public override void UpdateText()
     {
         int daysSinceLastSession = _dailyGift.GetDaysSinceLastSession();
         if (daysSinceLastSession >= 1)

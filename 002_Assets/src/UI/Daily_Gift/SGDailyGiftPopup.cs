@@ -73,12 +73,13 @@ public class SGDailyGiftPopup : DailyGiftPopup
     {
 		if (_mainBtnText.text == LocalizationManager.instance.HardGetLocalizedString(_buttonTextId))
 		{
+            int claimedStep = _dailyGift.currentStep;
             _dailyGift.GiveReward();
             if (onReward != null)
             {
                 if(_items != null)
                 {
-                    onReward((SGDailyGiftItem)_items[_dailyGift.currentStep]);
+                    onReward((SGDailyGiftItem)_items[claimedStep]);
                 }
             }
         }

@@ -25,7 +25,7 @@ public class ScoreView : View
     private Transform _player;
     private Coroutine _currentBackflipTextAnim;
     
-    public override void OnInitialization()
+    protected override void OnInitialize()
     {
         if (string.IsNullOrEmpty(_format))
         {

@@ -456,9 +456,11 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
                 SingletonMB<StatsManager>.instance.AddScore(_bossRewardScore);
                 SGAchievements.Increment(SGAchievements.AchievementType.ReachScore, _bossRewardScore);
                 SingletonMB<StatsManager>.instance.currentStage++;
+                if (onBossRewardEnd != null) onBossRewardEnd(SingletonMB<StatsManager>.instance.currentScore == SingletonMB<StatsManager>.instance.bestScore);
 			}
             
             _player.StopSpin(false);
+            if (onNextstage != null) onNextstage();
 			SetNextStage(false);
 		}
 		_currentResolutionCheck = StageEndResolution.None;

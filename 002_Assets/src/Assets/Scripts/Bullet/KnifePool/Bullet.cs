@@ -18,6 +18,8 @@ public class Bullet : PoolableItem
         Missed,
         Target,
         Ally,
+        NoTarget = Missed,
+        Obstacle = Missed,
     }
 
     public delegate void BulletCollisionDelegate(HitType hitType, HitTargetInfo target);

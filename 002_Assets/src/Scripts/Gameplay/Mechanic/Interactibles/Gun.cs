@@ -573,7 +573,7 @@ public class Gun : MonoBehaviour
     /// </summary>
     protected virtual Bullet LaunchBullet(Bullet bulletPrefab, Vector3 position, Quaternion direction, Bullet.Shell shell, bool ammoLogic)
     {
-        var bullet = (PoolingManager<Bullet>.Instance.InstantiateItem(bulletPrefab, position, direction));
+        var bullet = (Bullet)(PoolingManager<Bullet>.Instance.InstantiateItem(bulletPrefab, position, direction));
 
         bullet.Launch(bullet.transform.up * _currentGun.bulletForce, shell, ammoLogic, selectedSkinData.specialKnifeType);
         bullet.transform.localScale = new Vector3(bulletPrefab.transform.localScale.x * transform.localScale.x,

@@ -30,6 +30,8 @@ namespace TORDATRA.TelbetorStarterKit
         {
 			base.Awake();
 
+			LocalNotificationManager.SetDataShrinkingWheel(_fortuneWheelContainer);
+
             _button.onClick.AddListener(() => {
                 onFortuneWheelButtonPressed?.Invoke(_fortuneWheelContainer);
             });

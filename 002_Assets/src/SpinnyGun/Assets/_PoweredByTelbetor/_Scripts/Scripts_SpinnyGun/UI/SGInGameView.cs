@@ -69,6 +69,33 @@ namespace SpinnyGun
         public Animator animNoMoreAmmoBar;
         public float valueAnimNoMoreAmmoBar = 0.2f;
 
+        protected override void OnInitialize()
+        {
+            GameMode<SpinnyGunMode>.onPlay += CheckOpen;
+            GameMode<SpinnyGunMode>.onGameOver += SpinnyGunMode_onGameOver;
+            SpinnyGunMode.onStreak += SpinnyGunMode_onStreak;
+            SpinnyGunMode.onEnterFieverMode += SpinnyGunMode_onEnterFever;
+            SpinnyGunMode.onExitFieverMode += SpinnyGunMode_onExitFever;
+            SpinnyGunMode.onMissLifeUpdated += SetMissLifes;
+            MainProcess.onModeChanged += OnModeChanged;
+            Target.onHit += Target_onHit;
+            Gun.onAmmoChanged += OnAmmoChanged;
+            SpinnyGunMode.onStageChanged += OnStageChanged;
+
+            _mode = MainProcess.instance.GetMode<SpinnyGunMode>();
+            _player = GameObject.FindGameObjectWithTag("Player").GetComponent<Gun>();
+            _canvas = GetComponent<Canvas>();
+            _stageAnimator = stageParent.GetComponent<Animator>();
+            _ammos = new List<Animator>(ammoContainer.GetComponentsInChildren<Animator>(true));
+            _cameraPosition = Camera.main.transform.position;
+            _worldToCanvas = 960 / Camera.main.orthographicSize;
+            _originalMessageTextPos = message.transform.localPosition;
+            _lifesParent = _templateMissLife.transform.parent.gameObject;
+            _templateMissLife.SetActive(false);
+            for (int i = 0; i < _mode.maximumMissableBullets; i++)
+                _lifeInstantiated.Add(Instantiate(_templateMissLife, _lifesParent.transform).GetComponent<LifeAnimatorHandler>());
+        }
+
         private void OnDestroy()
         {
             GameMode<SpinnyGunMode>.onPlay -= CheckOpen;
@@ -76,6 +103,7 @@ namespace SpinnyGun
             SpinnyGunMode.onStreak -= SpinnyGunMode_onStreak;
             SpinnyGunMode.onEnterFieverMode -= SpinnyGunMode_onEnterFever;
             SpinnyGunMode.onExitFieverMode -= SpinnyGunMode_onExitFever;
+            SpinnyGunMode.onMissLifeUpdated -= SetMissLifes;
             MainProcess.onModeChanged -= OnModeChanged;
             Target.onHit -= Target_onHit;
             Gun.onAmmoChanged -= OnAmmoChanged;

@@ -1,0 +1,10 @@
+namespace TORDATRA.TelbetorStarterKit.InApp
+{
+  /// <summary>
+  /// How purchases are simulated in the editor.
+  /// </summary>
+  public enum SimulationMode
+  {
+    ReturnSuccess
+  }
+}

@@ -1,0 +1,188 @@
+/// <summary>
+/// The ids of the localized strings. The texts, one line a key, are in Localization.txt beside LocalizationManager.
+/// A key whose name holds a number has that number as its value.
+/// </summary>
+public enum LocalizationKey
+{
+	NONE = 0,
+	_NONE = NONE,
+
+	// Common
+	Common_Quit,
+	Common_Yes,
+	Common_No,
+	Common_Settings,
+	Popup_Close,
+	OK,
+	CLOSE_POPUP,
+	LOC_STRING_CONTINUE,
+	PAUSE_POPUP_TITLE_TEXT,
+
+	// Screen labels
+	TAP_TO_PLAY,
+	BEST_SCORE,
+	NEW_BEST_SCORE,
+	SOUND,
+	MUSIC,
+	VIBRATION,
+	LANGUAGE,
+	PRIVACY_POLICY,
+	RESTORE_PURCHASES,
+	NO_ADS,
+	SHARE,
+	SHOP,
+	GUNS,
+	MISSIONS,
+	DAILY_MISSIONS,
+	ACHIEVEMENTS,
+	BOSSES,
+	CLAIM,
+	CLAIM_ALL,
+	SKIP,
+	COLLECT,
+	REPLAY,
+	SAVE_ME,
+	NO_THANKS,
+	FREE_COINS,
+	GET_COINS,
+	WATCH_VIDEO,
+
+	// Gameplay and game over
+	STAGE_X,
+	GAMEOVER_OUT_OF_AMMO,
+	GAMEOVER_WRONG_TARGET,
+	GAMEOVER_MISS,
+	SHOTSTREAK_X,
+	MESSAGE_NICE,
+	MESSAGE_GREAT,
+	MESSAGE_AWESOME,
+	MESSAGE_PERFECT,
+
+	// Daily gift
+	DAILY_GIFT_TITLE,
+	DAILY_GIFT_DESCRIPTION,
+	DAILY_GIFT_NOT_READY,
+	DAILY_GIFT_DAY_X,
+	DAILY_GIFT_READY,
+
+	// Rewards and levels
+	REWARD_COINS,
+	REWARD_XP,
+	REWARD_XP_AND_COINS,
+	LEVEL_X,
+	LEVEL_UP_TITLE,
+	LEVEL_RECAP_TITLE,
+	ALL_SKINS_UNLOCKED,
+	LEVEL_TITLE_ROOKIE,
+	LEVEL_TITLE_GUNSLINGER,
+	LEVEL_TITLE_SHARPSHOOTER,
+	LEVEL_TITLE_LEGEND,
+
+	// Local notifications
+	NOTIF_MISSIONS_TITLE,
+	NOTIF_MISSIONS_DESCRIPTION,
+	NOTIF_DAILY_GIFT_TITLE,
+	NOTIF_DAILY_GIFT_DESCRIPTION,
+	NOTIF_WHEEL_TITLE,
+	NOTIF_WHEEL_DESCRIPTION,
+
+	// Fortune wheel
+	FORTUNE_WHEEL_TITLE,
+	FORTUNE_WHEEL_CLAIM,
+
+	// Shop, in-app purchases and VIP
+	SHOP_FREE,
+	SHOP_COINS_TITLE,
+	IAP_LOADING,
+	IAP_ERROR,
+	IAP_PURCHASE_SUCCESS,
+	IAP_RESTORE_SUCCESS,
+	IAP_RESTORE_FAILED,
+	PREMIUM_TITLE,
+	PREMIUM_SUBSCRIBE_BUTTON,
+	PREMIUM_TERMS,
+	PREMIUM_GUN_TITLE,
+	PREMIUM_GUN_VIDEO_BUTTON,
+	SUBSCRIPTION_GIFT_TITLE,
+
+	// Sharing: {0}... are the share buttons' arguments, then the game title and the store url
+	SHARE_SCORE_TEXT,
+	SHARE_SKIN_TEXT,
+	SHARE_LEVEL_TEXT,
+
+	// Guns and rarities
+	GUN_NAME_PISTOL,
+	GUN_NAME_REVOLVER,
+	GUN_NAME_SHOTGUN,
+	GUN_NAME_MINIGUN,
+	GUN_NAME_GOLDEN,
+	RARITY_SKIN_SECRET,
+
+	// Bosses
+	BOSS_NAME_1,
+	BOSS_NAME_2,
+	BOSS_NAME_SECRET,
+	BOSS_READY_TO_BE_ENCOUNTERED,
+	BOSS_SECRET_DEFEAT_BOSSES,
+	BOSS_SECRET_PLAY_GAMES,
+	BOSS_SECRET_UNLOCK_GUNS,
+	BOSS_SECRET_COMPLETE_MISSIONS,
+	BOSS_SECRET_COMPLETE_ACHIEVEMENTS,
+	BOSS_SECRET_REACH_LEVEL,
+	BOSS_SECRET_REACH_HIGHSCORE,
+	BOSS_SECRET_EQUIP_GUN,
+
+	// Missions and achievements: a description (with its objective as {0}) and its Singular twin for an objective of 1
+	ItemClaimedMission,
+	ItemClaimedAchievement,
+	DefeatBosses,
+	DefeatBossesSingular,
+	DefeatBossesInARun,
+	DefeatBossesInARunSingular,
+	ShootBullets,
+	ShootBulletsSingular,
+	CollectCoins,
+	CollectCoinsSingular,
+	CollectCoinsInARun,
+	CollectCoinsInARunSingular,
+	ShootEnemyTargets,
+	ShootEnemyTargetsSingular,
+	ShootEnemyTargetsInARun,
+	ShootEnemyTargetsInARunSingular,
+	PlayGames,
+	PlayGamesSingular,
+	FinishStagesInARowWithoutMissingAShot,
+	FinishStagesInARowWithoutMissingAShotSingular,
+	PlayWithDifferentGuns,
+	PlayWithDifferentGunsSingular,
+	UnlockGuns,
+	UnlockGunsSingular,
+	ReachScore,
+	ReachScoreSingular,
+	ReachShotstreak,
+	ReachShotstreakSingular,
+	NbShotstreak,
+	NbShotstreakSingular,
+	CompleteMissions,
+	CompleteMissionsSingular,
+	LaunchLuckyWheel,
+	LaunchLuckyWheelSingular,
+	Highscore,
+	HighscoreSingular,
+
+	// Gacha
+	SLOT_MACHINE_TITLE_TEXT,
+	GACHA_RESULT,
+	GACHA_RESULT_COMMON,
+	GACHA_RESULT_RARE,
+	GACHA_RESULT_EPIC,
+
+	// Numbered keys (their numbers are used as they are)
+	CSTE_239 = 239,
+	_1015_RARITY_SKIN_DEFAULT = 1015,
+	_1016_RARITY_SKIN_COMMON = 1016,
+	_1017_RARITY_SKIN_RARE = 1017,
+	_1018_RARITY_SKIN_LEGENDARY = 1018,
+	_1028_NEW_GUN_TITLE = 1028,
+	_1029_NEW_GUN_BUTTON = 1029
+}

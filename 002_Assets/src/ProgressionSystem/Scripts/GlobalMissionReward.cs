@@ -1,0 +1,10 @@
+using System;
+
+namespace TORDATRA.TelbetorStarterKit
+{
+    [Serializable]
+    public class GlobalMissionReward
+    {
+        public ProgressionReward[] Rewards;
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace TORDATRA.TelbetorStarterKit
+{
+    [Serializable]
+    public class ProgressionReward
+    {
+        public int CurrencyReward;
+        public int XpReward;
+    }
+}

@@ -1,0 +1,7 @@
+// The start: filled by the start issue.
+public static class Program
+{
+	public static void Main(string[] args)
+	{
+	}
+}
