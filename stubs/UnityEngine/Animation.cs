@@ -183,6 +183,42 @@ namespace UnityEngine
         /// <summary>Host: the name of the last state played, or null.</summary>
         public string currentStateName => m_StateName;
 
+        // ---------------------------------------------------------------- animation events (host)
+        sealed class PendingEvent { public Animator animator; public float time; public string function; }
+        static readonly List<PendingEvent> s_Pending = new List<PendingEvent>();
+        readonly Dictionary<string, List<KeyValuePair<float, string>>> m_Events = new Dictionary<string, List<KeyValuePair<float, string>>>();
+
+        /// <summary>Host: stands for an animation event on a clip. When the trigger (or the state) of that name is
+        /// set (played), functionName is sent to the object's MonoBehaviours delay seconds later (game time), if the
+        /// Animator is then still enabled on an active object, as Unity's animation events are.</summary>
+        public void AddAnimationEvent(string triggerOrState, float delay, string functionName)
+        {
+            if (!m_Events.TryGetValue(triggerOrState, out var list)) m_Events[triggerOrState] = list = new List<KeyValuePair<float, string>>();
+            list.Add(new KeyValuePair<float, string>(delay, functionName));
+        }
+
+        void ScheduleEvents(string name)
+        {
+            if (name == null || !m_Events.TryGetValue(name, out var list)) return;
+            foreach (var kv in list) s_Pending.Add(new PendingEvent { animator = this, time = Time.time + kv.Key / Math.Max(0.0001f, speed), function = kv.Value });
+        }
+
+        internal static void ResetState() => s_Pending.Clear();
+
+        internal static void RunEvents()
+        {
+            if (s_Pending.Count == 0) return;
+            var due = s_Pending.FindAll(e => Time.time >= e.time);
+            if (due.Count == 0) return;
+            s_Pending.RemoveAll(e => due.Contains(e));
+            foreach (var e in due)
+            {
+                var a = e.animator;
+                if (!a || !a.isActiveAndEnabled) continue;
+                a.m_GameObject.SendMessage(e.function, null, SendMessageOptions.DontRequireReceiver);
+            }
+        }
+
         public static int StringToHash(string name) => name == null ? 0 : StableHash(name);
         static int StableHash(string s) { unchecked { int h = 5381; foreach (char c in s) h = h * 33 ^ c; return h; } }
 
@@ -201,8 +237,8 @@ namespace UnityEngine
         public void SetInteger(int id, int value) => m_Params[id] = value;
         public int GetInteger(string name) => GetInteger(StringToHash(name));
         public int GetInteger(int id) => m_Params.TryGetValue(id, out var v) && v is int i ? i : 0;
-        public void SetTrigger(string name) { int id = Id(name); m_Triggers.Add(id); m_TriggerHistory.Add(name); triggered?.Invoke(this, name); }
-        public void SetTrigger(int id) { m_Triggers.Add(id); var n = m_Names.TryGetValue(id, out var s) ? s : "#" + id; m_TriggerHistory.Add(n); triggered?.Invoke(this, n); }
+        public void SetTrigger(string name) { int id = Id(name); m_Triggers.Add(id); m_TriggerHistory.Add(name); ScheduleEvents(name); triggered?.Invoke(this, name); }
+        public void SetTrigger(int id) { m_Triggers.Add(id); var n = m_Names.TryGetValue(id, out var s) ? s : "#" + id; m_TriggerHistory.Add(n); ScheduleEvents(n); triggered?.Invoke(this, n); }
         public void ResetTrigger(string name) => m_Triggers.Remove(StringToHash(name));
         public void ResetTrigger(int id) => m_Triggers.Remove(id);
         /// <summary>Host: whether a trigger is set (not reset since).</summary>
@@ -218,6 +254,7 @@ namespace UnityEngine
             m_StateHash = stateNameHash;
             if (m_Names.TryGetValue(stateNameHash, out var n)) m_StateName = n;
             m_StateStart = Time.time;
+            ScheduleEvents(m_StateName);
             played?.Invoke(this, m_StateName);
         }
         public void PlayInFixedTime(string stateName, int layer = -1, float fixedTime = 0f) => Play(stateName, layer);

@@ -38,6 +38,11 @@ namespace UnityEngine
                 map[original] = copy;
                 CopyFields(original, copy, map);
             }
+            else if (original is Material mat)
+            {
+                copy = new Material(mat);
+                map[original] = copy;
+            }
             else
             {
                 copy = original.ShallowCopy();
@@ -206,8 +211,8 @@ namespace UnityEngine
             }
             // [Serializable] class: a new instance holding copies (Unity never keeps null for these)
             var runtimeType = v?.GetType() ?? declared;
-            if (runtimeType.IsAbstract) return Skip;
-            var inst = CreateInstance(declared);
+            if (runtimeType.IsAbstract || !declared.IsAssignableFrom(runtimeType)) return Skip;
+            var inst = CreateInstance(runtimeType);
             if (v != null) CopyFields(v, inst, map, depth + 1);
             return inst;
         }

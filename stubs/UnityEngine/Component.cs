@@ -70,7 +70,9 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled => m_Enabled && m_GameObject != null && !m_Destroyed && m_GameObject.activeInHierarchy;
+        // as Unity: a MonoBehaviour counts once its OnEnable has been sent (so not yet during Awake)
+        public bool isActiveAndEnabled => m_Enabled && m_GameObject != null && !m_Destroyed && m_GameObject.activeInHierarchy
+                                          && (!(this is MonoBehaviour mb) || mb.m_OnEnableCalled);
     }
 
     public class MonoBehaviour : Behaviour

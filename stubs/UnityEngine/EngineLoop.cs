@@ -31,7 +31,9 @@ namespace UnityEngine
         public static bool RethrowExceptions;
 
         // ================================================================ host API
-        /// <summary>Destroys every object now and clears the engine's state: a fresh scene.</summary>
+        /// <summary>Destroys every scene object now (OnDisable / OnDestroy are sent) and clears the engine's state
+        /// (time, input, coroutines, physics, pending destroys, PlayerPrefs cache): a fresh scene. Assets (prefabs,
+        /// ScriptableObjects) are not destroyed, as Unity keeps assets across scene loads.</summary>
         public static void Reset()
         {
             s_Resetting = true;
@@ -46,14 +48,15 @@ namespace UnityEngine
                         if (!go.m_Destroyed) DestroyNow(go);
                 }
                 foreach (var go in s_GameObjects.ToArray()) HardDestroy(go);
-                foreach (var go in s_Assets.ToArray()) HardDestroy(go);
-                foreach (var so in s_ScriptableObjects) so.m_Destroyed = true;
+                // assets (prefabs made with NewPrefab / MakePrefab, ScriptableObjects, materials...) outlive
+                // the scene, as in Unity; the engine only forgets them
             }
             finally { s_Resetting = false; }
             s_GameObjects.Clear(); s_Roots.Clear(); s_Assets.Clear(); s_Behaviours.Clear(); s_StartQueue.Clear();
             s_PendingDestroy.Clear(); s_ScriptableObjects.Clear();
             Coroutines.Clear();
             Invokes.Clear();
+            Animator.ResetState();
             Physics2D.ResetState();
             Time.ResetState();
             Input.ResetState();
@@ -93,6 +96,7 @@ namespace UnityEngine
                 if (mb.m_Started && IsRunning(mb)) Send(mb, "Update");
             Invokes.Run();
             Coroutines.Run(Coroutine.Wait.Frame);
+            Animator.RunEvents();
             foreach (var mb in s_Behaviours.ToArray())
                 if (mb.m_Started && IsRunning(mb)) Send(mb, "LateUpdate");
             Coroutines.Run(Coroutine.Wait.EndOfFrame);

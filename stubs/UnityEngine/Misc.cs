@@ -47,8 +47,23 @@ namespace UnityEngine
         public static void LogError(object message, Object context) => Write(LogType.Error, message, context);
         public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args), null);
         public static void LogErrorFormat(Object context, string format, params object[] args) => Write(LogType.Error, string.Format(format, args), context);
-        public static void LogException(Exception exception) => Write(LogType.Exception, exception?.ToString(), null);
-        public static void LogException(Exception exception, Object context) => Write(LogType.Exception, exception?.ToString(), context);
+        public static void LogException(Exception exception) => Write(LogType.Exception, Describe(exception), null);
+        public static void LogException(Exception exception, Object context) => Write(LogType.Exception, Describe(exception), context);
+
+        // the exception and its game frames, without the engine's reflection frames
+        static string Describe(Exception e)
+        {
+            if (e == null) return "Null";
+            var sb = new System.Text.StringBuilder(e.GetType().FullName + ": " + e.Message);
+            foreach (var line in (e.StackTrace ?? "").Split('\n'))
+            {
+                var l = line.TrimEnd('\r');
+                if (l.Contains("System.Reflection.") || l.Contains("InvokeStub_") || l.Contains("System.RuntimeMethodHandle")) break;
+                if (l.Length > 0) sb.Append('\n').Append(l);
+            }
+            if (e.InnerException != null) sb.Append("\n ---> ").Append(Describe(e.InnerException));
+            return sb.ToString();
+        }
         public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed", null); }
         public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message, null); }
         public static void Assert(bool condition, string message) { if (!condition) Write(LogType.Assert, message, null); }

@@ -18,7 +18,7 @@ public class SGVipItem : ShopItem
     [SerializeField]
     private SkinData _skin;
     [SerializeField]
-    private List<SkinData> _additionnalSkins;
+    private List<SkinData> _additionnalSkins = new List<SkinData>();
 
     public SkinData skin { get { return _skin; } }
     public List<SkinData> additionnalSkins { get { return _additionnalSkins; } }

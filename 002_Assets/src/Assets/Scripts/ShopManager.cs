@@ -9,7 +9,7 @@ namespace TORDATRA.TelbetorStarterKit
     public class ShopManager : SingletonMB<ShopManager>
     {
         [SerializeField]
-        private ShopItem[] _items;
+        private ShopItem[] _items = new ShopItem[0];
 
         private Dictionary<string, ShopItem> _itemsById;
 

@@ -16,7 +16,7 @@ namespace TORDATRA.TelbetorStarterKit
 		}
 
 		[SerializeField]
-		private RarityColor[] _rarityColors;
+		private RarityColor[] _rarityColors = new RarityColor[0];
 
 		public Color GetRarityColor(SkinRarity rarity)
 		{

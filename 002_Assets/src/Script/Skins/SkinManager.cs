@@ -41,7 +41,7 @@ namespace TORDATRA.TelbetorStarterKit
 		public static event Action<SkinData> onSkinLocked;
 
 		[SerializeField]
-		private SkinCategory[] _categories;
+		private SkinCategory[] _categories = new SkinCategory[0];
 
 		#endregion
 

@@ -83,8 +83,11 @@ namespace TORDATRA.TelbetorStarterKit
 			yield break;
 		}
 
-		// Called by the ViewManager on the device back key, for the view opened last (when no popup shows).
-		public virtual void OnBackButton() { }
+		// The device back key: a view that does not handle it passes it to the view opened before it.
+		public virtual void OnBackButton()
+		{
+			_viewController.PassBackButton(this);
+		}
 
 		#endregion
 	}

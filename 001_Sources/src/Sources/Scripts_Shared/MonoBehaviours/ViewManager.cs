@@ -5,7 +5,7 @@ namespace TORDATRA.TelbetorStarterKit
 {
 	/// <summary>
 	/// The registry of the views below it. On Awake it initializes them all, and opens those the scene left active.
-	/// The device back key goes to the popup view if a popup shows, else to the view opened last.
+	/// The device back key goes to the popup view if a popup shows, else to the view opened last (which may pass it on).
 	/// </summary>
 	public class ViewManager : SingletonMB<ViewManager>
 	{
@@ -87,6 +87,15 @@ namespace TORDATRA.TelbetorStarterKit
 		public void Close<T>() where T : View
 		{
 			GetView<T>().Close();
+		}
+
+		internal void PassBackButton(View view)
+		{
+			int index = _openViews.IndexOf(view);
+			if (index > 0)
+			{
+				_openViews[index - 1].OnBackButton();
+			}
 		}
 
 		internal void OnViewOpened(View view)

@@ -15,7 +15,7 @@ namespace SpinnyGun
 
         protected override void OnInitialize()
         {
-
+            MainProcess.onModeChanged += MainProcess_onStateChanged;
         }
 
         private void MainProcess_onStateChanged(Mode newState, Mode previousState)
