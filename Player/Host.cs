@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Globalization;
 using System.Linq;
 using System.Text;
+using SpinnyGun;
 using TORDATRA.TelbetorStarterKit;
 using UnityEngine;
 using UnityEngine.UI;
@@ -29,7 +30,9 @@ public static class Host
 	}
 
 	// Clears the static events, objects and collections of the game's types (and of the generic bases they close),
-	// as a new process starts with none.
+	// as a new process starts with none (a collection that its initializer makes, seen at the first start, starts empty).
+	static readonly Dictionary<FieldInfo, Type> _initialCollections = new Dictionary<FieldInfo, Type>();
+
 	static void ReloadStatics()
 	{
 		HashSet<Type> types = new HashSet<Type> { typeof(PoolingManager<Bullet>) };
@@ -47,7 +50,12 @@ public static class Host
 				Type fieldType = field.FieldType;
 				if (!field.IsInitOnly && !field.IsLiteral && (typeof(Delegate).IsAssignableFrom(fieldType) || typeof(Object).IsAssignableFrom(fieldType) || typeof(System.Collections.ICollection).IsAssignableFrom(fieldType) || fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(PoolingManager<>)))
 				{
-					field.SetValue(null, null);
+					if (!_initialCollections.TryGetValue(field, out Type initial))
+					{
+						object value = field.GetValue(null);
+						initial = _initialCollections[field] = value is System.Collections.ICollection && !value.GetType().IsArray ? value.GetType() : null;
+					}
+					field.SetValue(null, initial != null ? Activator.CreateInstance(initial) : null);
 				}
 			}
 		}
@@ -95,6 +103,7 @@ public static class Host
 			case "back":
 				Input.SetKeyDown(KeyCode.Escape);
 				EngineLoop.Step();
+				EngineLoop.Step();
 				break;
 			case "show":
 				Console.Write(Show());
@@ -129,6 +138,12 @@ public static class Host
 		EngineLoop.Step();
 	}
 
+	// The direction's angle on the ring, counterclockwise from the right.
+	public static int Angle(Vector3 direction)
+	{
+		return ((int)Math.Round(Math.Atan2(direction.y, direction.x) * 180 / Math.PI) + 360) % 360;
+	}
+
 	// What the screen holds: the open views and popups, and the text of every active Text.
 	public static string Show()
 	{
@@ -137,6 +152,17 @@ public static class Host
 		screen.AppendLine("views: " + string.Join(", ", views.Select(v => v.GetType().Name)));
 		Popup[] popups = Object.FindObjectsOfType<Popup>();
 		screen.AppendLine("popups: " + string.Join(", ", popups.Select(p => p.GetType().Name)));
+		SGInGameView hud = views.OfType<SGInGameView>().FirstOrDefault();
+		if (hud != null)
+		{
+			screen.AppendLine("ammo: " + hud.ammoContainer.GetComponentsInChildren<Animator>().Count(a => a.GetBool("HasAmmo")) + ", lives: " + Object.FindObjectsOfType<LifeAnimatorHandler>().Length);
+		}
+		Gun gun = Object.FindObjectsOfType<Gun>().FirstOrDefault(g => g.CompareTag("Player"));
+		Target[] targets = Object.FindObjectsOfType<Target>();
+		if (gun != null && targets.Length > 0)
+		{
+			screen.AppendLine("gun aims at " + Angle(gun.equippedGun.muzzle.right) + "°, targets: " + string.Join(", ", targets.Select(t => t.name.Replace("(Clone)", "") + " at " + Angle(t.transform.position) + "°")));
+		}
 		foreach (Text text in Object.FindObjectsOfType<Text>())
 		{
 			if (text.enabled && !string.IsNullOrEmpty(text.text))

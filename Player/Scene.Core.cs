@@ -72,6 +72,7 @@ public static partial class Scene
 		player.layer = LayerMask.NameToLayer("Player");
 		Rigidbody2D body = player.AddComponent<Rigidbody2D>();
 		body.gravityScale = 0f;
+		body.inertia = 4f;
 		player.AddComponent<Gun>();
 
 		GameObject track = Child("Track", world);
@@ -96,7 +97,7 @@ public static partial class Scene
 		Stage first = StageOf("Stage1", 1f, Slot(ball), Slot(ball));
 		Stage second = StageOf("Stage2", 1.2f, Slot(ball), Slot(bigBall), Slot(ally));
 		Stage third = StageOf("Stage3", 1.4f, Slot(bigBall), Slot(ball), Slot(ball), Slot(ally));
-		Set(_gameMode,
+		Set(_gameMode, "_saveMeMinLevels", 2,
 			"_firstGamesLevelsPools", new List<StagePool> { Pool(0, first) },
 			"_firstGamesPostTutoLevelsPools", new List<StagePool>(),
 			"_stagePools", new[] { Pool(0, second, third) },
@@ -111,7 +112,7 @@ public static partial class Scene
 	{
 		GameObject prefab = Prefab(name);
 		prefab.layer = LayerMask.NameToLayer("Target");
-		prefab.AddComponent<CircleCollider2D>().radius = 0.3f;
+		prefab.AddComponent<CircleCollider2D>().radius = 0.35f;
 		Target target = prefab.AddComponent<Target>();
 		Set(target, "_targetType", type, "_targetSize", Target.TargetSize.MIDDLE, "_isAlly", isAlly,
 			"_target", Add<SpriteRenderer>("Sprite", prefab));
@@ -177,7 +178,7 @@ public static partial class Scene
 		T gun = prefab.AddComponent<T>();
 		Add<SpriteRenderer>("Sprite", prefab).sprite = new Sprite();
 		Transform muzzle = Child("Muzzle", prefab).transform;
-		muzzle.localPosition = new Vector3(0f, 0.5f, 0f);
+		muzzle.localPosition = new Vector3(0.5f, 0f, 0f);
 		Set(gun, "_muzzle", muzzle, "_bullet", bullet, "_capacity", capacity,
 			"_feverMuzzleParticles", Add<ParticleSystem>("FeverParticles", prefab).gameObject);
 		return gun;
@@ -210,17 +211,36 @@ public static partial class Scene
 		Set(Add<Page>("HomePage", _pages), "_id", "Home", "_modeId", (int)CoreMode.Home);
 
 		SGInGameView inGame = View<SGInGameView>("InGameView");
+		Text scoreAdd = Add<Text>("ScoreAdd", inGame.gameObject);
+		scoreAdd.gameObject.AddComponent<CanvasGroup>();
+		UIChild("Coin", scoreAdd.gameObject);
+		scoreAdd.gameObject.SetActive(false);
+		inGame.scoreAdd = scoreAdd;
+		inGame.stageParent = Add<Animator>("StageParent", inGame.gameObject).gameObject;
+		// The ammo icons show loaded until their animator is told otherwise.
+		inGame.ammoPrefab = Prefab("Ammo").AddComponent<Animator>();
+		inGame.ammoPrefab.SetBool("HasAmmo", true);
+		inGame.ammoContainer = UIChild("Ammos", inGame.gameObject).transform;
+		for (int i = 0; i < 6; i++)
+		{
+			Add<Animator>("Ammo", inGame.ammoContainer.gameObject).SetBool("HasAmmo", true);
+		}
+		inGame.messages = new[] { LocalizationKey.MESSAGE_NICE, LocalizationKey.MESSAGE_GREAT, LocalizationKey.MESSAGE_AWESOME, LocalizationKey.MESSAGE_PERFECT };
+		Set(inGame, "_shotstreakLocalizationKey", LocalizationKey.SHOTSTREAK_X, "_stageXLocalizationKey", LocalizationKey.STAGE_X);
 		GameObject life = Child("MissLife", Child("Lifes", inGame.gameObject));
-		life.AddComponent<Animator>();
+		life.AddComponent<Animator>().AddAnimationEvent("Destroy", 0.3f, "OnDestroyEnd");
 		life.AddComponent<LifeAnimatorHandler>();
 		Set(inGame, "_templateMissLife", life);
 
 		GameObject saveMe = Child("SaveMe", Manager<GameOverManager>().gameObject);
 		Set(Manager<GameOverManager>(), "_saveMeRoot", saveMe, "_continueButton", Add<Button>("Continue", saveMe), "_countdownText", Add<Text>("Countdown", saveMe));
-		View<SGGameOverView>("GameOverView");
-		View<ScoreView>("ScoreView");
-		View<SGCurrencyView>("CurrencyView");
-		View<SGXpView>("XpView");
+		SGGameOverView gameOver = View<SGGameOverView>("GameOverView");
+		GameObject replayRow = UIChild("Group", UIChild("Row", UIChild("Panel", UIChild("Buttons", gameOver.gameObject))));
+		Set(gameOver, "replayBtn", Add<Button>("Replay", replayRow), "_stageXLocalizationKey", LocalizationKey.STAGE_X, "_outOfAmmoLocalizationKey", LocalizationKey.GAMEOVER_OUT_OF_AMMO,
+			"_wrongTargetLocalizationKey", LocalizationKey.GAMEOVER_WRONG_TARGET, "_missLocalizationKey", LocalizationKey.GAMEOVER_MISS);
+		View<ScoreView>("ScoreView").gameObject.SetActive(true);
+		View<SGCurrencyView>("CurrencyView").gameObject.SetActive(true);
+		View<SGXpView>("XpView").gameObject.SetActive(true);
 		View<BackgroundView>("BackgroundView");
 		View<CurrencyView>("CoinsView");
 		SGBossView bossView = View<SGBossView>("BossView");

@@ -186,21 +186,22 @@ namespace UnityEngine
         // ---------------------------------------------------------------- animation events (host)
         sealed class PendingEvent { public Animator animator; public float time; public string function; }
         static readonly List<PendingEvent> s_Pending = new List<PendingEvent>();
-        readonly Dictionary<string, List<KeyValuePair<float, string>>> m_Events = new Dictionary<string, List<KeyValuePair<float, string>>>();
+        // a plain serializable list, so that Instantiate carries the events to the copies, as they come with the clips
+        [Serializable] sealed class AnimationEvent { public string name; public float delay; public string function; }
+        List<AnimationEvent> m_Events = new List<AnimationEvent>();
 
         /// <summary>Host: stands for an animation event on a clip. When the trigger (or the state) of that name is
         /// set (played), functionName is sent to the object's MonoBehaviours delay seconds later (game time), if the
         /// Animator is then still enabled on an active object, as Unity's animation events are.</summary>
         public void AddAnimationEvent(string triggerOrState, float delay, string functionName)
         {
-            if (!m_Events.TryGetValue(triggerOrState, out var list)) m_Events[triggerOrState] = list = new List<KeyValuePair<float, string>>();
-            list.Add(new KeyValuePair<float, string>(delay, functionName));
+            m_Events.Add(new AnimationEvent { name = triggerOrState, delay = delay, function = functionName });
         }
 
         void ScheduleEvents(string name)
         {
-            if (name == null || !m_Events.TryGetValue(name, out var list)) return;
-            foreach (var kv in list) s_Pending.Add(new PendingEvent { animator = this, time = Time.time + kv.Key / Math.Max(0.0001f, speed), function = kv.Value });
+            foreach (var e in m_Events)
+                if (e.name == name) s_Pending.Add(new PendingEvent { animator = this, time = Time.time + e.delay / Math.Max(0.0001f, speed), function = e.function });
         }
 
         internal static void ResetState() => s_Pending.Clear();

@@ -1,0 +1,85 @@
+// Test helpers: a fresh Player scene, and a player's eye that taps when a bullet fired now would meet a target.
+using System;
+using System.IO;
+using System.Linq;
+using TORDATRA.TelbetorStarterKit;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+static class Play
+{
+	public static void Start()
+	{
+		Host.Start(Path.GetTempFileName());
+	}
+
+	public static void Do(params string[] lines)
+	{
+		foreach (string line in lines)
+		{
+			Host.Do(line);
+		}
+	}
+
+	public static string Screen
+	{
+		get { return Host.Show(); }
+	}
+
+	public static SpinnyGunMode mode
+	{
+		get { return MainProcess.instance.GetMode<SpinnyGunMode>(); }
+	}
+
+	public static Gun gun
+	{
+		get { return GameObject.FindGameObjectWithTag("Player").GetComponent<Gun>(); }
+	}
+
+	// Waits frame by frame until a target (an ally too when allies is true, else a foe) will be under the gun when a
+	// bullet fired now gets to the ring, then taps. False if none comes in time.
+	public static bool TapAtTarget(bool allies = false, float seconds = 6f)
+	{
+		return TapWhen(error => error < 2f, allies, seconds);
+	}
+
+	// Taps when no target at all will be near the bullet.
+	public static bool TapToMiss(float seconds = 6f)
+	{
+		return TapWhen(error => error > 40f, null, seconds);
+	}
+
+	// Taps once every target (of the kind asked, or all) gives the aim error the test asks for: the smallest error
+	// for a hit, all of them for a miss.
+	static bool TapWhen(Func<float, bool> wanted, bool? allies, float seconds)
+	{
+		float[] last = null;
+		float lastAim = 0;
+		for (float t = 0; t < seconds; t += EngineLoop.FrameDuration)
+		{
+			Target[] targets = Object.FindObjectsOfType<Target>().Where(x => (allies == null || x.isAlly == allies) && x.hp > 0 && !x._isDestroyed).ToArray();
+			float[] angles = targets.Select(x => Angle(x.transform.position)).ToArray();
+			if (last != null && last.Length == angles.Length && angles.Length > 0 && gun.isSpinning)
+			{
+				float aim = Angle(gun.equippedGun.muzzle.right);
+				float fireAim = aim + Mathf.DeltaAngle(lastAim, aim);
+				float travel = (Track.radiusCircle - gun.equippedGun.muzzle.position.magnitude) / gun.equippedGun.bulletForce;
+				float[] errors = angles.Select((angle, i) => Mathf.Abs(Mathf.DeltaAngle(angle + Mathf.DeltaAngle(last[i], angle) / EngineLoop.FrameDuration * (travel + EngineLoop.FrameDuration), fireAim))).ToArray();
+				if (allies == null ? errors.All(wanted) : errors.Any(wanted))
+				{
+					Host.Do("tap");
+					return true;
+				}
+			}
+			last = angles;
+			lastAim = Angle(gun.equippedGun.muzzle.right);
+			EngineLoop.Step();
+		}
+		return false;
+	}
+
+	static float Angle(Vector3 direction)
+	{
+		return Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
+	}
+}

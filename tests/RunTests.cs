@@ -1,0 +1,155 @@
+using System.IO;
+using System.Linq;
+using TORDATRA.TelbetorStarterKit;
+using UnityEngine;
+using Xunit;
+
+public class RunTests
+{
+	[Fact]
+	public void HomeShowsTheBestScoreKeptOverARestart()
+	{
+		string prefs = Path.GetTempFileName();
+		Host.Start(prefs);
+		Assert.Contains("SGHomeView", Play.Screen);
+		Assert.Contains("Stage 1", Play.Screen);
+		Play.Do("click Play", "wait 3");
+		Assert.True(Play.TapAtTarget());
+		Play.Do("wait 1", "quit");
+
+		Host.Start(prefs);
+		Assert.Contains("Best: 1", Play.Screen);
+	}
+
+	[Fact]
+	public void HittingEveryTargetScoresAStreakAndStartsTheNextStage()
+	{
+		Play.Start();
+		Play.Do("click Play", "wait 3");
+		Assert.Contains("ammo: 5, lives: 3", Play.Screen);
+		Assert.True(Play.TapAtTarget());
+		Play.Do("wait 0.5");
+		Assert.Contains("scoreText: 1", Play.Screen);
+		Assert.Contains("ammo: 4, lives: 3", Play.Screen);
+		int coins = StatsManager.instance.currency;
+		Assert.True(Play.TapAtTarget());
+		Play.Do("wait 4");
+		Assert.Contains("scoreText: 3", Play.Screen);
+		Assert.True(StatsManager.instance.currency > coins);
+		Assert.Contains("Ally at", Play.Screen);
+	}
+
+	[Fact]
+	public void MissesCostLivesAndTheGameOverShowsTheReasonAndScores()
+	{
+		Play.Start();
+		Play.Do("click Play", "wait 3");
+		Assert.True(Play.TapToMiss());
+		Play.Do("wait 0.5");
+		Assert.Contains("lives: 2", Play.Screen);
+		Assert.True(Play.TapToMiss());
+		Assert.True(Play.TapToMiss());
+		Play.Do("wait 1.5");
+		string screen = Play.Screen;
+		Assert.Contains("SGGameOverView", screen);
+		Assert.Contains("gameoverText: " + LocalizationManager.instance.HardGetLocalizedString(LocalizationKey.GAMEOVER_MISS), screen);
+		Play.Do("wait 3");
+		Assert.Contains("scoreText: 0", Play.Screen);
+		Assert.Contains("stageText: Stage 1", Play.Screen);
+
+		Play.Do("click Replay", "wait 1");
+		Assert.Contains("SGHomeView", Play.Screen);
+	}
+}
+
+public class SaveMeAndPauseTests
+{
+	// Clears the first stage, then hits the ally of the second one: past the minimum level, the save me shows.
+	static void HitAnAllyOnStageTwo()
+	{
+		Play.Start();
+		Play.Do("click Play", "wait 3");
+		Assert.True(Play.TapAtTarget());
+		Assert.True(Play.TapAtTarget());
+		Play.Do("wait 4");
+		Assert.True(Play.TapAtTarget(allies: true));
+		Play.Do("wait 2.5");
+		Assert.Contains("Countdown: ", Play.Screen);
+		Assert.Equal(0f, Time.timeScale);
+	}
+
+	[Fact]
+	public void ContinueOnTheSaveMeGivesTheLivesBackAndTheRunGoesOn()
+	{
+		HitAnAllyOnStageTwo();
+		Play.Do("click Continue", "wait 1");
+		Assert.DoesNotContain("Countdown", Play.Screen);
+		Assert.Contains("lives: 3", Play.Screen);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.True(Play.TapAtTarget());
+		Play.Do("wait 0.5");
+		Assert.Contains("SGInGameView", Play.Screen);
+	}
+
+	[Fact]
+	public void ASaveMeLeftToRunOutEndsTheRun()
+	{
+		HitAnAllyOnStageTwo();
+		Play.Do("wait 6");
+		Assert.Contains("SGGameOverView", Play.Screen);
+		Assert.DoesNotContain("Countdown", Play.Screen);
+		Assert.Equal(1f, Time.timeScale);
+	}
+
+	[Fact]
+	public void ThreeHitsInARowEnterFeverAndAMissEndsIt()
+	{
+		Play.Start();
+		int fever = 0;
+		SpinnyGunMode.onEnterFieverMode += streak => fever = streak;
+		SpinnyGunMode.onExitFieverMode += streak => fever = 0;
+		Play.Do("click Play", "wait 3");
+		Assert.True(Play.TapAtTarget());
+		Assert.True(Play.TapAtTarget());
+		Play.Do("wait 0.3");
+		Assert.Contains("message: " + string.Format(LocalizationManager.instance.HardGetLocalizedString(LocalizationKey.SHOTSTREAK_X), 2), Play.Screen);
+		Play.Do("wait 4");
+		Assert.True(Play.TapAtTarget());
+		Play.Do("wait 0.3");
+		Assert.True(Play.mode.isInFeverMode);
+		Assert.Equal(3, fever);
+		Assert.True(Play.TapToMiss());
+		Play.Do("wait 0.5");
+		Assert.False(Play.mode.isInFeverMode);
+	}
+
+	[Fact]
+	public void PauseAndBackInARunShowThePausePopupWhoseButtonContinues()
+	{
+		Play.Start();
+		Play.Do("click Play", "wait 3", "pause", "resume");
+		Assert.Contains("SGPausePopup", Play.Screen);
+		Assert.True(Play.mode.isPaused);
+		Play.Do("click Main");
+		Assert.DoesNotContain("SGPausePopup", Play.Screen);
+		Assert.False(Play.mode.isPaused);
+
+		Play.Do("back");
+		Assert.Contains("SGPausePopup", Play.Screen);
+		Play.Do("back");
+		Assert.False(Play.mode.isPaused);
+	}
+
+	[Fact]
+	public void BackAtHomeAsksToQuitAndYesQuits()
+	{
+		Play.Start();
+		Play.Do("back");
+		Assert.Contains("ExitPopup", Play.Screen);
+		Play.Do("click Additional");
+		Assert.DoesNotContain("ExitPopup", Play.Screen);
+		Play.Do("back");
+		Assert.False(Host.Do("click Main"));
+		Assert.True(Application.hasQuit);
+	}
+}
