@@ -109,6 +109,7 @@ public static class Host
 				Console.Write(Show());
 				break;
 			case "quit":
+				EngineLoop.ApplicationPause(true);
 				EngineLoop.ApplicationQuit();
 				return false;
 			default:

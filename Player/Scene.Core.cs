@@ -208,6 +208,7 @@ public static partial class Scene
 		Button(home.gameObject, "Play", () => MainProcess.instance.SetMode((int)CoreMode.Gameplay));
 		_pages = View<PageView>("PageView").gameObject;
 		_pages.SetActive(true);
+		Set(Add<FooterButtonManager>("Footer", _views), "_pageView", _pages.GetComponent<PageView>(), "_buttons", new Button[0]);
 		Set(Add<Page>("HomePage", _pages), "_id", "Home", "_modeId", (int)CoreMode.Home);
 
 		SGInGameView inGame = View<SGInGameView>("InGameView");

@@ -8,9 +8,11 @@ using Object = UnityEngine.Object;
 
 static class Play
 {
+	// A fresh start; the targets' places follow a fixed seed, so that a run plays the same each time.
 	public static void Start()
 	{
 		Host.Start(Path.GetTempFileName());
+		UnityEngine.Random.InitState(7);
 	}
 
 	public static void Do(params string[] lines)
@@ -40,32 +42,41 @@ static class Play
 	// bullet fired now gets to the ring, then taps. False if none comes in time.
 	public static bool TapAtTarget(bool allies = false, float seconds = 6f)
 	{
-		return TapWhen(error => error < 2f, allies, seconds);
+		return TapWhen((error, step) => error < Mathf.Max(2f, step * 0.6f), allies, seconds);
 	}
 
 	// Taps when no target at all will be near the bullet.
 	public static bool TapToMiss(float seconds = 6f)
 	{
-		return TapWhen(error => error > 40f, null, seconds);
+		return TapWhen((error, step) => error > 40f, null, seconds);
 	}
 
 	// Taps once every target (of the kind asked, or all) gives the aim error the test asks for: the smallest error
 	// for a hit, all of them for a miss.
-	static bool TapWhen(Func<float, bool> wanted, bool? allies, float seconds)
+	// (the error is in degrees, the step how far the target moves against the aim in a frame)
+	static bool TapWhen(Func<float, float, bool> wanted, bool? allies, float seconds)
 	{
 		float[] last = null;
 		float lastAim = 0;
 		for (float t = 0; t < seconds; t += EngineLoop.FrameDuration)
 		{
-			Target[] targets = Object.FindObjectsOfType<Target>().Where(x => (allies == null || x.isAlly == allies) && x.hp > 0 && !x._isDestroyed).ToArray();
+			Target[] targets = Object.FindObjectsOfType<Target>().Where(x => x.transform.parent == Track.track.transform && (allies == null || x.isAlly == allies) && x.hp > 0 && !x._isDestroyed).ToArray();
 			float[] angles = targets.Select(x => Angle(x.transform.position)).ToArray();
 			if (last != null && last.Length == angles.Length && angles.Length > 0 && gun.isSpinning)
 			{
 				float aim = Angle(gun.equippedGun.muzzle.right);
-				float fireAim = aim + Mathf.DeltaAngle(lastAim, aim);
+				// the gun turns in the physics steps of the frame that fires
+				int steps = (int)((Time.time + EngineLoop.FrameDuration * Time.timeScale - Time.fixedTime) / Time.fixedDeltaTime + 1e-4f);
+				float fireAim = aim + gun.GetComponent<Rigidbody2D>().angularVelocity * steps * Time.fixedDeltaTime;
 				float travel = (Track.radiusCircle - gun.equippedGun.muzzle.position.magnitude) / gun.equippedGun.bulletForce;
-				float[] errors = angles.Select((angle, i) => Mathf.Abs(Mathf.DeltaAngle(angle + Mathf.DeltaAngle(last[i], angle) / EngineLoop.FrameDuration * (travel + EngineLoop.FrameDuration), fireAim))).ToArray();
-				if (allies == null ? errors.All(wanted) : errors.Any(wanted))
+				float aimStep = Mathf.DeltaAngle(lastAim, aim);
+				bool[] fits = angles.Select((angle, i) =>
+				{
+					float step = Mathf.DeltaAngle(last[i], angle);
+					float error = Mathf.Abs(Mathf.DeltaAngle(angle + step / EngineLoop.FrameDuration * (travel + EngineLoop.FrameDuration), fireAim));
+					return wanted(error, Mathf.Abs(step - aimStep));
+				}).ToArray();
+				if (allies == null ? fits.All(f => f) : fits.Any(f => f))
 				{
 					Host.Do("tap");
 					return true;

@@ -1,6 +1,6 @@
 // Stand-in for the IronSource ad mediation SDK's IronSource agent (global namespace): the calls the game makes.
-// No ad network is reached. A rewarded video is always available and "shown" at once: the SDK prints it and
-// reports it watched (IronSourceEvents rewarded, then closed). An interstitial is "shown" by printing it.
+// No ad network is reached. A rewarded video is available (unless the host says none is) and "shown" at once: the SDK
+// prints it and reports it watched (IronSourceEvents rewarded, then closed). An interstitial is "shown" by printing it.
 using UnityEngine;
 
 public class IronSource
@@ -17,9 +17,12 @@ public class IronSource
 		Debug.Log("[IronSource stand-in] validateIntegration: no ad network to validate.");
 	}
 
+	/// <summary>Host: whether a rewarded video can be shown (false stands for a device with no video to show).</summary>
+	public static bool rewardedVideoAvailable = true;
+
 	public bool isRewardedVideoAvailable()
 	{
-		return true;
+		return rewardedVideoAvailable;
 	}
 
 	public void showRewardedVideo()

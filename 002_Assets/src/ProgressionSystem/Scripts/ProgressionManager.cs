@@ -308,13 +308,15 @@ namespace TORDATRA.TelbetorStarterKit
             Save();
 
             StatsManager.instance.AddCurrency(level.Reward, true);
-            AddXp(level.XP);
-            SGAchievements.Increment(SGAchievements.AchievementType.DoMissions);
 
+            // Raised before the XP: a level's gun shows the inventory page, and the coins fly from the missions page.
             if (onMissionClaimed != null)
             {
                 onMissionClaimed(mission);
             }
+
+            AddXp(level.XP);
+            SGAchievements.Increment(SGAchievements.AchievementType.DoMissions);
         }
 
         public bool GetGlobalMissionRewardClaimed()
@@ -343,12 +345,13 @@ namespace TORDATRA.TelbetorStarterKit
             }
 
             StatsManager.instance.AddCurrency(currency, true);
-            AddXp(xp);
 
             if (onGlobalMissionClaimed != null)
             {
                 onGlobalMissionClaimed(_data.GlobalReward);
             }
+
+            AddXp(xp);
         }
 
         #endregion
@@ -488,7 +491,8 @@ namespace TORDATRA.TelbetorStarterKit
         }
 
         // Claims every reached (or skipped) level and gives their coins and XP; returns what was given.
-        public ProgressionReward ClaimAllAchievements()
+        // onCurrencyGiven is called between the coins and the XP (a level's gun shows the inventory page).
+        public ProgressionReward ClaimAllAchievements(Action<ProgressionReward> onCurrencyGiven = null)
         {
             ProgressionReward reward = new ProgressionReward();
 
@@ -508,6 +512,12 @@ namespace TORDATRA.TelbetorStarterKit
             Save();
 
             StatsManager.instance.AddCurrency(reward.CurrencyReward, true);
+
+            if (onCurrencyGiven != null)
+            {
+                onCurrencyGiven(reward);
+            }
+
             AddXp(reward.XpReward);
 
             return reward;

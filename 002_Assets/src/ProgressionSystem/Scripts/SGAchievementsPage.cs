@@ -8,12 +8,18 @@ public class SGAchievementsPage : AchievementsPage
 
     protected override void OnClaim()
     {
-        ProgressionReward reward = ProgressionManager.instance.ClaimAllAchievements();
-        OnFocused();
-
-        if (onClaim != null)
+        // The coins and XP fly from the claim button while the page shows: the XP may show the inventory page.
+        ProgressionManager.instance.ClaimAllAchievements(reward =>
         {
-            onClaim(reward);
+            if (onClaim != null)
+            {
+                onClaim(reward);
+            }
+        });
+
+        if (gameObject.activeInHierarchy)
+        {
+            OnFocused();
         }
     }
 

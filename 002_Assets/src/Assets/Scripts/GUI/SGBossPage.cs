@@ -5,7 +5,8 @@ namespace TORDATRA.TelbetorStarterKit
 {
     /// <summary>
     /// The boss collection: every boss of the modes, the beaten ones shown, the others as silhouettes.
-    /// Clicking one selects it and enters the BossSelect mode, where StageStaging shows it big.
+    /// Clicking one selects it and enters the BossSelect mode, where StageStaging shows it big. The page itself is in
+    /// that mode (its modeId): focusing it shows the boss selected before, or the first one.
     /// </summary>
     public class SGBossPage : Page
     {
@@ -28,6 +29,14 @@ namespace TORDATRA.TelbetorStarterKit
             for (int i = 0; i < bosses.Count; i++)
             {
                 _bossItems[i].SetBoss(bosses[i], OnBossClicked);
+            }
+
+            // The page's mode shows the selected boss: the one chosen before (with its data of now), else the first.
+            BossStageDatas selected = _currentSelectedBoss;
+            _currentSelectedBoss = bosses.Find(boss => selected != null && boss.stageBoss == selected.stageBoss);
+            if (_currentSelectedBoss == null && bosses.Count > 0)
+            {
+                _currentSelectedBoss = bosses[0];
             }
         }
 

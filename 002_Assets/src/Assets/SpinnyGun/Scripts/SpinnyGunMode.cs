@@ -449,6 +449,9 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
                 {
                     SingletonMB<BossManager>.instance.SetBossAsFought(_currentBoss, true);
                     CheckFortuneWheel();
+                    BossManager bossManager = SingletonMB<BossManager>.instance;
+                    if (!bossManager.HasUnlockedAllGuns() && bossManager.ComputeCurrentProgression(SingletonMB<StatsManager>.instance.GetBossBeatenNumber()) >= bossManager.currentBossCountToUnlock)
+                        bossManager.UnlockCurrentGun();
                 }
                 else
                     Debug.LogError("No boss but boss stage ?");

@@ -76,9 +76,11 @@ namespace TORDATRA.TelbetorStarterKit
 			return (DateTime.Now.Date - lastSession.Date).Days;
 		}
 
+		// Zero once the next reward is ready.
 		public TimeSpan GetTimeSpanUntilNextReward()
 		{
-			return lastSession.Date.AddDays(1) - DateTime.Now;
+			TimeSpan remainingTime = lastSession.Date.AddDays(1) - DateTime.Now;
+			return remainingTime > TimeSpan.Zero ? remainingTime : TimeSpan.Zero;
 		}
 
 		public void GiveReward()
