@@ -45,6 +45,8 @@ public static partial class Scene
 		// The guns given by the bosses.
 		SGSkinData hammer = GunSkin("Hammer", SkinRarity.Rare, GunPrefab<GunData>("HammerGun", BulletPrefab("HammerBullet"), 6));
 		SGSkinData cannon = GunSkin("Cannon", SkinRarity.Epic, GunPrefab<GunData>("CannonGun", BulletPrefab("CannonBullet"), 8));
+		hammer.displayNameKey = LocalizationKey.GUN_NAME_HAMMER;
+		cannon.displayNameKey = LocalizationKey.GUN_NAME_CANNON;
 		_guns.Add(hammer);
 		_guns.Add(cannon);
 

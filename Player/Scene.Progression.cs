@@ -24,6 +24,8 @@ public static partial class Scene
 		// The guns given by level.
 		SGSkinData revolver = GunSkin("Revolver", SkinRarity.Rare, GunPrefab<GunData>("RevolverGun", BulletPrefab("RevolverBullet"), 6));
 		SGSkinData blaster = GunSkin("Blaster", SkinRarity.Legendary, GunPrefab<GunData>("BlasterGun", BulletPrefab("BlasterBullet"), 8));
+		revolver.displayNameKey = LocalizationKey.GUN_NAME_REVOLVER;
+		blaster.displayNameKey = LocalizationKey.GUN_NAME_BLASTER;
 		_guns.Add(revolver);
 		_guns.Add(blaster);
 		ProgressionManager progression = Set(Manager<ProgressionManager>(), "_data", data);

@@ -21,10 +21,10 @@ public static partial class Scene
 		MiniGunData minigun = Automatic(GunPrefab<MiniGunData>("MiniGun", BulletPrefab("MiniGunBullet"), 30), 600);
 		TromblonGunData tromblon = Set(GunPrefab<TromblonGunData>("TromblonGun", BulletPrefab("Pellet"), 3), "_pellets", 5, "_spreadAngle", 30f);
 		BowGunData bow = GunPrefab<BowGunData>("BowGun", BulletPrefab("Arrow"), 4);
-		Gun("Knife", SkinRarity.Common, knife, LocalizationKey.NONE, 1.5f);
+		Gun("Knife", SkinRarity.Common, knife, LocalizationKey.GUN_NAME_KNIFE, 1.5f);
 		Gun("Minigun", SkinRarity.Rare, minigun, LocalizationKey.GUN_NAME_MINIGUN, 0.5f);
 		Gun("Tromblon", SkinRarity.Rare, tromblon, LocalizationKey.GUN_NAME_SHOTGUN, 2f);
-		Gun("Bow", SkinRarity.Legendary, bow, LocalizationKey.NONE, 3f);
+		Gun("Bow", SkinRarity.Legendary, bow, LocalizationKey.GUN_NAME_BOW, 3f);
 		// The premium gun (listed in its rarity row, with its offer's own tile) and the VIP's guns.
 		SGSkinData golden = Gun("Golden", SkinRarity.Legendary, Automatic(GunPrefab<MiniGunData>("GoldenGun", BulletPrefab("GoldenBullet"), 40), 900), LocalizationKey.GUN_NAME_GOLDEN, 3f);
 		SGSkinData vip = Gun("VipRevolver", SkinRarity.Legendary, GunPrefab<GunData>("VipRevolverGun", BulletPrefab("VipRevolverBullet"), 6), LocalizationKey.GUN_NAME_REVOLVER, 2.5f);
