@@ -153,6 +153,7 @@ public static class Host
 		screen.AppendLine("views: " + string.Join(", ", views.Select(v => v.GetType().Name)));
 		Popup[] popups = Object.FindObjectsOfType<Popup>();
 		screen.AppendLine("popups: " + string.Join(", ", popups.Select(p => p.GetType().Name)));
+		screen.AppendLine("buttons: " + string.Join(", ", Object.FindObjectsOfType<Button>().Where(b => b.IsInteractable()).Select(b => b.name).Distinct()));
 		SGInGameView hud = views.OfType<SGInGameView>().FirstOrDefault();
 		if (hud != null)
 		{
