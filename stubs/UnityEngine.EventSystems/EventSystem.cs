@@ -16,7 +16,6 @@ namespace UnityEngine.EventSystems
 		protected virtual void OnDisable() { }
 		protected virtual void OnDestroy() { }
 		public virtual bool IsActive() => isActiveAndEnabled;
-		public bool IsDestroyed() => this == null;
 	}
 
 	public class EventSystem : UIBehaviour
@@ -39,93 +38,39 @@ namespace UnityEngine.EventSystems
 			}
 		}
 
-		public bool sendNavigationEvents = true;
-		public int pixelDragThreshold = 10;
-		public GameObject firstSelectedGameObject;
 		private GameObject _selected;
 
 		public GameObject currentSelectedGameObject => _selected;
-		public bool alreadySelecting { get; private set; }
 
 		protected override void OnEnable() { base.OnEnable(); s_systems.Add(this); }
 		protected override void OnDisable() { s_systems.Remove(this); base.OnDisable(); }
 
-		public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, null);
-
-		public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
-		{
-			if (alreadySelecting || selected == _selected) return;
-			alreadySelecting = true;
-			var data = pointer ?? new BaseEventData(this);
-			if (_selected != null)
-				foreach (var h in _selected.GetComponents<IDeselectHandler>()) h.OnDeselect(data);
-			_selected = selected;
-			if (_selected != null)
-				foreach (var h in _selected.GetComponents<ISelectHandler>()) h.OnSelect(data);
-			alreadySelecting = false;
-		}
-
 		/// <summary>Nothing is drawn: no UI is under any point, so no result is added.</summary>
 		public void RaycastAll(PointerEventData eventDataCurrentPosition, List<RaycastResult> raycastResults) { }
-
-		public bool IsPointerOverGameObject() => false;
-		public bool IsPointerOverGameObject(int pointerId) => false;
-
-		/// <summary>Host: forget the event systems of a previous scene.</summary>
-		public static void ResetAll() => s_systems.Clear();
 	}
 
 	public abstract class AbstractEventData
 	{
-		protected bool m_Used;
-		public virtual bool used => m_Used;
-		public virtual void Use() => m_Used = true;
-		public virtual void Reset() => m_Used = false;
 	}
 
 	public class BaseEventData : AbstractEventData
 	{
 		private readonly EventSystem _eventSystem;
 		public BaseEventData(EventSystem eventSystem) { _eventSystem = eventSystem; }
-		public GameObject selectedObject
-		{
-			get => _eventSystem != null ? _eventSystem.currentSelectedGameObject : null;
-			set { if (_eventSystem != null) _eventSystem.SetSelectedGameObject(value, this); }
-		}
 	}
 
 	public class PointerEventData : BaseEventData
 	{
-		public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+		public enum InputButton { Left = 0 }
 
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
 		public Vector2 position { get; set; }
-		public Vector2 delta { get; set; }
-		public Vector2 pressPosition { get; set; }
-		public int pointerId { get; set; }
-		public int clickCount { get; set; }
-		public float clickTime { get; set; }
 		public InputButton button { get; set; }
-		public GameObject pointerEnter { get; set; }
-		public GameObject pointerPress { get; set; }
-		public GameObject pointerDrag { get; set; }
-		public RaycastResult pointerCurrentRaycast { get; set; }
-		public RaycastResult pointerPressRaycast { get; set; }
-		public bool eligibleForClick { get; set; }
-		public bool dragging { get; set; }
 	}
 
 	public struct RaycastResult
 	{
-		public GameObject gameObject;
-		public float distance;
-		public int index;
-		public int depth;
-		public Vector3 worldPosition;
-		public Vector2 screenPosition;
-		public bool isValid => gameObject != null;
-		public void Clear() => this = default;
 	}
 
 	public interface IEventSystemHandler { }
@@ -147,7 +92,7 @@ namespace UnityEngine.EventSystems
 	public enum EventTriggerType
 	{
 		PointerEnter = 0, PointerExit = 1, PointerDown = 2, PointerUp = 3, PointerClick = 4, Drag = 5, Drop = 6,
-		Scroll = 7, UpdateSelected = 8, Select = 9, Deselect = 10, Move = 11, InitializePotentialDrag = 12,
+		Scroll = 7, Select = 9, Deselect = 10,
 		BeginDrag = 13, EndDrag = 14, Submit = 15, Cancel = 16
 	}
 

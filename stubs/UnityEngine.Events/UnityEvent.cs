@@ -12,8 +12,6 @@ namespace UnityEngine.Events
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-	public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
 	/// <summary>A persistent listener: a method on a target Object (or a static method), kept as names so that
 	/// Instantiate copies it with the target mapped into the copy, as Unity's serialized calls are. A lambda on a
@@ -64,11 +62,6 @@ namespace UnityEngine.Events
 
 		protected void Add(Delegate call) { if (call != null) Runtime.Add(call); }
 		protected void AddPersistent(Delegate call) { if (call != null) _persistent.Add(new PersistentCall(call)); }
-		protected void Remove(Delegate call)
-		{
-			int i = Runtime.LastIndexOf(call);
-			if (i >= 0) Runtime.RemoveAt(i);
-		}
 
 		/// <summary>The listeners to call, persistent first, as a snapshot (changes during an Invoke apply next
 		/// time). As Unity does, a listener on a destroyed Object is skipped.</summary>
@@ -86,9 +79,6 @@ namespace UnityEngine.Events
 		private static bool Allowed(Delegate d) => !(d.Target is Object o) || o != null;
 
 		public void RemoveAllListeners() { _runtime?.Clear(); }
-		public int GetPersistentEventCount() => _persistent.Count;
-		public string GetPersistentMethodName(int index) => _persistent[index].methodName;
-		public Object GetPersistentTarget(int index) => _persistent[index].target;
 		public override string ToString() => base.ToString() + " " + GetType().FullName;
 	}
 
@@ -96,7 +86,6 @@ namespace UnityEngine.Events
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) => Add(call);
-		public void RemoveListener(UnityAction call) => Remove(call);
 		public void AddPersistentListener(UnityAction call) => AddPersistent(call);
 		public void Invoke() { foreach (var c in Calls<UnityAction>()) c(); }
 	}
@@ -105,8 +94,6 @@ namespace UnityEngine.Events
 	public class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) => Add(call);
-		public void RemoveListener(UnityAction<T0> call) => Remove(call);
-		public void AddPersistentListener(UnityAction<T0> call) => AddPersistent(call);
 		public void Invoke(T0 arg0) { foreach (var c in Calls<UnityAction<T0>>()) c(arg0); }
 	}
 
@@ -114,26 +101,6 @@ namespace UnityEngine.Events
 	public class UnityEvent<T0, T1> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0, T1> call) => Add(call);
-		public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
-		public void AddPersistentListener(UnityAction<T0, T1> call) => AddPersistent(call);
 		public void Invoke(T0 arg0, T1 arg1) { foreach (var c in Calls<UnityAction<T0, T1>>()) c(arg0, arg1); }
-	}
-
-	[Serializable]
-	public class UnityEvent<T0, T1, T2> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0, T1, T2> call) => Add(call);
-		public void RemoveListener(UnityAction<T0, T1, T2> call) => Remove(call);
-		public void AddPersistentListener(UnityAction<T0, T1, T2> call) => AddPersistent(call);
-		public void Invoke(T0 arg0, T1 arg1, T2 arg2) { foreach (var c in Calls<UnityAction<T0, T1, T2>>()) c(arg0, arg1, arg2); }
-	}
-
-	[Serializable]
-	public class UnityEvent<T0, T1, T2, T3> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0, T1, T2, T3> call) => Add(call);
-		public void RemoveListener(UnityAction<T0, T1, T2, T3> call) => Remove(call);
-		public void AddPersistentListener(UnityAction<T0, T1, T2, T3> call) => AddPersistent(call);
-		public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3) { foreach (var c in Calls<UnityAction<T0, T1, T2, T3>>()) c(arg0, arg1, arg2, arg3); }
 	}
 }

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: coroutines and their yield instructions (null, WaitForSeconds in
 // scaled time, WaitForSecondsRealtime, WaitForEndOfFrame, WaitForFixedUpdate, nested IEnumerator,
-// Coroutine, CustomYieldInstruction / WaitUntil / WaitWhile), and MonoBehaviour.Invoke timers.
+// Coroutine, CustomYieldInstruction), and MonoBehaviour.Invoke timers.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -44,27 +44,9 @@ namespace UnityEngine
         public override void Reset() { m_WaitUntilTime = -1f; }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting => !m_Predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting => m_Predicate();
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; } = true;
-        public float progress => isDone ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
-        public event Action<AsyncOperation> completed { add { value?.Invoke(this); } remove { } }
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -211,11 +193,6 @@ namespace UnityEngine
             foreach (var co in s_Active.ToArray())
                 if (co.m_Owner == owner && ReferenceEquals(co.m_Routine, routine)) Finish(co);
         }
-        internal static void Stop(MonoBehaviour owner, string methodName)
-        {
-            foreach (var co in s_Active.ToArray())
-                if (ReferenceEquals(co.m_Owner, owner) && co.m_MethodName == methodName) Finish(co);
-        }
         internal static void StopAll(MonoBehaviour owner)
         {
             foreach (var co in s_Active.ToArray())
@@ -230,19 +207,10 @@ namespace UnityEngine
 
         internal static void Clear() => s_Entries.Clear();
 
-        internal static void Add(MonoBehaviour owner, string method, float delay, float repeat)
-        {
-            s_Entries.Add(new Entry { owner = owner, method = method, time = Time.time + Math.Max(0f, delay), repeat = repeat });
-        }
         internal static void Cancel(MonoBehaviour owner, string method)
         {
             foreach (var e in s_Entries) if (ReferenceEquals(e.owner, owner) && (method == null || e.method == method)) e.dead = true;
             s_Entries.RemoveAll(e => e.dead);
-        }
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            foreach (var e in s_Entries) if (!e.dead && ReferenceEquals(e.owner, owner) && (method == null || e.method == method)) return true;
-            return false;
         }
         internal static void Run()
         {

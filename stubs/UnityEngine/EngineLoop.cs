@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: the scene registry and the player loop (Awake, OnEnable, Start,
 // FixedUpdate + 2D physics, Update, coroutines, LateUpdate, end of frame, delayed Destroy), and the
-// host API that Player/ and tests/ call (Reset, Step, Run, ApplicationPause, NewPrefab, MakePrefab).
+// host API that Player/ and tests/ call (Reset, Step, Run, ApplicationPause, NewPrefab).
 // Messages are found by name with reflection (private, protected or public), as Unity does.
 using System;
 using System.Collections;
@@ -48,7 +48,7 @@ namespace UnityEngine
                         if (!go.m_Destroyed) DestroyNow(go);
                 }
                 foreach (var go in s_GameObjects.ToArray()) HardDestroy(go);
-                // assets (prefabs made with NewPrefab / MakePrefab, ScriptableObjects, materials...) outlive
+                // assets (prefabs made with NewPrefab, ScriptableObjects, materials...) outlive
                 // the scene, as in Unity; the engine only forgets them
             }
             finally { s_Resetting = false; }
@@ -146,23 +146,6 @@ namespace UnityEngine
             return go;
         }
 
-        /// <summary>Turns a scene object (and its children) into a prefab asset (sends OnDisable if it was active).</summary>
-        public static GameObject MakePrefab(GameObject go)
-        {
-            if (go == null || go.m_IsAsset) return go;
-            if (go.transform.parent != null) go.transform.SetParent(null, true);
-            bool wasLive = go.IsLive;
-            if (wasLive) DeactivateTree(go);
-            SetAssetState(go, true);
-            s_Assets.Add(go);
-            return go;
-        }
-
-        public static bool IsPrefab(GameObject go) => go != null && go.m_IsAsset;
-
-        /// <summary>All scene objects (roots and children, active or not), creation order.</summary>
-        public static GameObject[] AllGameObjects() => SceneGameObjects();
-
         // ================================================================ registry
         internal static void RegisterGameObject(GameObject go)
         {
@@ -171,7 +154,6 @@ namespace UnityEngine
         }
 
         internal static GameObject[] SceneGameObjects() => s_GameObjects.ToArray();
-        internal static GameObject[] SceneRoots() => s_Roots.ToArray();
 
         internal static int RootIndex(GameObject go) => s_Roots.IndexOf(go);
         internal static void SetRootIndex(GameObject go, int index)
@@ -566,18 +548,12 @@ namespace UnityEngine
         public static float deltaTime => s_InFixedStep ? fixedDeltaTime : s_DeltaTime;
         public static float unscaledTime => s_UnscaledTime;
         public static float unscaledDeltaTime => s_InFixedStep ? fixedUnscaledDeltaTime : s_UnscaledDeltaTime;
-        public static float smoothDeltaTime => s_DeltaTime;
         public static float fixedTime => s_FixedTime;
-        public static float fixedUnscaledTime => s_FixedTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float fixedUnscaledDeltaTime => s_TimeScale > 0 ? fixedDeltaTime / s_TimeScale : fixedDeltaTime;
         public static float maximumDeltaTime { get; set; } = 0.3333333f;
-        public static float timeSinceLevelLoad => s_Time;
         public static float realtimeSinceStartup => s_Realtime;
-        public static double timeAsDouble => time;
-        public static double realtimeSinceStartupAsDouble => s_Realtime;
         public static int frameCount { get; private set; }
-        public static bool inFixedTimeStep => s_InFixedStep;
         public static float timeScale
         {
             get => s_TimeScale;
@@ -587,6 +563,5 @@ namespace UnityEngine
                 s_TimeScale = value;
             }
         }
-        public static int captureFramerate { get; set; }
     }
 }

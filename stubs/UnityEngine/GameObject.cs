@@ -17,10 +17,6 @@ namespace UnityEngine
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
-        public GameObject(string name, params Type[] components) : this(name, false)
-        {
-            if (components != null) foreach (var t in components) AddComponent(t);
-        }
 
         internal GameObject(string name, bool asAsset)
         {
@@ -38,7 +34,6 @@ namespace UnityEngine
         public string tag { get => m_Tag; set => m_Tag = string.IsNullOrEmpty(value) ? "Untagged" : value; }
         public bool CompareTag(string tag) => m_Tag == tag;
         public bool isStatic { get; set; }
-        public SceneManagement.Scene scene => SceneManagement.SceneManager.GetActiveScene();
 
         public bool activeSelf => m_ActiveSelf;
         public bool activeInHierarchy
@@ -50,7 +45,6 @@ namespace UnityEngine
                 return !m_Destroyed;
             }
         }
-        [Obsolete] public bool active { get => activeInHierarchy; set => SetActive(value); }
 
         // live: in the scene (not a prefab asset) and active in the hierarchy: receives messages
         internal bool IsLive => !m_IsAsset && !m_Destroyed && activeInHierarchy;
@@ -136,27 +130,10 @@ namespace UnityEngine
             foreach (var c in m_Components) if (type.IsInstanceOfType(c)) return c;
             return null;
         }
-        public Component GetComponent(string type)
-        {
-            foreach (var c in m_Components) if (c.GetType().Name == type) return c;
-            return null;
-        }
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>()
         {
             var list = new List<T>();
             foreach (var c in m_Components) if (c is T t) list.Add(t);
-            return list.ToArray();
-        }
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            foreach (var c in m_Components) if (c is T t) results.Add(t);
-        }
-        public Component[] GetComponents(Type type)
-        {
-            var list = new List<Component>();
-            foreach (var c in m_Components) if (type.IsInstanceOfType(c)) list.Add(c);
             return list.ToArray();
         }
 
@@ -166,12 +143,6 @@ namespace UnityEngine
             foreach (var c in EnumerateInChildren(includeInactive)) if (c is T t) return t;
             return default;
         }
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
-        public Component GetComponentInChildren(Type type, bool includeInactive)
-        {
-            foreach (var c in EnumerateInChildren(includeInactive)) if (type.IsInstanceOfType(c)) return c;
-            return null;
-        }
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
@@ -179,37 +150,11 @@ namespace UnityEngine
             foreach (var c in EnumerateInChildren(includeInactive)) if (c is T t) list.Add(t);
             return list.ToArray();
         }
-        public void GetComponentsInChildren<T>(List<T> results) => GetComponentsInChildren(false, results);
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            results.Clear();
-            foreach (var c in EnumerateInChildren(includeInactive)) if (c is T t) results.Add(t);
-        }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            var list = new List<Component>();
-            foreach (var c in EnumerateInChildren(includeInactive)) if (type.IsInstanceOfType(c)) list.Add(c);
-            return list.ToArray();
-        }
 
-        public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
         public T GetComponentInParent<T>(bool includeInactive)
         {
             foreach (var c in EnumerateInParent(includeInactive)) if (c is T t) return t;
             return default;
-        }
-        public Component GetComponentInParent(Type type) => GetComponentInParent(type, false);
-        public Component GetComponentInParent(Type type, bool includeInactive)
-        {
-            foreach (var c in EnumerateInParent(includeInactive)) if (type.IsInstanceOfType(c)) return c;
-            return null;
-        }
-        public T[] GetComponentsInParent<T>() => GetComponentsInParent<T>(false);
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            var list = new List<T>();
-            foreach (var c in EnumerateInParent(includeInactive)) if (c is T t) list.Add(t);
-            return list.ToArray();
         }
 
         // depth first, the object itself first
@@ -239,9 +184,6 @@ namespace UnityEngine
         }
 
         // ---------------------------------------------------------------- messages
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool any = false;
@@ -250,11 +192,6 @@ namespace UnityEngine
                     any |= EngineLoop.SendMessageTo(mb, methodName, value);
             if (!any && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (var c in EnumerateInChildren(false))
-                if (c is MonoBehaviour mb) EngineLoop.SendMessageTo(mb, methodName, parameter);
         }
 
         // ---------------------------------------------------------------- find
@@ -292,16 +229,7 @@ namespace UnityEngine
                 if (go.m_Tag == tag && go.activeInHierarchy) list.Add(go);
             return list.ToArray();
         }
-
-        public static GameObject CreatePrimitive(PrimitiveType type)
-        {
-            var go = new GameObject(type.ToString());
-            go.AddComponent<MeshFilter>();
-            go.AddComponent<MeshRenderer>();
-            return go;
-        }
     }
 
     public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
-    public enum PrimitiveType { Sphere = 0, Capsule = 1, Cylinder = 2, Cube = 3, Plane = 4, Quad = 5 }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: JsonUtility. ToJson / FromJson / FromJsonOverwrite of the fields
+// Stand-in for the Unity engine: JsonUtility. ToJson / FromJson of the fields
 // Unity serializes (public or [SerializeField], not static / readonly / [NonSerialized]); nested
 // [Serializable] classes and structs, arrays and List<T>, enums as numbers; UnityEngine.Object
 // references are written as {"instanceID":n} and not resolved when read. Parsing uses System.Text.Json.
@@ -35,12 +35,6 @@ namespace UnityEngine
             object target = typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.CreateInstance(type) : Cloner.CreateInstance(type);
             using (var doc = Parse(json)) ReadInto(target, doc.RootElement, 0);
             return target;
-        }
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (objectToOverwrite == null) throw new ArgumentNullException(nameof(objectToOverwrite));
-            if (string.IsNullOrWhiteSpace(json)) return;
-            using (var doc = Parse(json)) ReadInto(objectToOverwrite, doc.RootElement, 0);
         }
 
         static JsonDocument Parse(string json)

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
+    public enum HideFlags { None = 0 }
 
     public class Object
     {
@@ -25,7 +25,6 @@ namespace UnityEngine
 
         public int GetInstanceID() => m_InstanceID;
 
-        internal bool IsAlive => !m_Destroyed;
         internal static bool IsNullOrDestroyed(Object o) => ReferenceEquals(o, null) || o.m_Destroyed;
 
         public override int GetHashCode() => m_InstanceID;
@@ -60,20 +59,12 @@ namespace UnityEngine
             if (IsNullOrDestroyed(obj)) return;
             EngineLoop.DestroyNow(obj);
         }
-        public static void DestroyObject(Object obj) => Destroy(obj);
-        public static void DontDestroyOnLoad(Object target) { }
 
         // ---------------------------------------------------------------- instantiate
-        public static Object Instantiate(Object original) => Cloner.Instantiate(original, null, false, false, default, default);
-        public static Object Instantiate(Object original, Transform parent) => Cloner.Instantiate(original, parent, false, false, default, default);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Cloner.Instantiate(original, parent, instantiateInWorldSpace, false, default, default);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Instantiate(original, null, true, true, position, rotation);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Cloner.Instantiate(original, parent, true, true, position, rotation);
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Instantiate(original, null, false, false, default, default);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Instantiate(original, parent, false, false, default, default);
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Cloner.Instantiate(original, parent, worldPositionStays, false, default, default);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Instantiate(original, null, true, true, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Cloner.Instantiate(original, parent, true, true, position, rotation);
 
         // Shallow engine-side copy used by Cloner for plain assets (materials, sprites...).
         internal Object ShallowCopy()
@@ -93,20 +84,11 @@ namespace UnityEngine
             foreach (var o in EngineLoop.EnumerateSceneObjects(type, includeInactive)) return o;
             return null;
         }
-        public static T FindAnyObjectByType<T>() where T : Object => FindObjectOfType<T>();
-        public static T FindFirstObjectByType<T>() where T : Object => FindObjectOfType<T>();
         public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType<T>(false);
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object
         {
             var list = new List<T>();
             foreach (var o in EngineLoop.EnumerateSceneObjects(typeof(T), includeInactive)) list.Add((T)o);
-            return list.ToArray();
-        }
-        public static Object[] FindObjectsOfType(Type type) => FindObjectsOfType(type, false);
-        public static Object[] FindObjectsOfType(Type type, bool includeInactive)
-        {
-            var list = new List<Object>();
-            foreach (var o in EngineLoop.EnumerateSceneObjects(type, includeInactive)) list.Add(o);
             return list.ToArray();
         }
     }

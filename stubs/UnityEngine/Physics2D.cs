@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: 2D physics enough to play. Rigidbody2D (velocity, angular velocity,
 // forces, torque, drag, gravity, body type) integrated each fixed step, moving its transform;
-// CircleCollider2D / BoxCollider2D / PolygonCollider2D (offset, size with the transform's scale and
+// CircleCollider2D / BoxCollider2D (offset, size with the transform's scale and
 // rotation, trigger, enabled, bounds); OnTriggerEnter2D / Stay2D / Exit2D and OnCollisionEnter2D /
 // Stay2D / Exit2D between overlapping colliders (no collision response); Physics2D.Raycast; LayerMask.
 using System;
@@ -11,15 +11,11 @@ namespace UnityEngine
     public enum ForceMode2D { Force = 0, Impulse = 1 }
     public enum RigidbodyType2D { Dynamic = 0, Kinematic = 1, Static = 2 }
     [Flags] public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4, FreezePosition = 3, FreezeAll = 7 }
-    public enum RigidbodyInterpolation2D { None = 0, Interpolate = 1, Extrapolate = 2 }
-    public enum CollisionDetectionMode2D { Discrete = 0, Continuous = 1 }
-    public enum RigidbodySleepMode2D { NeverSleep = 0, StartAwake = 1, StartAsleep = 2 }
 
     [Serializable]
     public struct LayerMask
     {
         int m_Mask;
-        public int value { get => m_Mask; set => m_Mask = value; }
 
         public static implicit operator int(LayerMask mask) => mask.m_Mask;
         public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
@@ -32,15 +28,11 @@ namespace UnityEngine
             s_Names[8] = "Player"; s_Names[9] = "Target"; s_Names[10] = "Track"; s_Names[11] = "GunUI";
         }
 
-        /// <summary>Host: name a user layer (8..31); the game's Player, Target, Track and GunUI are 8, 9, 10, 11.</summary>
-        public static void DefineLayer(int layer, string name) { s_Names[layer] = name; }
-
         public static int NameToLayer(string layerName)
         {
             for (int i = 0; i < 32; i++) if (s_Names[i] == layerName) return i;
             return -1;
         }
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? s_Names[layer] ?? "" : "";
         public static int GetMask(params string[] layerNames)
         {
             int mask = 0;
@@ -57,27 +49,14 @@ namespace UnityEngine
         public float distance { get; set; }
         public float fraction { get; set; }
         public Collider2D collider { get; internal set; }
-        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
-        public Transform transform => collider != null ? collider.transform : null;
         public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
-    }
-
-    public class PhysicsMaterial2D : Object
-    {
-        public float friction { get; set; } = 0.4f;
-        public float bounciness { get; set; }
-        public PhysicsMaterial2D() { }
-        public PhysicsMaterial2D(string name) { this.name = name; }
     }
 
     public struct ContactPoint2D
     {
         public Vector2 point { get; internal set; }
-        public Vector2 normal { get; internal set; }
         public Collider2D collider { get; internal set; }
         public Collider2D otherCollider { get; internal set; }
-        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
-        public Rigidbody2D otherRigidbody => otherCollider != null ? otherCollider.attachedRigidbody : null;
         public Vector2 relativeVelocity { get; internal set; }
     }
 
@@ -85,16 +64,8 @@ namespace UnityEngine
     {
         public Collider2D collider { get; internal set; }
         public Collider2D otherCollider { get; internal set; }
-        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
-        public Rigidbody2D otherRigidbody => otherCollider != null ? otherCollider.attachedRigidbody : null;
-        public Transform transform => collider != null ? collider.transform : null;
-        public GameObject gameObject => collider != null ? collider.gameObject : null;
         public Vector2 relativeVelocity { get; internal set; }
-        public bool enabled => true;
         public ContactPoint2D[] contacts { get; internal set; } = new ContactPoint2D[0];
-        public int contactCount => contacts.Length;
-        public ContactPoint2D GetContact(int index) => contacts[index];
-        public int GetContacts(ContactPoint2D[] buffer) { int n = Math.Min(buffer.Length, contacts.Length); Array.Copy(contacts, buffer, n); return n; }
     }
 
     public class Rigidbody2D : Component
@@ -112,22 +83,14 @@ namespace UnityEngine
         public Vector2 velocity { get => m_Velocity; set => m_Velocity = value; }
         public float angularVelocity { get => m_AngularVelocity; set => m_AngularVelocity = value; }
         public float mass { get; set; } = 1f;
-        public bool useAutoMass { get; set; }
         public float drag { get; set; }
         public float angularDrag { get; set; } = 0.05f;
         public float gravityScale { get; set; } = 1f;
         public RigidbodyType2D bodyType { get => m_BodyType; set { m_BodyType = value; if (value == RigidbodyType2D.Static) { m_Velocity = Vector2.zero; m_AngularVelocity = 0f; } } }
         public bool isKinematic { get => m_BodyType == RigidbodyType2D.Kinematic; set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
         public bool simulated { get; set; } = true;
-        public bool freezeRotation { get => (constraints & RigidbodyConstraints2D.FreezeRotation) != 0; set => constraints = value ? constraints | RigidbodyConstraints2D.FreezeRotation : constraints & ~RigidbodyConstraints2D.FreezeRotation; }
         public RigidbodyConstraints2D constraints { get; set; }
-        public RigidbodyInterpolation2D interpolation { get; set; }
-        public CollisionDetectionMode2D collisionDetectionMode { get; set; }
-        public RigidbodySleepMode2D sleepMode { get; set; } = RigidbodySleepMode2D.StartAwake;
         public bool useFullKinematicContacts { get; set; }
-        public PhysicsMaterial2D sharedMaterial { get; set; }
-        public Vector2 centerOfMass { get; set; }
-        public Vector2 worldCenterOfMass => position + centerOfMass;
         public float inertia
         {
             get
@@ -141,7 +104,6 @@ namespace UnityEngine
             set => m_Inertia = value;
         }
 
-        public Vector2 position { get => transform.position; set { var p = transform.position; transform.position = new Vector3(value.x, value.y, p.z); } }
         public float rotation { get => transform.eulerAngles.z; set { var e = transform.eulerAngles; transform.rotation = Quaternion.Euler(e.x, e.y, value); } }
 
         public void AddForce(Vector2 force) => AddForce(force, ForceMode2D.Force);
@@ -151,39 +113,14 @@ namespace UnityEngine
             if (mode == ForceMode2D.Impulse) m_Velocity += force / Math.Max(mass, 1e-4f);
             else m_Force += force;
         }
-        public void AddRelativeForce(Vector2 relativeForce, ForceMode2D mode = ForceMode2D.Force) => AddForce(transform.TransformDirection(relativeForce), mode);
-        public void AddForceAtPosition(Vector2 force, Vector2 position, ForceMode2D mode = ForceMode2D.Force)
-        {
-            AddForce(force, mode);
-            var r = position - worldCenterOfMass;
-            AddTorque((r.x * force.y - r.y * force.x), mode);
-        }
-        public void AddTorque(float torque) => AddTorque(torque, ForceMode2D.Force);
         public void AddTorque(float torque, ForceMode2D mode)
         {
             if (m_BodyType != RigidbodyType2D.Dynamic) return;
             if (mode == ForceMode2D.Impulse) m_AngularVelocity += torque / Math.Max(inertia, 1e-6f) * Mathf.Rad2Deg;
             else m_Torque += torque;
         }
-        public void MovePosition(Vector2 position) { m_HasMovePosition = true; m_MovePosition = position; }
-        public void MoveRotation(float angle) { m_HasMoveRotation = true; m_MoveRotation = angle; }
-        public void MoveRotation(Quaternion rotation) => MoveRotation(rotation.eulerAngles.z);
-        public Vector2 GetPoint(Vector2 point) => transform.InverseTransformPoint(point);
-        public Vector2 GetRelativePoint(Vector2 relativePoint) => transform.TransformPoint(relativePoint);
-        public Vector2 GetPointVelocity(Vector2 point) => m_Velocity;
 
         bool m_Sleeping;
-        public bool IsSleeping() => m_Sleeping;
-        public bool IsAwake() => !m_Sleeping;
-        public void Sleep() { m_Sleeping = true; }
-        public void WakeUp() { m_Sleeping = false; }
-
-        public bool IsTouching(Collider2D collider) => Physics2D.AreTouching(this, collider);
-        public bool OverlapPoint(Vector2 point)
-        {
-            foreach (var c in m_GameObject.GetComponentsInChildren<Collider2D>()) if (c.attachedRigidbody == this && c.OverlapPoint(point)) return true;
-            return false;
-        }
 
         internal void Integrate(float dt)
         {
@@ -227,12 +164,6 @@ namespace UnityEngine
     {
         public Vector2 offset { get; set; }
         public bool isTrigger { get; set; }
-        public bool usedByEffector { get; set; }
-        public bool usedByComposite { get; set; }
-        public float density { get; set; } = 1f;
-        public PhysicsMaterial2D sharedMaterial { get; set; }
-        public float friction => sharedMaterial != null ? sharedMaterial.friction : 0.4f;
-        public float bounciness => sharedMaterial != null ? sharedMaterial.bounciness : 0f;
 
         public Rigidbody2D attachedRigidbody => m_GameObject != null ? m_GameObject.GetComponentInParent<Rigidbody2D>(true) : null;
 
@@ -259,12 +190,6 @@ namespace UnityEngine
                 return b;
             }
         }
-
-        public bool OverlapPoint(Vector2 point) => Physics2D.ShapeContains(this, point);
-        public bool IsTouching(Collider2D collider) => Physics2D.AreTouching(this, collider);
-        public bool IsTouchingLayers() => IsTouchingLayers(Physics2D.AllLayers);
-        public bool IsTouchingLayers(int layerMask) => Physics2D.IsTouchingLayers(this, layerMask);
-        public Vector2 ClosestPoint(Vector2 position) => bounds.ClosestPoint(position);
     }
 
     public class CircleCollider2D : Collider2D
@@ -290,8 +215,6 @@ namespace UnityEngine
     public class BoxCollider2D : Collider2D
     {
         public Vector2 size { get; set; } = Vector2.one;
-        public float edgeRadius { get; set; }
-        public bool autoTiling { get; set; }
         internal override bool IsCircle => false;
         internal override void WorldCircle(out Vector2 center, out float radius) { center = default; radius = 0; }
         internal override Vector2[] WorldPolygon()
@@ -311,35 +234,13 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Its points' convex hull is used for overlaps.</summary>
-    public class PolygonCollider2D : Collider2D
-    {
-        List<Vector2[]> m_Paths = new List<Vector2[]> { new[] { new Vector2(-0.5f, -0.5f), new Vector2(-0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(0.5f, -0.5f) } };
-        public Vector2[] points { get => m_Paths.Count > 0 ? m_Paths[0] : new Vector2[0]; set { if (m_Paths.Count == 0) m_Paths.Add(value); else m_Paths[0] = value; } }
-        public int pathCount { get => m_Paths.Count; set { while (m_Paths.Count < value) m_Paths.Add(new Vector2[0]); while (m_Paths.Count > value) m_Paths.RemoveAt(m_Paths.Count - 1); } }
-        public Vector2[] GetPath(int index) => m_Paths[index];
-        public void SetPath(int index, Vector2[] points) { pathCount = Math.Max(pathCount, index + 1); m_Paths[index] = points; }
-        internal override bool IsCircle => false;
-        internal override void WorldCircle(out Vector2 center, out float radius) { center = default; radius = 0; }
-        internal override Vector2[] WorldPolygon()
-        {
-            var all = new List<Vector2>();
-            foreach (var path in m_Paths) foreach (var p in path) all.Add(transform.TransformPoint(offset + p));
-            return Physics2D.ConvexHull(all);
-        }
-        internal override float ShapeInertia(float mass) { var b = bounds.size; return mass * (b.x * b.x + b.y * b.y) / 12f; }
-    }
-
     public static class Physics2D
     {
-        public const int IgnoreRaycastLayer = 4;
         public const int DefaultRaycastLayers = -5;
-        public const int AllLayers = -1;
 
         public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
         public static bool queriesHitTriggers { get; set; } = true;
         public static bool queriesStartInColliders { get; set; } = true;
-        public static bool callbacksOnDisable { get; set; } = true;
         public static bool autoSimulation { get; set; } = true;
 
         static readonly List<Collider2D> s_Colliders = new List<Collider2D>();
@@ -364,11 +265,6 @@ namespace UnityEngine
             else if (c is Rigidbody2D rb) s_Bodies.Remove(rb);
         }
 
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-        {
-            int key = Math.Min(layer1, layer2) * 32 + Math.Max(layer1, layer2);
-            if (ignore) s_IgnoredLayerPairs.Add(key); else s_IgnoredLayerPairs.Remove(key);
-        }
         public static bool GetIgnoreLayerCollision(int layer1, int layer2) => s_IgnoredLayerPairs.Contains(Math.Min(layer1, layer2) * 32 + Math.Max(layer1, layer2));
 
         /// <summary>Called by the loop each fixed step (also callable by hand when autoSimulation is off).</summary>
@@ -460,23 +356,6 @@ namespace UnityEngine
                     }
         }
 
-        internal static bool AreTouching(Collider2D a, Collider2D b) => a != null && b != null && s_Contacts.Contains(Key(a, b));
-        internal static bool AreTouching(Rigidbody2D body, Collider2D b)
-        {
-            foreach (var pair in s_Contacts)
-                if ((pair.Item1 == b && pair.Item2.attachedRigidbody == body) || (pair.Item2 == b && pair.Item1.attachedRigidbody == body)) return true;
-            return false;
-        }
-        internal static bool IsTouchingLayers(Collider2D c, int mask)
-        {
-            foreach (var pair in s_Contacts)
-            {
-                if (pair.Item1 == c && ((1 << pair.Item2.gameObject.layer) & mask) != 0) return true;
-                if (pair.Item2 == c && ((1 << pair.Item1.gameObject.layer) & mask) != 0) return true;
-            }
-            return false;
-        }
-
         // ---------------------------------------------------------------- geometry
         static bool Intersects2D(Bounds a, Bounds b)
         {
@@ -549,18 +428,6 @@ namespace UnityEngine
             return false;
         }
 
-        internal static Vector2[] ConvexHull(List<Vector2> points)
-        {
-            if (points.Count < 3) return points.ToArray();
-            points.Sort((p, q) => p.x != q.x ? p.x.CompareTo(q.x) : p.y.CompareTo(q.y));
-            var hull = new Vector2[points.Count * 2]; int k = 0;
-            float Cross(Vector2 o, Vector2 a, Vector2 b) => (a.x - o.x) * (b.y - o.y) - (a.y - o.y) * (b.x - o.x);
-            for (int i = 0; i < points.Count; i++) { while (k >= 2 && Cross(hull[k - 2], hull[k - 1], points[i]) <= 0) k--; hull[k++] = points[i]; }
-            for (int i = points.Count - 2, t = k + 1; i >= 0; i--) { while (k >= t && Cross(hull[k - 2], hull[k - 1], points[i]) <= 0) k--; hull[k++] = points[i]; }
-            Array.Resize(ref hull, Math.Max(0, k - 1));
-            return hull;
-        }
-
         // ---------------------------------------------------------------- queries
         static IEnumerable<Collider2D> Queryable(int layerMask)
         {
@@ -568,8 +435,6 @@ namespace UnityEngine
                 if (c.IsSimulated && (!c.isTrigger || queriesHitTriggers) && ((1 << c.m_GameObject.layer) & layerMask) != 0) yield return c;
         }
 
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) => Raycast(origin, direction, float.PositiveInfinity, DefaultRaycastLayers);
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) => Raycast(origin, direction, distance, DefaultRaycastLayers);
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask) => Raycast(origin, direction, distance, layerMask, float.NegativeInfinity, float.PositiveInfinity);
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask, float minDepth, float maxDepth)
         {
@@ -633,55 +498,6 @@ namespace UnityEngine
             var p = o + d * best;
             hit = new RaycastHit2D { collider = c, point = p, normal = normal, distance = best, fraction = float.IsInfinity(maxDist) ? 0f : best / Math.Max(maxDist, 1e-6f), centroid = p };
             return true;
-        }
-
-        public static RaycastHit2D Linecast(Vector2 start, Vector2 end, int layerMask = DefaultRaycastLayers) => Raycast(start, end - start, (end - start).magnitude, layerMask);
-
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers)
-        {
-            foreach (var c in Queryable(layerMask)) if (ShapeContains(c, point)) return c;
-            return null;
-        }
-        public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers)
-        {
-            var list = new List<Collider2D>();
-            foreach (var c in Queryable(layerMask)) if (ShapeContains(c, point)) list.Add(c);
-            return list.ToArray();
-        }
-        public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
-        {
-            var all = OverlapCircleAll(point, radius, layerMask);
-            return all.Length > 0 ? all[0] : null;
-        }
-        public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
-        {
-            var list = new List<Collider2D>();
-            foreach (var c in Queryable(layerMask))
-            {
-                if (c.IsCircle) { c.WorldCircle(out var cc, out var r); if ((cc - point).sqrMagnitude <= (r + radius) * (r + radius)) list.Add(c); continue; }
-                var pts = c.WorldPolygon();
-                bool hit = PolygonContains(pts, point);
-                for (int i = 0; !hit && i < pts.Length; i++) hit = SegmentDistanceSq(point, pts[i], pts[(i + 1) % pts.Length]) <= radius * radius;
-                if (hit) list.Add(c);
-            }
-            return list.ToArray();
-        }
-        public static Collider2D OverlapBox(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers)
-        {
-            var q = Quaternion.Euler(0, 0, angle); var h = size * 0.5f;
-            var box = new Vector2[] { point + (Vector2)(q * new Vector2(-h.x, -h.y)), point + (Vector2)(q * new Vector2(-h.x, h.y)), point + (Vector2)(q * new Vector2(h.x, h.y)), point + (Vector2)(q * new Vector2(h.x, -h.y)) };
-            foreach (var c in Queryable(layerMask))
-            {
-                if (c.IsCircle)
-                {
-                    c.WorldCircle(out var cc, out var r);
-                    bool hit = PolygonContains(box, cc);
-                    for (int i = 0; !hit && i < 4; i++) hit = SegmentDistanceSq(cc, box[i], box[(i + 1) % 4]) <= r * r;
-                    if (hit) return c;
-                }
-                else if (PolygonsOverlap(box, c.WorldPolygon())) return c;
-            }
-            return null;
         }
     }
 }
