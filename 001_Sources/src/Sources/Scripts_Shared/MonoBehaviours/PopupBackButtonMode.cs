@@ -1,12 +1,11 @@
 namespace TORDATRA.TelbetorStarterKit
 {
 	/// <summary>
-	/// What the device back key does to a popup: press its main button, press its additional button, or nothing.
+	/// What the device back key does to a popup: press its main button or its additional button.
 	/// </summary>
 	public enum PopupBackButtonMode
 	{
 		MainButton = 0,
 		AdditionalButton = 1,
-		None = 2,
 	}
 }

@@ -1,12 +1,10 @@
 namespace TORDATRA.TelbetorStarterKit.InApp
 {
   /// <summary>
-  /// How a product can be had: bought in-app, by watching videos, or with currency.
+  /// How a product can be had: bought in-app.
   /// </summary>
   public enum BuyType
   {
-    Iap,
-    Video,
-    Currency
+    Iap
   }
 }
