@@ -15,14 +15,6 @@ using Object = UnityEngine.Object;
 
 public class ShopTests
 {
-	static void Do(params string[] lines)
-	{
-		foreach (string line in lines)
-		{
-			Host.Do(line);
-		}
-	}
-
 	static SkinData Skin(string id)
 	{
 		return SkinManager.instance.GetSkins("Store").First(s => s.id == id);
@@ -41,14 +33,14 @@ public class ShopTests
 	// Plays a run and misses until it ends, then lets the game over view finish showing.
 	static void GameOver()
 	{
-		Do("click Play", "wait 3");
+		Play.Do("click Play", "wait 3");
 		SGGameOverView view = Object.FindObjectOfType<SGGameOverView>(true);
 		for (int i = 0; i < 60 && !view.isOpen; i++)
 		{
-			Do("tap", "wait 0.2");
+			Play.Do("tap", "wait 0.2");
 		}
 		Assert.True(view.isOpen);
-		Do("wait 6");
+		Play.Do("wait 6");
 	}
 
 	[Fact]
@@ -56,7 +48,7 @@ public class ShopTests
 	{
 		string prefs = Path.GetTempFileName();
 		Host.Start(prefs);
-		Do("click Store", "wait 1");
+		Play.Do("click Store", "wait 1");
 		string screen = Host.Show();
 		Assert.Contains("SGStoreView", screen);
 		foreach (string tile in new[] { "Common: Pistol", "Common: Knife", "Rare: Minigun", "Rare: Tromblon", "Legendary: Bow", "Legendary: Golden", "Premium: Golden" })
@@ -65,16 +57,16 @@ public class ShopTests
 		}
 		Assert.Contains("weaponName: Pistol", screen);
 
-		Do("click Knife");
+		Play.Do("click Knife");
 		Assert.Equal("Pistol", Selected);
 		Assert.Contains("weaponName: Pistol", Host.Show());
 
 		SkinManager.instance.UnlockSkin(Skin("Tromblon"), false);
-		Do("click Tromblon");
+		Play.Do("click Tromblon");
 		Assert.Equal("Tromblon", Selected);
 		Assert.Contains("ammoCount: Ammo: 3", Host.Show());
 
-		Do("click Home", "click Play", "wait 3", "tap");
+		Play.Do("click Home", "click Play", "wait 3", "tap");
 		Assert.Equal(5, Object.FindObjectsOfType<Bullet>().Count(b => b.name.StartsWith("Pellet")));
 		Assert.DoesNotContain(Object.FindObjectsOfType<Bullet>(), b => b.name.StartsWith("Bullet"));
 
@@ -87,21 +79,21 @@ public class ShopTests
 	public void CoinShopBagsAndNoAdsAnswerWithThePurchaseErrorAndFreeCoinsAddTheVideoCoins()
 	{
 		Host.Start(Path.GetTempFileName());
-		Do("wait 1");
+		Play.Do("wait 1");
 		int before = coins;
 		foreach (string item in new[] { "CoinBagSmall", "NoAds" })
 		{
-			Do("click CoinButton", "click " + item);
+			Play.Do("click CoinButton", "click " + item);
 			Assert.Contains("Connecting to the store...", Host.Show());
-			Do("wait 2");
+			Play.Do("wait 2");
 			Assert.Contains("popups: IapPopup", Host.Show());
 			Assert.Contains("The store is not available.", Host.Show());
-			Do("click Main");
+			Play.Do("click Main");
 		}
 		Assert.Equal(before, coins);
 		Assert.False(AdsManager.instance.hasBoughtNoAds);
 
-		Do("click CoinButton", "click FreeCoins", "wait 0.5");
+		Play.Do("click CoinButton", "click FreeCoins", "wait 0.5");
 		Assert.Equal(before + 50, coins);
 		Assert.Contains("currencyText: " + (before + 50), Host.Show());
 	}
@@ -110,7 +102,7 @@ public class ShopTests
 	public void PremiumGunFiresItsDemoOnHoldFailsToBuyAndUnlocksAfterItsVideos()
 	{
 		Host.Start(Path.GetTempFileName());
-		Do("wait 1", "click Store", "wait 1", "click PremiumGolden", "wait 0.5");
+		Play.Do("wait 1", "click Store", "wait 1", "click PremiumGolden", "wait 0.5");
 		Assert.Contains("popups: SGPremiumSkinTestPopup", Host.Show());
 		Assert.Contains("VideoText: Watch videos 0/3", Host.Show());
 		Assert.StartsWith("GoldenGun", Object.FindObjectOfType<GunUI>().equippedGun.name);
@@ -118,22 +110,22 @@ public class ShopTests
 		int shots = 0;
 		Action count = () => shots++;
 		Gun.onFire += count;
-		Do("hold", "wait 0.5");
+		Play.Do("hold", "wait 0.5");
 		Assert.True(shots >= 5);
-		Do("release");
+		Play.Do("release");
 		int released = shots;
-		Do("wait 0.5");
+		Play.Do("wait 0.5");
 		Gun.onFire -= count;
 		Assert.Equal(released, shots);
 
-		Do("click Buy", "wait 2");
+		Play.Do("click Buy", "wait 2");
 		Assert.Contains("popups: IapPopup", Host.Show());
 		Assert.Contains("The store is not available.", Host.Show());
 		Assert.False(Skin("Golden").isUnlocked);
 
-		Do("click Main", "click PremiumGolden", "wait 0.5", "click WatchVideo");
+		Play.Do("click Main", "click PremiumGolden", "wait 0.5", "click WatchVideo");
 		Assert.Contains("VideoText: Watch videos 1/3", Host.Show());
-		Do("click WatchVideo", "click WatchVideo");
+		Play.Do("click WatchVideo", "click WatchVideo");
 		Assert.Contains("popups: SGSkinPopup", Host.Show());
 		Assert.True(Skin("Golden").isUnlocked);
 		Assert.Equal("Golden", Selected);
@@ -144,12 +136,12 @@ public class ShopTests
 	{
 		string prefs = Path.GetTempFileName();
 		Host.Start(prefs);
-		Do("wait 1");
+		Play.Do("wait 1");
 		GameOver();
-		Do("click Premium");
+		Play.Do("click Premium");
 		Assert.Contains("popups: SGPremiumPopup", Host.Show());
 		Assert.Contains("SubscribeText: Subscribe for $4.99 a week", Host.Show());
-		Do("click Subscribe", "wait 2");
+		Play.Do("click Subscribe", "wait 2");
 		Assert.Contains("popups: IapPopup", Host.Show());
 		Assert.Contains("The store is not available.", Host.Show());
 		Assert.False(SGVipItem.isSubscribed);
@@ -157,7 +149,7 @@ public class ShopTests
 		// The next session claims the daily gift; a later one the same day offers the VIP.
 		Host.Start(prefs);
 		Assert.Contains("popups: SGDailyGiftPopup", Host.Show());
-		Do("click Main");
+		Play.Do("click Main");
 		Host.Start(prefs);
 		Assert.Contains("popups: SGPremiumPopup", Host.Show());
 	}
@@ -166,9 +158,9 @@ public class ShopTests
 	public void RestorePurchasesFromTheSettingsCompletesWithNothingRestored()
 	{
 		Host.Start(Path.GetTempFileName());
-		Do("wait 1", "click Settings", "click RestorePurchases");
+		Play.Do("wait 1", "click Settings", "click RestorePurchases");
 		Assert.Contains("Connecting to the store...", Host.Show());
-		Do("wait 2");
+		Play.Do("wait 2");
 		Assert.Contains("popups: IapPopup", Host.Show());
 		Assert.Contains("No purchase to restore.", Host.Show());
 	}
@@ -185,14 +177,14 @@ public class ShopTests
 			Host.Start(Path.GetTempFileName());
 			GameOver();
 			Assert.DoesNotContain("Interstitial shown", output.ToString());
-			Do("click Replay", "wait 20");
+			Play.Do("click Replay", "wait 20");
 			GameOver();
 			Assert.Contains("Interstitial shown", output.ToString());
 
-			Do("click CoinButton", "click NoAds", "wait 2", "click Main");
+			Play.Do("click CoinButton", "click NoAds", "wait 2", "click Main");
 			Assert.True(AdsManager.instance.hasBoughtNoAds);
 			output.GetStringBuilder().Clear();
-			Do("click Replay", "wait 20");
+			Play.Do("click Replay", "wait 20");
 			GameOver();
 			Assert.DoesNotContain("Interstitial shown", output.ToString());
 		}
@@ -306,13 +298,13 @@ public class ShopTests
 		Assert.False(IapManager.instance.Buy("CoinBagSmall", callback, false));
 		Assert.Contains("store is not initialized", errors.Single());
 
-		Do("wait 1");
+		Play.Do("wait 1");
 		Assert.False(IapManager.instance.Buy("Gold", callback, false));
 		Assert.Contains("False Gold: Cannot buy'Gold': product was not found", errors);
 		Assert.True(IapManager.instance.Buy("CoinBagSmall", callback, false));
 		Assert.False(IapManager.instance.Buy("CoinBagBig", callback, false));
 		Assert.Contains("False CoinBagBig: A purchase is already pending.", errors);
-		Do("wait 2");
+		Play.Do("wait 2");
 		Assert.StartsWith("False CoinBagSmall: Cancelled", errors.Last());
 		Assert.True(IapManager.instance.Buy("CoinBagBig", callback, false));
 	}
@@ -321,7 +313,7 @@ public class ShopTests
 	public void APurchaseTheTestApprovesDeliversCoinsNoAdsAndTheVipSkins()
 	{
 		Host.Start(Path.GetTempFileName());
-		Do("wait 1");
+		Play.Do("wait 1");
 		IAP.testPaymentApproval = name => true;
 		try
 		{
@@ -330,7 +322,7 @@ public class ShopTests
 			foreach (string id in new[] { "CoinBagSmall", "NoAds", "Vip" })
 			{
 				Assert.True(ShopManager.instance.GetItem(id).Buy(results.Add, false));
-				Do("wait 2");
+				Play.Do("wait 2");
 			}
 			Assert.Equal(new[] { true, true, true }, results);
 			Assert.Equal(before + 100, coins);
