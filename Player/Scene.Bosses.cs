@@ -43,12 +43,8 @@ public static partial class Scene
 		Set(_gameMode.fortuneWheel, "_currencyRewards", WheelRewards(false, 10, 20, 30, 50), "_multiplierRewards", WheelRewards(true, 2, 3, 5));
 
 		// The guns given by the bosses.
-		SGSkinData hammer = GunSkin("Hammer", SkinRarity.Rare, GunPrefab<GunData>("HammerGun", BulletPrefab("HammerBullet"), 6));
-		SGSkinData cannon = GunSkin("Cannon", SkinRarity.Epic, GunPrefab<GunData>("CannonGun", BulletPrefab("CannonBullet"), 8));
-		hammer.displayNameKey = LocalizationKey.GUN_NAME_HAMMER;
-		cannon.displayNameKey = LocalizationKey.GUN_NAME_CANNON;
-		_guns.Add(hammer);
-		_guns.Add(cannon);
+		SGSkinData hammer = Gun("Hammer", SkinRarity.Rare, GunPrefab<GunData>("HammerGun", BulletPrefab("HammerBullet"), 6), LocalizationKey.GUN_NAME_HAMMER, 2f);
+		SGSkinData cannon = Gun("Cannon", SkinRarity.Epic, GunPrefab<GunData>("CannonGun", BulletPrefab("CannonBullet"), 8), LocalizationKey.GUN_NAME_CANNON, 2.5f);
 
 		GameObject destroyed = Prefab("BossDestroyed");
 		Set(Manager<BossManager>(),

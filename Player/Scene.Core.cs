@@ -86,7 +86,7 @@ public static partial class Scene
 		Child("StageStaging", world).AddComponent<StageStaging>();
 
 		_guns.Clear();
-		_guns.Add(GunSkin("Pistol", SkinRarity.Common, GunPrefab<GunData>("PistolGun", BulletPrefab("Bullet"), 5)));
+		Gun("Pistol", SkinRarity.Common, GunPrefab<GunData>("PistolGun", BulletPrefab("Bullet"), 5), LocalizationKey.GUN_NAME_PISTOL, 1f);
 
 		_gameMode = Asset<SpinnyGunMode>("SpinnyGunMode");
 		Set(_gameMode, "_id", (int)CoreMode.Gameplay);
@@ -151,13 +151,17 @@ public static partial class Scene
 		return new StagePool { bossDifficulty = bossDifficulty, proba = proba, stages = stages };
 	}
 
-	static SGSkinData GunSkin(string name, SkinRarity rarity, GunData gun)
+	// A gun of the store: its skin, with its name and its power.
+	static SGSkinData Gun(string id, SkinRarity rarity, GunData gun, LocalizationKey name, float power)
 	{
-		SGSkinData skin = Asset<SGSkinData>(name);
+		SGSkinData skin = Asset<SGSkinData>(id);
 		skin.gunData = gun;
 		skin.Rarity = rarity;
 		skin.sprite = new Sprite();
-		Set(skin, "_id", name);
+		skin.displayNameKey = name;
+		skin.fireRate = power;
+		Set(skin, "_id", id);
+		_guns.Add(skin);
 		return skin;
 	}
 

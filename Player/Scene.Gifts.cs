@@ -10,9 +10,7 @@ public static partial class Scene
 	{
 		GameObject home = _views.transform.Find("HomeView").gameObject;
 
-		SGSkinData secretGun = GunSkin("SecretGun", SkinRarity.Secret, GunPrefab<GunData>("SecretGunGun", BulletPrefab("SecretGunBullet"), 7));
-		secretGun.displayNameKey = LocalizationKey.RARITY_SKIN_SECRET;
-		_guns.Add(secretGun);
+		SGSkinData secretGun = Gun("SecretGun", SkinRarity.Secret, GunPrefab<GunData>("SecretGunGun", BulletPrefab("SecretGunBullet"), 7), LocalizationKey.RARITY_SKIN_SECRET, 3f);
 		SGSecretGiftReward gunDay = Set(Asset<SGSecretGiftReward>("Day7"), "_amount", 300);
 		gunDay.skinToUnlock = secretGun;
 		DailyGift gift = Set(Asset<DailyGift>("DailyGift"), "_dailyGiftRewards",

@@ -22,12 +22,8 @@ public static partial class Scene
 		data.LevelTitles = new[] { Title(1, LocalizationKey.LEVEL_TITLE_ROOKIE), Title(3, LocalizationKey.LEVEL_TITLE_GUNSLINGER), Title(5, LocalizationKey.LEVEL_TITLE_SHARPSHOOTER), Title(8, LocalizationKey.LEVEL_TITLE_LEGEND) };
 
 		// The guns given by level.
-		SGSkinData revolver = GunSkin("Revolver", SkinRarity.Rare, GunPrefab<GunData>("RevolverGun", BulletPrefab("RevolverBullet"), 6));
-		SGSkinData blaster = GunSkin("Blaster", SkinRarity.Legendary, GunPrefab<GunData>("BlasterGun", BulletPrefab("BlasterBullet"), 8));
-		revolver.displayNameKey = LocalizationKey.GUN_NAME_REVOLVER;
-		blaster.displayNameKey = LocalizationKey.GUN_NAME_BLASTER;
-		_guns.Add(revolver);
-		_guns.Add(blaster);
+		SGSkinData revolver = Gun("Revolver", SkinRarity.Rare, GunPrefab<GunData>("RevolverGun", BulletPrefab("RevolverBullet"), 6), LocalizationKey.GUN_NAME_REVOLVER, 2f);
+		SGSkinData blaster = Gun("Blaster", SkinRarity.Legendary, GunPrefab<GunData>("BlasterGun", BulletPrefab("BlasterBullet"), 8), LocalizationKey.GUN_NAME_BLASTER, 3f);
 		ProgressionManager progression = Set(Manager<ProgressionManager>(), "_data", data);
 		progression.skinsToUnlock = new[] { new ProgressionManager.SkinToUnlock { levelToUnlock = 2, skin = revolver }, new ProgressionManager.SkinToUnlock { levelToUnlock = 3, skin = blaster } };
 		Set(Manager<LevelBadgeManager>(), "_levelBadges", new[] { Badge(0, "BronzeBadge"), Badge(2, "SilverBadge"), Badge(4, "GoldBadge") });

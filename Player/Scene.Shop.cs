@@ -14,9 +14,6 @@ public static partial class Scene
 {
 	static partial void BuildShop()
 	{
-		SGSkinData pistol = (SGSkinData)_guns[0];
-		pistol.displayNameKey = LocalizationKey.GUN_NAME_PISTOL;
-		pistol.fireRate = 1f;
 		KnifeGunData knife = GunPrefab<KnifeGunData>("KnifeGun", BulletPrefab("KnifeBullet"), 4);
 		MiniGunData minigun = Automatic(GunPrefab<MiniGunData>("MiniGun", BulletPrefab("MiniGunBullet"), 30), 600);
 		TromblonGunData tromblon = Set(GunPrefab<TromblonGunData>("TromblonGun", BulletPrefab("Pellet"), 3), "_pellets", 5, "_spreadAngle", 30f);
@@ -51,15 +48,6 @@ public static partial class Scene
 		gameOver.premiumBtn = Button("Premium", gameOver.gameObject, gameOver.OnPremiumButtonClicked).gameObject;
 		gameOver.getCoinsBtn = Button("GetCoins", gameOver.gameObject, PopupView.ShowPopup<SGShopPopup>).gameObject;
 		gameOver.removeAdsBtn = Button("RemoveAds", gameOver.gameObject, () => ShopManager.instance.GetItem("NoAds").Buy(null, true)).gameObject;
-	}
-
-	static SGSkinData Gun(string id, SkinRarity rarity, GunData gun, LocalizationKey name, float power)
-	{
-		SGSkinData skin = GunSkin(id, rarity, gun);
-		skin.displayNameKey = name;
-		skin.fireRate = power;
-		_guns.Add(skin);
-		return skin;
 	}
 
 	// A minigun: its rounds per minute and its two barrels.
