@@ -131,7 +131,7 @@ public static partial class Scene
 
 	static Text Caption(string name, GameObject parent, string text)
 	{
-		Text label = UIObject(name, parent).AddComponent<Text>();
+		Text label = UIChild(name, parent).AddComponent<Text>();
 		label.text = text;
 		return label;
 	}

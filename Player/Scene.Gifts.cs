@@ -16,50 +16,50 @@ public static partial class Scene
 		DailyGift gift = Set(Asset<DailyGift>("DailyGift"), "_dailyGiftRewards",
 			new DailyGiftReward[] { Coins("Day1", 50), Coins("Day2", 75), Coins("Day3", 100), Coins("Day4", 125), Coins("Day5", 150), Coins("Day6", 200), gunDay });
 
-		GameObject giftButton = UIObject("DailyGift", home);
+		GameObject giftButton = UIChild("DailyGift", home);
 		giftButton.AddComponent<Button>();
-		GameObject giftBadge = UIObject("GiftBadge", giftButton);
+		GameObject giftBadge = UIChild("GiftBadge", giftButton);
 		Caption("GiftBadgeText", giftBadge, "!");
-		LocalizedText giftText = Set(UIObject("GiftText", giftButton).AddComponent<LocalizedText>(), "_disableTranslation", true);
+		LocalizedText giftText = Set(UIChild("GiftText", giftButton).AddComponent<LocalizedText>(), "_disableTranslation", true);
 		Set(giftButton.AddComponent<SGDailyGiftButton>(), "_dailyGift", gift, "_text", giftText, "_readyKey", LocalizationKey.DAILY_GIFT_READY,
-			"_icon", UIObject("GiftIcon", giftButton).AddComponent<Image>(), "_readyColor", Color.yellow, "_notReadyColor", Color.gray, "_pastille", giftBadge);
+			"_icon", UIChild("GiftIcon", giftButton).AddComponent<Image>(), "_readyColor", Color.yellow, "_notReadyColor", Color.gray, "_pastille", giftBadge);
 
 		// A day of the calendar: its number, its coins (or the secret gun), a check mark once claimed.
 		GameObject day = Prefab("DailyGiftDay");
 		day.AddComponent<RectTransform>();
-		GameObject amount = UIObject("Reward", day);
-		GameObject taken = UIObject("Taken", day);
+		GameObject amount = UIChild("Reward", day);
+		GameObject taken = UIChild("Taken", day);
 		Caption("Check", taken, "claimed");
-		GameObject gun = UIObject("SecretGun", day);
+		GameObject gun = UIChild("SecretGun", day);
 		Set(day.AddComponent<SGDailyGiftItem>(), "_dayText", Caption("Day", day, ""), "_formatLocalizationId", (int)LocalizationKey.DAILY_GIFT_DAY_X,
 			"_currencyText", Caption("Amount", amount, ""), "_rewardAmount", amount, "_rewardTakenIcon", taken, "_secretGunObject", gun,
-			"_secretGunText", Set(UIObject("SecretGunText", gun).AddComponent<LocalizedText>(), "_localizationId", LocalizationKey.RARITY_SKIN_SECRET),
+			"_secretGunText", Set(UIChild("SecretGunText", gun).AddComponent<LocalizedText>(), "_localizationId", LocalizationKey.RARITY_SKIN_SECRET),
 			"_pastColor", Color.yellow, "_pastTextColor", Color.black, "_notPastColor", Color.gray, "_notPastTextColor", Color.white);
 
 		SGDailyGiftPopup giftPopup = Popup<SGDailyGiftPopup>("DailyGiftPopup");
 		Set(giftPopup, "_titleTextId", LocalizationKey.DAILY_GIFT_TITLE, "_descriptionTextId", LocalizationKey.DAILY_GIFT_DESCRIPTION, "_buttonTextId", LocalizationKey.CLAIM,
 			"_closeButtonTextId", LocalizationKey.Popup_Close, "_notReadyDescriptionText", LocalizationKey.DAILY_GIFT_NOT_READY, "_dailyGiftItemPrefab", day.GetComponent<SGDailyGiftItem>(),
-			"_verticalLayoutGroup", UIObject("Days", giftPopup.gameObject).transform, "_mainBtnText", Caption("MainText", giftPopup.transform.Find("Main").gameObject, ""));
+			"_verticalLayoutGroup", UIChild("Days", giftPopup.gameObject).transform, "_mainBtnText", Caption("MainText", giftPopup.transform.Find("Main").gameObject, ""));
 
 		// The unlimited wheel: coins, and a multiplier of the coins before on a rewarded spin.
 		MultipliedCurrencyWheel wheel = Set(Asset<MultipliedCurrencyWheel>("LuckyWheel"), "_currencyRewards", WheelRewards(false, 20, 40, 60, 100), "_multiplierRewards", WheelRewards(true, 2));
 		UnlimitedFortuneWheelContainer container = Set(Asset<UnlimitedFortuneWheelContainer>("LuckyWheelContainer"), "_wheel", wheel, "_freeSpinPeriodInHours", 4f);
 
-		GameObject wheelButton = UIObject("LuckyWheel", home);
+		GameObject wheelButton = UIChild("LuckyWheel", home);
 		wheelButton.AddComponent<Button>();
-		GameObject wheelBadge = UIObject("WheelBadge", wheelButton);
+		GameObject wheelBadge = UIChild("WheelBadge", wheelButton);
 		Caption("WheelBadgeText", wheelBadge, "free spin");
 		Set(wheelButton.AddComponent<UnlimitedFortuneWheelButton>(), "_fortuneWheelContainer", container, "_badge", wheelBadge);
 
 		UnlimitedFortuneWheelPopup wheelPopup = Popup<UnlimitedFortuneWheelPopup>("LuckyWheelPopup");
 		wheelPopup.gameObject.AddComponent<CanvasGroup>();
-		Button spin = UIObject("LuckySpin", wheelPopup.gameObject).AddComponent<Button>();
+		Button spin = UIChild("LuckySpin", wheelPopup.gameObject).AddComponent<Button>();
 		spin.gameObject.AddComponent<CanvasGroup>();
-		GameObject freeSpin = UIObject("FreeSpin", spin.gameObject);
+		GameObject freeSpin = UIChild("FreeSpin", spin.gameObject);
 		Caption("FreeSpinText", freeSpin, "Spin");
-		GameObject videoSpin = UIObject("VideoSpin", spin.gameObject);
+		GameObject videoSpin = UIChild("VideoSpin", spin.gameObject);
 		Caption("VideoSpinText", videoSpin, "Watch a video to spin");
-		CanvasGroup timer = UIObject("Timer", wheelPopup.gameObject).AddComponent<CanvasGroup>();
+		CanvasGroup timer = UIChild("Timer", wheelPopup.gameObject).AddComponent<CanvasGroup>();
 		Set(wheelPopup, "_fortuneWheelObject", WheelObject(wheelPopup.gameObject, 5), "_spinbutton", spin, "_spinUIElementsButton", freeSpin, "_rewardedSpinUIElementsButton", videoSpin,
 			"_timer", timer, "_timerText", Caption("TimerText", timer.gameObject, ""), "_titleLocalizationKey", LocalizationKey.FORTUNE_WHEEL_TITLE, "_autoSpinAfterRewardedAds", true,
 			"_mainBtnText", Caption("MainText", wheelPopup.transform.Find("Main").gameObject, ""));
@@ -68,12 +68,5 @@ public static partial class Scene
 	static CurrencyReward Coins(string name, int amount)
 	{
 		return Set(Asset<CurrencyReward>(name), "_amount", amount);
-	}
-
-	static GameObject UIObject(string name, GameObject parent)
-	{
-		GameObject child = Child(name, parent);
-		child.AddComponent<RectTransform>();
-		return child;
 	}
 }
