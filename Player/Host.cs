@@ -122,7 +122,7 @@ public static class Host
 	// Clicks the active, interactable button whose game object has that name.
 	public static void Click(string name)
 	{
-		Button button = Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == name && b.IsInteractable());
+		Button button = Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == name && b.IsInteractable() && Seen(b));
 		if (button == null)
 		{
 			Console.WriteLine("no button " + name);
@@ -145,15 +145,22 @@ public static class Host
 		return ((int)Math.Round(Math.Atan2(direction.y, direction.x) * 180 / Math.PI) + 360) % 360;
 	}
 
+	// Whether the player sees it: a popup that another one replaced stays active behind it, disabled, and hidden.
+	static bool Seen(Component component)
+	{
+		Popup popup = component.GetComponentInParent<Popup>();
+		return popup == null || popup.enabled;
+	}
+
 	// What the screen holds: the open views and popups, and the text of every active Text.
 	public static string Show()
 	{
 		StringBuilder screen = new StringBuilder();
 		View[] views = Object.FindObjectsOfType<View>().Where(v => v.isOpen).ToArray();
 		screen.AppendLine("views: " + string.Join(", ", views.Select(v => v.GetType().Name)));
-		Popup[] popups = Object.FindObjectsOfType<Popup>();
+		Popup[] popups = Object.FindObjectsOfType<Popup>().Where(p => p.enabled).ToArray();
 		screen.AppendLine("popups: " + string.Join(", ", popups.Select(p => p.GetType().Name)));
-		screen.AppendLine("buttons: " + string.Join(", ", Object.FindObjectsOfType<Button>().Where(b => b.IsInteractable()).Select(b => b.name).Distinct()));
+		screen.AppendLine("buttons: " + string.Join(", ", Object.FindObjectsOfType<Button>().Where(b => b.IsInteractable() && Seen(b)).Select(b => b.name).Distinct()));
 		SGInGameView hud = views.OfType<SGInGameView>().FirstOrDefault();
 		if (hud != null)
 		{
@@ -167,7 +174,7 @@ public static class Host
 		}
 		foreach (Text text in Object.FindObjectsOfType<Text>())
 		{
-			if (text.enabled && !string.IsNullOrEmpty(text.text))
+			if (text.enabled && !string.IsNullOrEmpty(text.text) && Seen(text))
 			{
 				screen.AppendLine("  " + text.name + ": " + text.text.Replace("\n", " "));
 			}

@@ -75,27 +75,53 @@ public class ShopTests
 		Assert.StartsWith("TromblonGun", GameObject.FindGameObjectWithTag("Player").GetComponent<Gun>().equippedGun.name);
 	}
 
+	// An unpaid purchase brings the shop back after its error; the shop queued again by each video shows once.
 	[Fact]
 	public void CoinShopBagsAndNoAdsAnswerWithThePurchaseErrorAndFreeCoinsAddTheVideoCoins()
 	{
 		Host.Start(Path.GetTempFileName());
-		Play.Do("wait 1");
+		Play.Do("wait 1", "click CoinButton");
 		int before = coins;
 		foreach (string item in new[] { "CoinBagSmall", "NoAds" })
 		{
-			Play.Do("click CoinButton", "click " + item);
+			Play.Do("click " + item);
 			Assert.Contains("Connecting to the store...", Host.Show());
 			Play.Do("wait 2");
 			Assert.Contains("popups: IapPopup", Host.Show());
 			Assert.Contains("The store is not available.", Host.Show());
-			Play.Do("click Main");
+			Play.Do("click Main", "wait 0.1");
+			Assert.Contains("popups: SGShopPopup", Host.Show());
 		}
 		Assert.Equal(before, coins);
 		Assert.False(AdsManager.instance.hasBoughtNoAds);
 
-		Play.Do("click CoinButton", "click FreeCoins", "wait 0.5");
-		Assert.Equal(before + 50, coins);
-		Assert.Contains("currencyText: " + (before + 50), Host.Show());
+		Play.Do("click FreeCoins", "wait 0.5", "click FreeCoins", "wait 0.5");
+		Assert.Equal(before + 100, coins);
+		Assert.Contains("currencyText: " + (before + 100), Host.Show());
+		Play.Do("click Main", "wait 0.1");
+		Assert.DoesNotContain("SGShopPopup", Host.Show());
+	}
+
+	[Fact]
+	public void APaidCoinBagShowsItsCoinsThenTheShopAgain()
+	{
+		IAP.testPaymentApproval = name => name == "CoinBagSmall";
+		try
+		{
+			Host.Start(Path.GetTempFileName());
+			Play.Do("wait 1");
+			int before = coins;
+			Play.Do("click CoinButton", "click CoinBagSmall", "wait 2", "click Main", "wait 0.1");
+			Assert.Contains("popups: CurrencyPopup", Host.Show());
+			Assert.Contains("contentTextUI: +100 coins", Host.Show());
+			Assert.Equal(before + 100, coins);
+			Play.Do("click Main", "wait 0.1");
+			Assert.Contains("popups: SGShopPopup", Host.Show());
+		}
+		finally
+		{
+			IAP.testPaymentApproval = null;
+		}
 	}
 
 	[Fact]
@@ -123,7 +149,9 @@ public class ShopTests
 		Assert.Contains("The store is not available.", Host.Show());
 		Assert.False(Skin("Golden").isUnlocked);
 
-		Play.Do("click Main", "click PremiumGolden", "wait 0.5", "click WatchVideo");
+		Play.Do("click Main", "wait 0.5");
+		Assert.Contains("popups: SGPremiumSkinTestPopup", Host.Show());
+		Play.Do("click WatchVideo");
 		Assert.Contains("VideoText: Watch videos 1/3", Host.Show());
 		Play.Do("click WatchVideo", "click WatchVideo");
 		Assert.Contains("popups: SGSkinPopup", Host.Show());

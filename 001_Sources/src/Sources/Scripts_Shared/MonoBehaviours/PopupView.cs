@@ -68,6 +68,11 @@ namespace TORDATRA.TelbetorStarterKit
 
 		public static void QueuePopup(Popup popup)
 		{
+			if (popup == _instance._currentPopup || _instance._queue.Contains(popup))
+			{
+				return;
+			}
+
 			if (_instance._currentPopup == null)
 			{
 				_instance.Show(popup);
@@ -82,7 +87,8 @@ namespace TORDATRA.TelbetorStarterKit
 		{
 			if (_currentPopup != null)
 			{
-				_currentPopup.gameObject.SetActive(false);
+				// The replaced popup stays active behind, disabled, so that its callbacks can still queue it again
+				_currentPopup.enabled = false;
 				_currentPopup.OnClose();
 			}
 
@@ -90,6 +96,7 @@ namespace TORDATRA.TelbetorStarterKit
 			_isBackButtonActive = true;
 			Open();
 			popup.gameObject.SetActive(true);
+			popup.enabled = true;
 			popup.Show();
 
 			if (onPopupShow != null)
