@@ -39,6 +39,7 @@ public class BossTests
 			}
 		}
 		Host.Start(PlayerPrefs.filePath);
+		UnityEngine.Random.InitState(7);
 		Play.Do("click Play", "wait 3");
 	}
 
@@ -119,6 +120,7 @@ public class BossTests
 		Assert.True(StatsManager.instance.currentScore >= score + 20 + 2);
 		Play.Do("wait 8");
 		Assert.Equal(xp + 20, ProgressionManager.instance.GetXP());
+		Assert.Contains("PlayerXp: " + (xp + 20) + "/100", Play.Screen);
 		Assert.Equal(new[] { "OnBossEnter", "OnBossExitBegin", "OnBossExitEnd" }, bossView.animator.triggerHistory);
 		Assert.Equal(2, StatsManager.instance.currentStage);
 		Assert.DoesNotContain("SGBossView", Play.Screen);

@@ -459,7 +459,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
                 SingletonMB<StatsManager>.instance.AddScore(_bossRewardScore);
                 SGAchievements.Increment(SGAchievements.AchievementType.ReachScore, _bossRewardScore);
                 SingletonMB<StatsManager>.instance.currentStage++;
-                if (onBossRewardEnd != null) onBossRewardEnd(SingletonMB<StatsManager>.instance.currentScore == SingletonMB<StatsManager>.instance.bestScore);
+                _process.StartCoroutine(BossRewardEndCoroutine());
 			}
             
             _player.StopSpin(false);
@@ -467,6 +467,16 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
 			SetNextStage(false);
 		}
 		_currentResolutionCheck = StageEndResolution.None;
+	}
+
+	// The boss reward ends with the boss view's outro (its XP, the fortune wheel), which the next stage starts
+	IEnumerator BossRewardEndCoroutine()
+	{
+		yield return null;
+		SGBossView bossView = ViewManager.instance.GetView<SGBossView>();
+		while (bossView.isClosing)
+			yield return null;
+		if (onBossRewardEnd != null) onBossRewardEnd(SingletonMB<StatsManager>.instance.currentScore == SingletonMB<StatsManager>.instance.bestScore);
 	}
 
 
