@@ -35,7 +35,7 @@ public static partial class Scene
 	{
 		_managers = Root("Managers");
 		Child("EventSystem", _managers).AddComponent<EventSystem>();
-		foreach (System.Type manager in new[] { typeof(LocalizationManager), typeof(TORDATRA.TelbetorStarterKit.Tracking.TrackingManager), typeof(StatsManager), typeof(SoundManager), typeof(GameOverManager), typeof(FeverManager), typeof(IapManager), typeof(AdsManager), typeof(TelbetorSdkManager), typeof(SkinManager), typeof(RarityManager), typeof(ShopManager), typeof(ProgressionManager), typeof(BossManager), typeof(ViralityManager), typeof(UIAnimationsManager), typeof(LevelBadgeManager) })
+		foreach (System.Type manager in new[] { typeof(LocalizationManager), typeof(TORDATRA.TelbetorStarterKit.Tracking.TrackingManager), typeof(StatsManager), typeof(SoundManager), typeof(GameOverManager), typeof(FeverManager), typeof(IapManager), typeof(AdsManager), typeof(TelbetorSdkManager), typeof(SkinManager), typeof(RarityManager), typeof(ShopManager), typeof(ProgressionManager), typeof(BossManager), typeof(ViralityManager), typeof(UIAnimationsManager), typeof(LevelBadgeManager), typeof(GameAnalyticsManager) })
 		{
 			Child(manager.Name, _managers).AddComponent(manager);
 		}
@@ -113,6 +113,7 @@ public static partial class Scene
 		GameObject prefab = Prefab(name);
 		prefab.layer = LayerMask.NameToLayer("Target");
 		prefab.AddComponent<CircleCollider2D>().radius = 0.35f;
+		prefab.GetComponent<CircleCollider2D>().isTrigger = true;
 		Target target = prefab.AddComponent<Target>();
 		Set(target, "_targetType", type, "_targetSize", Target.TargetSize.MIDDLE, "_isAlly", isAlly,
 			"_target", Add<SpriteRenderer>("Sprite", prefab));
@@ -172,6 +173,7 @@ public static partial class Scene
 		Rigidbody2D body = prefab.AddComponent<Rigidbody2D>();
 		body.gravityScale = 0f;
 		prefab.AddComponent<CircleCollider2D>().radius = 0.1f;
+		prefab.GetComponent<CircleCollider2D>().isTrigger = true;
 		return Set(prefab.AddComponent<Bullet>(), "_rigidBody", body);
 	}
 
@@ -204,6 +206,7 @@ public static partial class Scene
 	{
 		GameObject canvas = Root("Canvas");
 		_views = Child("ViewManager", canvas);
+		Add<Canvas>("GdprInputBlocker", canvas).gameObject.AddComponent<GdprPopupInputBlocker>();
 		_views.AddComponent<RectTransform>();
 		_views.AddComponent<ViewManager>();
 

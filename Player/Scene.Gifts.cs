@@ -29,7 +29,7 @@ public static partial class Scene
 		day.AddComponent<RectTransform>();
 		GameObject amount = UIChild("Reward", day);
 		GameObject taken = UIChild("Taken", day);
-		Caption("Check", taken, "claimed");
+		LocLabel("Check", taken, LocalizationKey.DAILY_GIFT_CLAIMED);
 		GameObject gun = UIChild("SecretGun", day);
 		Set(day.AddComponent<SGDailyGiftItem>(), "_dayText", Caption("Day", day, ""), "_formatLocalizationId", (int)LocalizationKey.DAILY_GIFT_DAY_X,
 			"_currencyText", Caption("Amount", amount, ""), "_rewardAmount", amount, "_rewardTakenIcon", taken, "_secretGunObject", gun,
@@ -48,7 +48,7 @@ public static partial class Scene
 		GameObject wheelButton = UIChild("LuckyWheel", home);
 		wheelButton.AddComponent<Button>();
 		GameObject wheelBadge = UIChild("WheelBadge", wheelButton);
-		Caption("WheelBadgeText", wheelBadge, "free spin");
+		LocLabel("WheelBadgeText", wheelBadge, LocalizationKey.FORTUNE_WHEEL_FREE_SPIN);
 		Set(wheelButton.AddComponent<UnlimitedFortuneWheelButton>(), "_fortuneWheelContainer", container, "_badge", wheelBadge);
 
 		UnlimitedFortuneWheelPopup wheelPopup = Popup<UnlimitedFortuneWheelPopup>("LuckyWheelPopup");
@@ -56,9 +56,9 @@ public static partial class Scene
 		Button spin = UIChild("LuckySpin", wheelPopup.gameObject).AddComponent<Button>();
 		spin.gameObject.AddComponent<CanvasGroup>();
 		GameObject freeSpin = UIChild("FreeSpin", spin.gameObject);
-		Caption("FreeSpinText", freeSpin, "Spin");
+		LocLabel("FreeSpinText", freeSpin, LocalizationKey.FORTUNE_WHEEL_SPIN);
 		GameObject videoSpin = UIChild("VideoSpin", spin.gameObject);
-		Caption("VideoSpinText", videoSpin, "Watch a video to spin");
+		LocLabel("VideoSpinText", videoSpin, LocalizationKey.FORTUNE_WHEEL_VIDEO_SPIN);
 		CanvasGroup timer = UIChild("Timer", wheelPopup.gameObject).AddComponent<CanvasGroup>();
 		Set(wheelPopup, "_fortuneWheelObject", WheelObject(wheelPopup.gameObject, 5), "_spinbutton", spin, "_spinUIElementsButton", freeSpin, "_rewardedSpinUIElementsButton", videoSpin,
 			"_timer", timer, "_timerText", Caption("TimerText", timer.gameObject, ""), "_titleLocalizationKey", LocalizationKey.FORTUNE_WHEEL_TITLE, "_autoSpinAfterRewardedAds", true,

@@ -44,6 +44,8 @@ public static partial class Scene
 		// The coin counter's button opens the coin shop; the game over offers coins, No-Ads and the VIP.
 		GameObject currency = _views.transform.Find("CurrencyView").gameObject;
 		Set(currency.GetComponent<SGCurrencyView>(), "_coinButton", Add<Button>("CoinButton", currency));
+		// The home's shop and gun buttons are the coin counter's button and the home page's Store button.
+		Set(_views.GetComponentInChildren<SGHomeView>(true), "shopBtn", currency.transform.Find("CoinButton").GetComponent<Button>(), "switchGunBtn", _pages.transform.Find("HomePage/Store").GetComponent<Button>());
 		SGGameOverView gameOver = _views.GetComponentInChildren<SGGameOverView>(true);
 		gameOver.premiumBtn = Button("Premium", gameOver.gameObject, gameOver.OnPremiumButtonClicked).gameObject;
 		gameOver.getCoinsBtn = Button("GetCoins", gameOver.gameObject, PopupView.ShowPopup<SGShopPopup>).gameObject;
@@ -96,9 +98,7 @@ public static partial class Scene
 		Set(store, "_category", "Gun", "_skinItemPrefab", tile.GetComponent<SkinItemView>(), "_itemSelection", UIChild("Selection", store.gameObject).GetComponent<RectTransform>(), "_containers", containers.ToArray());
 		SGPremiumItemView premiumTile = Tile(Add<SGPremiumItemView>("PremiumGolden", premiumRow.gameObject));
 		Set(premiumTile, "_shopItemId", "PremiumGolden");
-		Text label = premiumTile.transform.Find("Gun").GetComponent<Text>();
-		label.text = "Golden";
-		label.name = "Premium";
+		LocLabel("Premium", premiumTile.gameObject, LocalizationKey.GUN_NAME_GOLDEN);
 
 		// The demo gun of the premium popup.
 		GameObject gunUI = Child("GunUI", _roots.Find(r => r.name == "World"));
@@ -117,7 +117,7 @@ public static partial class Scene
 	static T Tile<T>(T tile) where T : SkinItemView
 	{
 		Add<Text>("Gun", tile.gameObject);
-		Add<Text>("Lock", tile.gameObject).text = "locked";
+		LocLabel("Lock", tile.gameObject, LocalizationKey.GUN_LOCKED);
 		return Set(tile, "_preview", Add<SpriteRenderer>("Preview", tile.gameObject), "_lock", tile.transform.Find("Lock").gameObject);
 	}
 

@@ -74,10 +74,12 @@ public class SettingsTests
 		string french = Play.Screen;
 
 		Assert.Equal("fr", LocalizationManager.instance.languageID);
-		foreach (string line in new[] { "SettingsText: Paramètres", "SoundText: Son", "PrivacyText: Politique de confidentialité", "MissionsTitle: Missions du jour", "titleTextUI: Paramètres", "mainBtnText: Fermer" })
+		foreach (string line in new[] { "SettingsText: Paramètres", "SoundText: Son", "PrivacyText: Politique de confidentialité", "MissionsTitle: Missions du jour", "titleTextUI: Paramètres", "mainBtnText: Fermer", "WheelBadgeText: tour gratuit" })
 		{
 			Assert.Contains(line, french);
 		}
+		// The scene's fixed captions (the wheel's, the gift days', the store tiles') are not English, shown or not.
+		Assert.DoesNotContain(Object.FindObjectsOfType<Text>(true), t => new[] { "claimed", "Spin", "Watch a video to spin", "locked", "Golden gun" }.Contains(t.text));
 		// The missions' formatted descriptions are formatted again, with the same numbers, in French.
 		string[] before = Lines(english, "Objective");
 		string[] after = Lines(french, "Objective");

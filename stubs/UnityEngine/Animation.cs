@@ -131,7 +131,26 @@ namespace UnityEngine
 
         int Id(string name) { int id = StringToHash(name); m_Names[id] = name; return id; }
 
-        public void SetBool(string name, bool value) => m_Params[Id(name)] = value;
+        // The controller's defaults: the parameters set before the Animator first wakes (on a prefab, or on a scene
+        // object while the scene is built). Like Unity's, it goes back to them when disabled, and a copy starts with them.
+        readonly Dictionary<int, object> m_Defaults = new Dictionary<int, object>();
+        bool m_Woken;
+
+        internal override void EngineOnEnable() => m_Woken = true;
+        internal override void EngineOnDisable()
+        {
+            m_Params.Clear();
+            m_Triggers.Clear();
+            foreach (var d in m_Defaults) m_Params[d.Key] = d.Value;
+        }
+        internal override void EngineOnCloned(Component original)
+        {
+            var a = (Animator)original;
+            foreach (var n in a.m_Names) m_Names[n.Key] = n.Value;
+            foreach (var d in a.m_Defaults) m_Defaults[d.Key] = m_Params[d.Key] = d.Value;
+        }
+
+        public void SetBool(string name, bool value) { int id = Id(name); m_Params[id] = value; if (!m_Woken) m_Defaults[id] = value; }
         public bool GetBool(string name) => GetBool(StringToHash(name));
         public bool GetBool(int id) => m_Params.TryGetValue(id, out var v) && v is bool b ? b : m_Triggers.Contains(id);
         public void SetTrigger(string name) { int id = Id(name); m_Triggers.Add(id); m_TriggerHistory.Add(name); ScheduleEvents(name); triggered?.Invoke(this, name); }

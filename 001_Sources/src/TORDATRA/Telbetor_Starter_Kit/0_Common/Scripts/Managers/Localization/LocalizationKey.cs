@@ -64,6 +64,7 @@ public enum LocalizationKey
 	DAILY_GIFT_NOT_READY,
 	DAILY_GIFT_DAY_X,
 	DAILY_GIFT_READY,
+	DAILY_GIFT_CLAIMED,
 
 	// Rewards and levels
 	REWARD_COINS,
@@ -89,6 +90,9 @@ public enum LocalizationKey
 	// Fortune wheel
 	FORTUNE_WHEEL_TITLE,
 	FORTUNE_WHEEL_CLAIM,
+	FORTUNE_WHEEL_FREE_SPIN,
+	FORTUNE_WHEEL_SPIN,
+	FORTUNE_WHEEL_VIDEO_SPIN,
 
 	// Shop, in-app purchases and VIP
 	SHOP_FREE,
@@ -122,6 +126,7 @@ public enum LocalizationKey
 	GUN_NAME_CANNON,
 	GUN_NAME_BLASTER,
 	RARITY_SKIN_SECRET,
+	GUN_LOCKED,
 
 	// Bosses
 	BOSS_NAME_1,
