@@ -158,7 +158,7 @@ public static class Host
 		StringBuilder screen = new StringBuilder();
 		View[] views = Object.FindObjectsOfType<View>().Where(v => v.isOpen).ToArray();
 		screen.AppendLine("views: " + string.Join(", ", views.Select(v => v.GetType().Name)));
-		Popup[] popups = Object.FindObjectsOfType<Popup>().Where(p => p.enabled).ToArray();
+		Popup[] popups = Object.FindObjectsOfType<Popup>().Where(Seen).ToArray();
 		screen.AppendLine("popups: " + string.Join(", ", popups.Select(p => p.GetType().Name)));
 		screen.AppendLine("buttons: " + string.Join(", ", Object.FindObjectsOfType<Button>().Where(b => b.IsInteractable() && Seen(b)).Select(b => b.name).Distinct()));
 		SGInGameView hud = views.OfType<SGInGameView>().FirstOrDefault();

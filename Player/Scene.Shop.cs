@@ -43,9 +43,10 @@ public static partial class Scene
 
 		// The coin counter's button opens the coin shop; the game over offers coins, No-Ads and the VIP.
 		GameObject currency = _views.transform.Find("CurrencyView").gameObject;
-		Set(currency.GetComponent<SGCurrencyView>(), "_coinButton", Add<Button>("CoinButton", currency));
+		Button coinButton = Add<Button>("CoinButton", currency);
+		Set(currency.GetComponent<SGCurrencyView>(), "_coinButton", coinButton);
 		// The home's shop and gun buttons are the coin counter's button and the home page's Store button.
-		Set(_views.GetComponentInChildren<SGHomeView>(true), "shopBtn", currency.transform.Find("CoinButton").GetComponent<Button>(), "switchGunBtn", _pages.transform.Find("HomePage/Store").GetComponent<Button>());
+		Set(_views.GetComponentInChildren<SGHomeView>(true), "shopBtn", coinButton, "switchGunBtn", _pages.transform.Find("HomePage/Store").GetComponent<Button>());
 		SGGameOverView gameOver = _views.GetComponentInChildren<SGGameOverView>(true);
 		gameOver.premiumBtn = Button("Premium", gameOver.gameObject, gameOver.OnPremiumButtonClicked).gameObject;
 		gameOver.getCoinsBtn = Button("GetCoins", gameOver.gameObject, PopupView.ShowPopup<SGShopPopup>).gameObject;

@@ -2,8 +2,10 @@
 using System;
 using System.IO;
 using System.Linq;
+using SpinnyGun;
 using TORDATRA.TelbetorStarterKit;
 using UnityEngine;
+using Xunit;
 using Object = UnityEngine.Object;
 
 static class Play
@@ -36,6 +38,18 @@ static class Play
 	public static Gun gun
 	{
 		get { return GameObject.FindGameObjectWithTag("Player").GetComponent<Gun>(); }
+	}
+
+	// Taps until the run ends, then lets the game over view finish showing.
+	public static void TapUntilGameOver()
+	{
+		SGGameOverView view = Object.FindObjectOfType<SGGameOverView>(true);
+		for (int i = 0; i < 60 && !view.isOpen; i++)
+		{
+			Do("tap", "wait 0.2");
+		}
+		Assert.True(view.isOpen);
+		Do("wait 6");
 	}
 
 	// Waits frame by frame until a target (an ally too when allies is true, else a foe) will be under the gun when a

@@ -1,10 +1,8 @@
 using System.IO;
 using System.Linq;
-using SpinnyGun;
 using TORDATRA.TelbetorStarterKit;
 using UnityEngine;
 using Xunit;
-using Object = UnityEngine.Object;
 
 public class RunTests
 {
@@ -71,16 +69,12 @@ public class RunTests
 		PlayerPrefs.SetInt("skin_unlocked_Golden", 1);
 		PlayerPrefs.SetString("selected_skin_Gun", "Golden");
 		Host.Start(PlayerPrefs.filePath);
-		SGGameOverView gameOver = Object.FindObjectOfType<SGGameOverView>(true);
 		for (int run = 0; run < 2; run++)
 		{
 			Play.Do("click Play", "wait 3");
 			Assert.Contains("ammo: 40, lives: 3", Play.Screen);
-			for (int i = 0; i < 60 && !gameOver.isOpen; i++)
-			{
-				Play.Do("tap", "wait 0.2");
-			}
-			Play.Do("wait 6", "click Replay", "wait 1");
+			Play.TapUntilGameOver();
+			Play.Do("click Replay", "wait 1");
 		}
 	}
 }

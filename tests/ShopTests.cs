@@ -34,13 +34,7 @@ public class ShopTests
 	static void GameOver()
 	{
 		Play.Do("click Play", "wait 3");
-		SGGameOverView view = Object.FindObjectOfType<SGGameOverView>(true);
-		for (int i = 0; i < 60 && !view.isOpen; i++)
-		{
-			Play.Do("tap", "wait 0.2");
-		}
-		Assert.True(view.isOpen);
-		Play.Do("wait 6");
+		Play.TapUntilGameOver();
 	}
 
 	[Fact]
