@@ -107,6 +107,9 @@ public class RunRulesTests
 		Assert.Contains("popups: ExitPopup", Play.Screen);
 		Play.Do("click Additional");
 		Assert.Contains("popups: SimplePopup", Play.Screen);
+		// with no texts given, its main button shows, with the default label
+		Assert.Matches(@"buttons:.*\bMain\b", Play.Screen);
+		Assert.Contains("mainBtnText: OK", Play.Screen);
 		Play.Do("back");
 		Assert.DoesNotContain("SimplePopup", Play.Screen);
 	}

@@ -117,7 +117,7 @@ namespace Sdkbox
 			{
 				Debug.LogFormat("[Sdkbox IAP stand-in] '{0}' not paid.", name);
 				// Worded as a cancel: on Android the IapManager answers any other failure of a non-consumable
-				// by looking for it among the restored purchases, which never ends the pending purchase.
+				// by looking for it among the restored purchases first.
 				callbacks.onFailure.Invoke(product, "Cancelled: the billing stand-in takes no payment.");
 			}
 		}

@@ -36,7 +36,11 @@ namespace TORDATRA.TelbetorStarterKit
 		protected override void OnEnable()
 		{
 			base.OnEnable();
-			UpdateText(LocalizationManager.instance.languageID);
+
+			if (LocalizationManager.instance != null)
+			{
+				UpdateText(LocalizationManager.instance.languageID);
+			}
 		}
 
 		#endregion

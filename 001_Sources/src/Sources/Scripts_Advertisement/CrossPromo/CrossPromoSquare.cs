@@ -41,6 +41,7 @@ namespace TORDATRA.TelbetorStarterKit
 		void OnDisable()
 		{
 			PopupView.onPopupShow -= OnPopupShow;
+			PopupView.onPopupClose -= OnPopupClose;
 			Hide();
 		}
 

@@ -88,6 +88,9 @@ namespace TORDATRA.TelbetorStarterKit
 
 		void SkinSelectionCallback(SkinData selectedSkin, string skinCategory)
 		{
+			if (skinCategory != _category)
+				return;
+
 			foreach (SkinItemView item in _skinItems)
 			{
 				if (item.data == selectedSkin)

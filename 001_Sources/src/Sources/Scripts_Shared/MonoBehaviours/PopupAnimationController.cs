@@ -14,9 +14,15 @@ namespace TORDATRA.TelbetorStarterKit
 			PopupView.onButtonPressed += OnPopupButtonPressed;
 		}
 
+		void OnDestroy()
+		{
+			PopupView.onPopupShow -= OnPopupShow;
+			PopupView.onButtonPressed -= OnPopupButtonPressed;
+		}
+
 		void OnPopupShow()
 		{
-			if (_animator != null && _animator.isActiveAndEnabled)
+			if (_animator != null && _animator.gameObject.activeInHierarchy)
 			{
 				_animator.SetBool("Close", false);
 				_animator.enabled = true;

@@ -24,7 +24,7 @@ namespace TORDATRA.TelbetorStarterKit
 			_mainBtnText.text = _mainBtn ?? "OK";
 			_additionalBtnText.text = _additionalBtn;
 
-			SetUIElementsActive(_title != null, _text != null, _mainBtn != null, _additionalBtn != null);
+			SetUIElementsActive(_title != null, _text != null, true, _additionalBtn != null);
 		}
 
 		#endregion

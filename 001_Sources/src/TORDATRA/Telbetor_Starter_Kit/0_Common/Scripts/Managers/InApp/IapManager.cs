@@ -182,7 +182,8 @@ namespace TORDATRA.TelbetorStarterKit.InApp
     {
       if (Application.platform == RuntimePlatform.Android
         && product.type == Product.Type.NON_CONSUMABLE
-        && !error.StartsWith("Cancel"))
+        && !error.StartsWith("Cancel")
+        && _checkSubPurchaseState != SubPurchaseCheckState.Checking)
       {
         // Restore processed purchases and check if the one
         // that failed reaches the OnRestored callback.
@@ -648,6 +649,8 @@ namespace TORDATRA.TelbetorStarterKit.InApp
       lock (_callbacksLock)
       {
         _storeInitResult = result;
+
+        _callbacksFlag = true;
       }
     }
 
