@@ -1,8 +1,11 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using TORDATRA.TelbetorStarterKit;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 public class RunTests
 {
@@ -25,12 +28,16 @@ public class RunTests
 	public void HittingEveryTargetScoresAStreakAndStartsTheNextStage()
 	{
 		Play.Start();
+		StatsManager.instance.bestScore = 10;
 		Play.Do("click Play", "wait 3");
 		Assert.Contains("ammo: 5, lives: 3", Play.Screen);
 		Assert.True(Play.TapAtTarget());
 		Play.Do("wait 0.5");
 		Assert.Contains("scoreText: 1", Play.Screen);
 		Assert.Contains("ammo: 4, lives: 3", Play.Screen);
+		// below the best score, the score keeps the colour it was made with, and shows
+		Text score = (Text)typeof(ScoreView).GetField("_scoreText", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Object.FindObjectOfType<ScoreView>());
+		Assert.Equal(Color.white, score.color);
 		int coins = StatsManager.instance.currency;
 		Assert.True(Play.TapAtTarget());
 		Play.Do("wait 4");

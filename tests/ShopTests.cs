@@ -135,8 +135,11 @@ public class ShopTests
 		Play.Do("release");
 		int released = shots;
 		Play.Do("wait 0.5");
-		Gun.onFire -= count;
 		Assert.Equal(released, shots);
+		// Pressed again within a shot's interval, the gun keeps its rate: one firing loop, not two.
+		Play.Do("hold", "release", "hold", "wait 0.5", "release");
+		Gun.onFire -= count;
+		Assert.InRange(shots - released, released, released + 2);
 
 		Play.Do("click Buy", "wait 2");
 		Assert.Contains("popups: IapPopup", Host.Show());

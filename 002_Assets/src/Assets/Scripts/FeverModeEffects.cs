@@ -63,6 +63,13 @@ public class FeverModeEffects : MonoBehaviour
 
     }
 
+    private void OnDestroy()
+    {
+        FeverManager.onStreakIncreased -= OnEnterFieverMode;
+        FeverManager.onStreakEnded -= OnExitFieverMode;
+        GameMode<SpinnyGunMode>.onContinue -= OnContinue;
+    }
+
     public static void AddTextToChangingColor(Text text)
     {
         _textsToChangeColor.Add(text);

@@ -491,10 +491,10 @@ public class StageStaging : MonoBehaviour
                             renderer.enabled = true;
                         }
 
-                        _currentTimeAlphaGun += Time.deltaTime;
                     }
                 }
             }
+            _currentTimeAlphaGun += Time.deltaTime;
         }
 
         if (!hasReachAnimBoss && _bossScript != null && _bossScript.bossInstantiated != null)
@@ -602,14 +602,16 @@ public class StageStaging : MonoBehaviour
                     {
                         _bossScript._questionMarkSprite.color = new Color(_bossScript._questionMarkSprite.color.r, _bossScript._questionMarkSprite.color.g, _bossScript._questionMarkSprite.color.b, a);
                     }
-                    if (a == 0f && _bossScript._questionMarkSprite.enabled == true && _bossScript._bossSprite.enabled == true)
+                    if (a == 0f && (_bossScript._questionMarkSprite == null || _bossScript._questionMarkSprite.enabled == true) && _bossScript._bossSprite.enabled == true)
                     {
-                        _bossScript._questionMarkSprite.enabled = false;
+                        if (_bossScript._questionMarkSprite != null)
+                            _bossScript._questionMarkSprite.enabled = false;
                         _bossScript._bossSprite.enabled = false;
                     }
-                    else if(_bossScript._questionMarkSprite.enabled == false && _bossScript._bossSprite.enabled == false)
+                    else if((_bossScript._questionMarkSprite == null || _bossScript._questionMarkSprite.enabled == false) && _bossScript._bossSprite.enabled == false)
                     {
-                        _bossScript._questionMarkSprite.enabled = true;
+                        if (_bossScript._questionMarkSprite != null)
+                            _bossScript._questionMarkSprite.enabled = true;
                         _bossScript._bossSprite.enabled = true;
                     }
 

@@ -476,6 +476,11 @@ public class Target : MonoBehaviour
     {
         Bullet.onCollision -= OnCollisionBullet;
     }
+
+    private void OnDestroy()
+    {
+        MetadataCaptureRuntime.onResolutionChanged -= Scale;
+    }
     #endregion
 
     private void OnCollisionBullet(Bullet.HitType hitType, HitTargetInfo target)
@@ -513,6 +518,7 @@ public class Target : MonoBehaviour
             currentSecondsWaiting = 0.0f;
         }
 
+        _lastBulletHitType = hitType;
         _firstShoot = false;
     }
 

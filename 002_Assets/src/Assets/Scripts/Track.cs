@@ -43,6 +43,11 @@ public class Track : MonoBehaviour
 
 		track = this;
 	}
+
+	private void OnDestroy()
+	{
+		MetadataCaptureRuntime.onResolutionChanged -= Scale;
+	}
 	
 	public void Scale()
 	{

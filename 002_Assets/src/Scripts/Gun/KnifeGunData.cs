@@ -27,6 +27,17 @@ public class KnifeGunData : GunData
         SGPremiumSkinTestPopup.onClose -= OnClosePopup;
     }
 
+    private void OnDisable()
+    {
+        if (_routineShoot == null)
+            return;
+        _routineShoot = null;
+        Color color = _spriteRenderer.color;
+        color.a = 1;
+        _spriteRenderer.color = color;
+        _gun.specificGunCooldown(false);
+    }
+
     private void OnFire() 
 
     {
@@ -94,5 +105,6 @@ public class KnifeGunData : GunData
             }
             yield return null;
         }
+        _routineShoot = null;
     }
 }

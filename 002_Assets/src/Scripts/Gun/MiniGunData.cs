@@ -27,6 +27,11 @@ public class MiniGunData : GunData
         SGPremiumSkinTestPopup.onClose -= OnClosePopup;
     }
 
+    private void OnDisable()
+    {
+        _isFiring = false;
+    }
+
     public override Sprite GetSprite()
     {
         return _completeGunSprite;

@@ -41,7 +41,7 @@ public class PoolingManager<T>
 
         foreach (var foundLoadedItem in _instantiatedItems)
         {
-            if (foundLoadedItem.IsUsable())
+            if (foundLoadedItem != null && foundLoadedItem.IsUsable())
             {
                 result = foundLoadedItem;
                 result.transform.position = position;

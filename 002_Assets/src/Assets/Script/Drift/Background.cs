@@ -25,7 +25,7 @@ public class Background : MonoBehaviour
 
     public void SelectNextBackground()
     {
-        StartCoroutine(FadeFront(0));
+        StartCoroutine(FadeFront());
     }
 
     private IEnumerator FadeFront(int index = -1)

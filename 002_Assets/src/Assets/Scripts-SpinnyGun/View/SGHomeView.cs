@@ -18,6 +18,11 @@ namespace SpinnyGun
             MainProcess.onModeChanged += MainProcess_onStateChanged;
         }
 
+        private void OnDestroy()
+        {
+            MainProcess.onModeChanged -= MainProcess_onStateChanged;
+        }
+
         private void MainProcess_onStateChanged(Mode newState, Mode previousState)
         {
             if (newState.id == 0)

@@ -103,6 +103,7 @@ public class SGBossView : View
     {
         SpinnyGunMode.onStageChanged -= SpinnyGunMode_onStageChanged;
         GameMode<SpinnyGunMode>.onGameOver -= SpinnyGunMode_onGameOver;
+        MainProcess.onModeChanged -= OnModeChanged;
         Target.onHit -= Target_onHit;
         ProgressionManager.onPlayerLevelUp -= OnPlayerLevelUp;
         ProgressionManager.onXPSkinUnlocked -= OnXPSkinUnlocked;
@@ -250,7 +251,8 @@ public class SGBossView : View
 
         versus.SetActive(false);
         dbzFx.SetActive(false);
-        textBossHard.enabled = false;
+        if (textBossHard != null)
+            textBossHard.enabled = false;
 
         _camera.enabled = true;
         _gunCamera.enabled = true;

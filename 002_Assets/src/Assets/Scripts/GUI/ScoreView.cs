@@ -37,6 +37,8 @@ public class ScoreView : View
         }
 
         _player = GameObject.FindGameObjectWithTag("Player").transform;
+        _initialPosition = _scoreText.rectTransform.anchoredPosition;
+        _initialColor = _scoreText.color;
     }
 
     private void RiderOnSpin()

@@ -1164,7 +1164,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
     {
         if (SingletonMB<ProgressionManager>.instance.IsDailyMission("PlayWithDifferentGuns"))
         {
-            string result = PlayerPrefs.GetString(_mission_playedGunsKey, null);
+            string result = PlayerPrefs.GetString(_mission_playedGunsKey, string.Empty);
             string[] splits = result.Split('|');
             _mission_playedWithGuns = new List<string>(splits);
         }

@@ -19,9 +19,10 @@ public class LifeAnimatorHandler : MonoBehaviour
 
     void SkinBullets()
     {
-        if (_gun == null)
+        GameObject player = GameObject.FindGameObjectWithTag("Player");
+        if (_gun == null && player != null)
         {
-            _gun = GameObject.FindGameObjectWithTag("Player").GetComponent<Gun>();
+            _gun = player.GetComponent<Gun>();
         }
 
         if (_gun == null)

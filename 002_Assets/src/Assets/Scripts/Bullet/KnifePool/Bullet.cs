@@ -197,7 +197,7 @@ public class Bullet : PoolableItem
         }
         else if (onCollision != null)
         {
-            if (typeCollision != CollisionType.BOUNCING && target.isBoss && target.hp > 1 && _gunType != SGSkinData.SuperSpecialKnifeType.GUN)
+            if (typeCollision != CollisionType.BOUNCING && target != null && target.isBoss && target.hp > 1 && _gunType != SGSkinData.SuperSpecialKnifeType.GUN)
             {
                 Vector3 scaling = this.transform.localScale;
                 this.transform.parent = target.parentBullets;
@@ -205,7 +205,7 @@ public class Bullet : PoolableItem
                 scaling = new Vector3(scaling.x / bossScale.x, scaling.y / bossScale.y, scaling.z / bossScale.z);
                 this.transform.localScale = scaling;
             }
-            bool didHit = target.Hit(_rigidBody, this, _gunType == SGSkinData.SuperSpecialKnifeType.NONE);
+            bool didHit = target != null && target.Hit(_rigidBody, this, _gunType == SGSkinData.SuperSpecialKnifeType.NONE);
 
             HitType hitType;
             if (didHit)

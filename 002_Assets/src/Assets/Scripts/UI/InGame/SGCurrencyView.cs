@@ -86,6 +86,17 @@ public sealed class SGCurrencyView : View
 		SGShopPopup.onCoinsBought -= SGShopPopup_OnCoinsBought;
 	}
 
+	// The coins' coroutines stop with the view: the coins they move are removed.
+	private void OnDisable()
+	{
+		foreach (Transform coin in _coinCanvas)
+		{
+			Destroy(coin.gameObject);
+		}
+
+		_numberCurrentCoins = 0;
+	}
+
 	protected override void OnInitialize()
 	{
 		base.OnInitialize();

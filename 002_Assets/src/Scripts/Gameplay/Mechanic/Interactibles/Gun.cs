@@ -20,6 +20,7 @@ public class Gun : MonoBehaviour
     private int _firedBulletCount;
     private bool _isSpinning;
     private bool _isFiring;
+    private Coroutine _firingCoroutine;
     private bool _firstShotFlag;
 
     private bool _canFire = true;
@@ -83,7 +84,9 @@ public class Gun : MonoBehaviour
         }
         else
         {
-            StartCoroutine(StartFiring(false, false, false, true, _currentGun.impactSoundOnShop));
+            if (_firingCoroutine != null)
+                StopCoroutine(_firingCoroutine);
+            _firingCoroutine = StartCoroutine(StartFiring(false, false, false, true, _currentGun.impactSoundOnShop));
         }
     }
     public void StopFiring()
@@ -155,6 +158,8 @@ public class Gun : MonoBehaviour
         lastTimeFeverSetted = lifetime;
 
         ParticleSystem partSys = _feverMuzzleParticles;
+        if (partSys == null)
+            return;
         if (lifetime == 0)
         {
             if (partSys.isPlaying)
@@ -283,7 +288,10 @@ public class Gun : MonoBehaviour
         {
             parti.gameObject.SetActive(true);
         }
-        _feverMuzzleParticles.gameObject.SetActive(true);
+        if (_feverMuzzleParticles != null)
+        {
+            _feverMuzzleParticles.gameObject.SetActive(true);
+        }
     }
     public void DeleteFeverMuzzleParticles()
     {
@@ -644,7 +652,9 @@ public class Gun : MonoBehaviour
                 }
                 else
                 {
-                    StartCoroutine(StartFiring());
+                    if (_firingCoroutine != null)
+                        StopCoroutine(_firingCoroutine);
+                    _firingCoroutine = StartCoroutine(StartFiring());
                 }
             }
             else if (_isFiring && Input.GetButtonUp(INPUT_NAME))

@@ -194,6 +194,7 @@ namespace TORDATRA.TelbetorStarterKit
 
 				if (popupView.isOpen)
                 {
+                    StopTimer();
                     _currentTimerCoroutine = StartCoroutine(UpdateTimer());
                 }
             }

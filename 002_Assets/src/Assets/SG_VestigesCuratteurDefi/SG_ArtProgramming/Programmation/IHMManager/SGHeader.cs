@@ -19,27 +19,34 @@ public class SGHeader : MonoBehaviour
         SpinnyGunMode.onPlay += OnPlay;
     }
 
+    private void OnDestroy()
+    {
+        SpinnyGunMode.onBossRewardEnd -= OnBossKilled;
+        SpinnyGunMode.onGameOver -= OnGameOver;
+        SpinnyGunMode.onPlay -= OnPlay;
+    }
+
     private void OnPlay()
     {
-        if (fadeInCoroutine == null)
+        if (fadeOutCoroutine == null)
         {
-            fadeInCoroutine = StartCoroutine(FadeOut(0.1f, 0));
+            fadeOutCoroutine = StartCoroutine(FadeOut(0.1f, 0));
         }
     }
 
     private void OnGameOver(bool isBestScore)
     {
-        if (fadeOutCoroutine == null)
+        if (fadeInCoroutine == null)
         {
-            fadeOutCoroutine = StartCoroutine(FadeIn(0.1f, 2));
+            fadeInCoroutine = StartCoroutine(FadeIn(0.1f, 2));
         }
     }
 
     private void OnBossKilled(bool isBestScore)
     {
-        if (fadeOutCoroutine == null)
+        if (fadeInCoroutine == null)
         {
-            fadeOutCoroutine = StartCoroutine(FadeIn(0.1f, 0));
+            fadeInCoroutine = StartCoroutine(FadeIn(0.1f, 0));
         }
     }
 

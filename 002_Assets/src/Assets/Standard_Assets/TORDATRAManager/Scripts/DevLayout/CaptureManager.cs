@@ -130,6 +130,7 @@ namespace TORDATRA.TelbetorStarterKit
             }
 
             var ui = FindObjectOfType<SpinnyGun.SGInGameView>();
+            if (ui != null)
             foreach (Transform item in ui.transform)
             {
                 if (item.gameObject.name == "BestScore")
