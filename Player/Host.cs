@@ -90,7 +90,12 @@ public static class Host
 				Click(argument);
 				break;
 			case "wait":
-				EngineLoop.Run(float.Parse(argument, CultureInfo.InvariantCulture));
+				if (!float.TryParse(argument, NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds))
+				{
+					Console.WriteLine("wait needs a number of seconds: " + argument);
+					break;
+				}
+				EngineLoop.Run(seconds);
 				break;
 			case "pause":
 				EngineLoop.ApplicationPause(true);

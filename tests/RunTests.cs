@@ -16,6 +16,8 @@ public class RunTests
 		Host.Start(prefs);
 		Assert.Contains("SGHomeView", Play.Screen);
 		Assert.Contains("Stage 1", Play.Screen);
+		// a wait without its seconds is refused and the Player goes on
+		Assert.True(Host.Do("wait"));
 		Play.Do("click Play", "wait 3");
 		Assert.True(Play.TapAtTarget());
 		Play.Do("wait 1", "quit");
