@@ -163,14 +163,14 @@ public class SettingsTests
 	}
 
 	[Fact]
-	public void ARewardedVideoASaveMeAndAGachaUnlockLogTheirEvents()
+	public void APlayARewardedVideoASaveMeAndAGachaUnlockLogTheirEvents()
 	{
 		Host.Start(PrefsWithTheLastGiftDayReady());
 		GameAnalytics.loggedEvents.Clear();
 		Play.Do("click DailyGift", "click Main", "wait 1", "click Main", "click Home");
 		Assert.Equal(new[] { "Gacha" }, GameAnalytics.loggedEvents.Select(e => e.Key));
 
-		// A run at the second stage (past the save-me's minimum): the misses offer the save-me; its video saves the run.
+		// A run at the second stage (past the save-me's minimum): the play, then the misses offer the save-me; its video saves the run.
 		Play.Do("click Play", "wait 3");
 		StatsManager.instance.currentStage = 2;
 		for (int i = 0; i < 6 && !GameOverManager.instance.isDisplayingSaveMe; i++)
@@ -178,7 +178,7 @@ public class SettingsTests
 			Play.Do("tap", "wait 1");
 		}
 		Play.Do("click Continue", "wait 1");
-		Assert.Equal(new[] { "Gacha", "RewardedVideo", "SaveMe" }, GameAnalytics.loggedEvents.Select(e => e.Key));
+		Assert.Equal(new[] { "Gacha", "Play", "RewardedVideo", "SaveMe" }, GameAnalytics.loggedEvents.Select(e => e.Key));
 	}
 
 	[Fact]

@@ -17,7 +17,7 @@ public class LevelBadgeManager : TORDATRA.TelbetorStarterKit.SingletonMB<LevelBa
 	{
 		for (int i = _levelBadges.Length - 1 ; i >= 0 ; i--)
 		{
-			if (level > _levelBadges[i].levelToUnlock)
+			if (level >= _levelBadges[i].levelToUnlock)
 			{
 				return _levelBadges[i];
 			}

@@ -25,6 +25,8 @@ namespace CaldeLin {
             GameOverManager.onSaveMeUsed +=
                 (Action)OnSaveMeUsed;
 
+            SpinnyGunMode.onPlay += (Action)OnPlay;
+
 
         }
 

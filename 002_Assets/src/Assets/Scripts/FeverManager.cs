@@ -18,7 +18,7 @@ public class FeverManager: SingletonMB<FeverManager>
 
 	public bool IsPaused()
 	{
-		return _isPausedChangedStage;
+		return _isPausedChangedStage || _isPaused;
 	}
 	public int GetCurrentStreakCount()
 	{

@@ -39,8 +39,12 @@ namespace TORDATRA.TelbetorStarterKit
 					return LocalizationKey._1016_RARITY_SKIN_COMMON;
 				case SkinRarity.Rare:
 					return LocalizationKey._1017_RARITY_SKIN_RARE;
+				case SkinRarity.Epic:
+					return LocalizationKey.RARITY_SKIN_EPIC;
 				case SkinRarity.Legendary:
 					return LocalizationKey._1018_RARITY_SKIN_LEGENDARY;
+				case SkinRarity.Secret:
+					return LocalizationKey.RARITY_SKIN_SECRET;
 				default:
 					return LocalizationKey._1015_RARITY_SKIN_DEFAULT;
 			}

@@ -13,6 +13,12 @@ public class GodRaysHandler : MonoBehaviour {
         ColorWithItem(SkinManager.instance.GetSelectedSkin("Gun"));
     }
 
+    private void OnDestroy()
+    {
+        SkinManager.onSkinSelected -= SkinManager_onSkinSelected;
+        onGodRayShouldChangeColor -= ColorRays;
+    }
+
     private void SkinManager_onSkinSelected(SkinData selectedSkin, string skinCategory)
     {
         ColorWithItem(selectedSkin);

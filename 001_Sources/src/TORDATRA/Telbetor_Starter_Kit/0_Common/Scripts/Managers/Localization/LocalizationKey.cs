@@ -126,6 +126,7 @@ public enum LocalizationKey
 	GUN_NAME_CANNON,
 	GUN_NAME_BLASTER,
 	RARITY_SKIN_SECRET,
+	RARITY_SKIN_EPIC,
 	GUN_LOCKED,
 
 	// Bosses

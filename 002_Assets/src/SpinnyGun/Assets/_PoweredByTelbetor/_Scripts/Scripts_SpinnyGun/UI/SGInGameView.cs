@@ -317,7 +317,7 @@ namespace SpinnyGun
             for (float t = 0; t <= duration && this.gameObject.activeInHierarchy; t += Time.deltaTime)
             {
                 transform.anchoredPosition = Vector2.Lerp(src, dst, t / duration);
-                cg.alpha = Mathf.Lerp(1f, 0f, t);
+                cg.alpha = Mathf.Lerp(1f, 0f, t / duration);
 
                 yield return null;
             }
