@@ -602,13 +602,13 @@ public class StageStaging : MonoBehaviour
                     {
                         _bossScript._questionMarkSprite.color = new Color(_bossScript._questionMarkSprite.color.r, _bossScript._questionMarkSprite.color.g, _bossScript._questionMarkSprite.color.b, a);
                     }
-                    if (a == 0f && (_bossScript._questionMarkSprite == null || _bossScript._questionMarkSprite.enabled == true) && _bossScript._bossSprite.enabled == true)
+                    if (a == 0f && _bossScript._bossSprite.enabled == true)
                     {
                         if (_bossScript._questionMarkSprite != null)
                             _bossScript._questionMarkSprite.enabled = false;
                         _bossScript._bossSprite.enabled = false;
                     }
-                    else if((_bossScript._questionMarkSprite == null || _bossScript._questionMarkSprite.enabled == false) && _bossScript._bossSprite.enabled == false)
+                    else if(_bossScript._bossSprite.enabled == false)
                     {
                         if (_bossScript._questionMarkSprite != null)
                             _bossScript._questionMarkSprite.enabled = true;

@@ -19,10 +19,11 @@ public class LifeAnimatorHandler : MonoBehaviour
 
     void SkinBullets()
     {
-        GameObject player = GameObject.FindGameObjectWithTag("Player");
-        if (_gun == null && player != null)
+        if (_gun == null)
         {
-            _gun = player.GetComponent<Gun>();
+            GameObject player = GameObject.FindGameObjectWithTag("Player");
+            if (player != null)
+                _gun = player.GetComponent<Gun>();
         }
 
         if (_gun == null)
