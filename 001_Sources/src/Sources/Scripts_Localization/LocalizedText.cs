@@ -63,8 +63,7 @@ namespace TORDATRA.TelbetorStarterKit
 
 			_prevLanguage = language;
 
-			string locString = LocalizationManager.instance.HardGetLocalizedString(_localizationId);
-			text = locString;
+			text = LocalizationManager.instance.HardGetLocalizedString(_localizationId);
 		}
 
 		public string GetLocalizedString()

@@ -10,8 +10,7 @@ namespace TORDATRA.TelbetorStarterKit
 
 		void Awake()
 		{
-			Canvas currCanvas = GetComponentInParent<Canvas>().rootCanvas;
-			_uiCamera = currCanvas.worldCamera;
+			_uiCamera = GetComponentInParent<Canvas>().rootCanvas.worldCamera;
 		}
 
 		void OnEnable()

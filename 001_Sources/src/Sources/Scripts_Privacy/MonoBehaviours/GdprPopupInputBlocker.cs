@@ -28,7 +28,7 @@ namespace TORDATRA.TelbetorStarterKit
 			}
 		}
 
-		void AllowInputs(bool obj)
+		void AllowInputs(bool consent)
 		{
 			_canvas.enabled = false;
 		}

@@ -14,12 +14,12 @@ namespace TORDATRA.TelbetorStarterKit
 			switch (soundType)
 			{
 				case SoundManager.Sounds.SFX:
-					return !SingletonMB<SoundManager>.instance.isSfxMuted;
+					return !SoundManager.instance.isSfxMuted;
 				case SoundManager.Sounds.Music:
-					return !SingletonMB<SoundManager>.instance.isMusicMuted;
+					return !SoundManager.instance.isMusicMuted;
 				default:
 				case SoundManager.Sounds.Both:
-					return !SingletonMB<SoundManager>.instance.isMuted;
+					return !SoundManager.instance.isMuted;
 			}
 		}
 
@@ -28,14 +28,14 @@ namespace TORDATRA.TelbetorStarterKit
 			switch (soundType)
 			{
 				case SoundManager.Sounds.SFX:
-					SingletonMB<SoundManager>.instance.ToggleSfx();
+					SoundManager.instance.ToggleSfx();
 					break;
 				case SoundManager.Sounds.Music:
-					SingletonMB<SoundManager>.instance.ToggleMusic();
+					SoundManager.instance.ToggleMusic();
 					break;
 				default:
 				case SoundManager.Sounds.Both:
-					SingletonMB<SoundManager>.instance.ToggleSound();
+					SoundManager.instance.ToggleSound();
 					break;
 			}
 		}

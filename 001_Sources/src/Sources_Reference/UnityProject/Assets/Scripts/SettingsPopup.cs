@@ -58,8 +58,8 @@ namespace TORDATRA.TelbetorStarterKit
 
 				//Calculate total height of the layout
 				var grid = _parentChangeLanguage.GetComponent<GridLayoutGroup>();
-				float result = Mathf.Ceil(instantiatedItems.Count / (float)grid.constraintCount);
-				float size = grid.cellSize.y * result + (grid.spacing.y * (result - 1)) + grid.padding.bottom + grid.padding.top;
+				float rowCount = Mathf.Ceil(instantiatedItems.Count / (float)grid.constraintCount);
+				float size = grid.cellSize.y * rowCount + (grid.spacing.y * (rowCount - 1)) + grid.padding.bottom + grid.padding.top;
 				_parentChangeLanguage.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, size);
 			}
 
@@ -85,8 +85,7 @@ namespace TORDATRA.TelbetorStarterKit
 		{
 			foreach (var item in instantiatedItems)
 			{
-				bool selected = item.GetIDLanguage() == idSelected;
-				item.SetItemSelected(selected);
+				item.SetItemSelected(item.GetIDLanguage() == idSelected);
 			}
 		}
 

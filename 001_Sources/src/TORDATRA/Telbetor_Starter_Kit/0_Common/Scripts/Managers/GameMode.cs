@@ -37,7 +37,7 @@ namespace TORDATRA.TelbetorStarterKit
       _hasBeenSaved = false;
       isPaused = false;
 
-      StatsManager stats = SingletonMB<StatsManager>.instance;
+      StatsManager stats = StatsManager.instance;
       stats.ResetCurrentScore();
       _bestScoreAtStart = stats.bestScore;
 
@@ -76,7 +76,7 @@ namespace TORDATRA.TelbetorStarterKit
       }
       _isCheckingGameOver = true;
 
-      GameOverManager gameOverManager = SingletonMB<GameOverManager>.instance;
+      GameOverManager gameOverManager = GameOverManager.instance;
       if (gameOverManager.ShouldSaveMe(ShouldSaveMe))
       {
         gameOverManager.StartSaveMeTimer(Save, End);
@@ -102,7 +102,7 @@ namespace TORDATRA.TelbetorStarterKit
 
     protected void End()
     {
-      bool isNewBestScore = SingletonMB<StatsManager>.instance.currentScore > _bestScoreAtStart;
+      bool isNewBestScore = StatsManager.instance.currentScore > _bestScoreAtStart;
 
       OnGameOver(isNewBestScore);
       if (onGameOver != null)
