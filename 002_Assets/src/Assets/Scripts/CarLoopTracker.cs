@@ -15,17 +15,17 @@ namespace CaldeLin {
         [RuntimeInitializeOnLoadMethod]
         static void RegisterToEvents() {
 
-            _trackingMgr = SingletonMB<TORDATRA.TelbetorStarterKit.Tracking.TrackingManager>.instance;
+            _trackingMgr = TORDATRA.TelbetorStarterKit.Tracking.TrackingManager.instance;
             SkinManager.onSkinUnlocked +=
-                (SkinManager.OnSkinUnlocked) OnSkinUnlocked;
+                OnSkinUnlocked;
 
-            SingletonMB<AdsManager>.instance.onRewardedVideoShown += (Action)
+            AdsManager.instance.onRewardedVideoShown +=
                 OnRewardedVideo;
 
             GameOverManager.onSaveMeUsed +=
-                (Action)OnSaveMeUsed;
+                OnSaveMeUsed;
 
-            SpinnyGunMode.onPlay += (Action)OnPlay;
+            SpinnyGunMode.onPlay += OnPlay;
 
 
         }

@@ -188,8 +188,8 @@ public class EmoteBoss : MonoBehaviour
 		}
 		
 		float angle = (Mathf.PI/6.0f);
-		_bubble.position = new Vector3((float)(parent.position.x*System.Math.Cos(angle)-parent.position.y*System.Math.Sin(angle))
-			,(float)(parent.position.x*System.Math.Sin(angle)+parent.position.y*System.Math.Cos(angle))
+		_bubble.position = new Vector3((float)(parent.position.x*Math.Cos(angle)-parent.position.y*Math.Sin(angle))
+			,(float)(parent.position.x*Math.Sin(angle)+parent.position.y*Math.Cos(angle))
 			,0.0f);
 		_bubble.position *= 0.85f;
 		

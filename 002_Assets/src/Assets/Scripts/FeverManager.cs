@@ -31,8 +31,8 @@ public class FeverManager: SingletonMB<FeverManager>
 		SpinnyGunMode.onStreak += SpinnyGunMode_onStreak;
 		SpinnyGunMode.onExitFieverMode += OnExitFieverMode;
 
-		GameMode<SpinnyGunMode>.onPause += OnPause;
-		GameMode<SpinnyGunMode>.onContinue += OnContinue;
+		SpinnyGunMode.onPause += OnPause;
+		SpinnyGunMode.onContinue += OnContinue;
 
 	}
 

@@ -56,7 +56,7 @@ public class FeverModeEffects : MonoBehaviour
        
         FeverManager.onStreakIncreased += OnEnterFieverMode;
         FeverManager.onStreakEnded += OnExitFieverMode;
-        GameMode<SpinnyGunMode>.onContinue += OnContinue;
+        SpinnyGunMode.onContinue += OnContinue;
        
         
         _spinnyGunMode = MainProcess.instance.GetMode<SpinnyGunMode>();
@@ -67,7 +67,7 @@ public class FeverModeEffects : MonoBehaviour
     {
         FeverManager.onStreakIncreased -= OnEnterFieverMode;
         FeverManager.onStreakEnded -= OnExitFieverMode;
-        GameMode<SpinnyGunMode>.onContinue -= OnContinue;
+        SpinnyGunMode.onContinue -= OnContinue;
     }
 
     public static void AddTextToChangingColor(Text text)

@@ -32,10 +32,10 @@ public class SGPremiumSkinTestPopup : Popup {
     private SGPremiumGunItem _selectedItem;
     private SGPremiumItemView _selectedItemView;
 
-    public static event System.Action<Vector3> onShow;
-    public static event System.Action onClose;
-    public static event System.Action onFire;
-    public static event System.Action onFireStop;
+    public static event Action<Vector3> onShow;
+    public static event Action onClose;
+    public static event Action onFire;
+    public static event Action onFireStop;
 
     private void Awake() {
         _buyButton.onClick.AddListener(OnBuyClicked);

@@ -10,15 +10,15 @@ public class SettingsView : View
 
   protected override void OnOpen()
   {
-    base._viewController.Close<global::ScoreView>();
-    base._viewController.Close<global::CurrencyView>();
-    base._viewController.Open<global::BackgroundView>();
+    _viewController.Close<ScoreView>();
+    _viewController.Close<CurrencyView>();
+    _viewController.Open<BackgroundView>();
   }
 
   protected override void OnClose()
   {
-    base._viewController.Open<global::CurrencyView>();
-    base._viewController.Close<global::BackgroundView>();
+    _viewController.Open<CurrencyView>();
+    _viewController.Close<BackgroundView>();
   }
 
 

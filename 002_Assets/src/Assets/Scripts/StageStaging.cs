@@ -71,7 +71,7 @@ public class StageStaging : MonoBehaviour
     private void Start()
     {
         SpinnyGunMode.onStageChanged += SpinnyGunMode_onStageChanged;
-        GameMode<SpinnyGunMode>.onGameOver += SpinnyGunMode_onGameOver;
+        SpinnyGunMode.onGameOver += SpinnyGunMode_onGameOver;
         MainProcess.onModeChanged += MainProcess_onStateChanged;
         SpinnyGunMode.onNextstage += SpinnyGunMode_onNextStage;
         Target.onHit += Target_onHit;
@@ -160,7 +160,7 @@ public class StageStaging : MonoBehaviour
                 break;
             case (int)CoreMode.Shop:
                 _godRaysAnimators.SetBool("Hide", false);
-                GodRaysHandler.ColorGodray(SingletonMB<SkinManager>.instance.GetSelectedSkin("Gun"));
+                GodRaysHandler.ColorGodray(SkinManager.instance.GetSelectedSkin("Gun"));
                 _player.localRotation = _initialGunRotation;
                 _player.localScale = _initialGunScale;
                 _player.gameObject.SetActive(true);
@@ -245,12 +245,12 @@ public class StageStaging : MonoBehaviour
         yield return gameOverBarrier.WaitForAllToLeaveAndReset();
 
         _confettisFx.Play();
-        SingletonMB<SoundManager>.instance.PlaySfx("SFX_Smurf_Free_Iconic", true, 1);
+        SoundManager.instance.PlaySfx("SFX_Smurf_Free_Iconic", true, 1);
     }
 
     private IEnumerator AnimateStageChange(int stage, bool isBoss)
     {
-        SingletonMB<FeverManager>.instance.SetPauseFeverAnimationChangeStage(true);
+        FeverManager.instance.SetPauseFeverAnimationChangeStage(true);
 
         if (stage > 1)
         {
@@ -345,7 +345,7 @@ public class StageStaging : MonoBehaviour
             _trackRenderer.transform.SetParent(_track.transform);
         }
 
-        SingletonMB<FeverManager>.instance.SetPauseFeverAnimationChangeStage(false);
+        FeverManager.instance.SetPauseFeverAnimationChangeStage(false);
         _mode.StartStage();
     }
 

@@ -38,7 +38,7 @@ public class Target : MonoBehaviour
     public int hp => _hp;
     public bool isBoss => _isBoss;
 
-    public static event System.Action<Target> onHit;
+    public static event Action<Target> onHit;
 
     [SerializeField] private TargetType _targetType;
     [SerializeField] private TargetSize _targetSize;

@@ -51,7 +51,7 @@ public class Track : MonoBehaviour
 	
 	public void Scale()
 	{
-		var ratio = (float)Screen.height / (float)Screen.width;
+		var ratio = (float)Screen.height / Screen.width;
 		var newRadius = halfSizeValue * (referenceSize.y / referenceSize.x) / ratio;
 		if (newRadius > halfSizeValue)
 			newRadius = halfSizeValue;

@@ -127,7 +127,7 @@ public class AchievementsPage : Page
                 }
                 else
                 {
-                    inProgressAchievements.Add(new SortAchievementStruct(d, k, (float)progression / (float)d.Levels[k].Objective));
+                    inProgressAchievements.Add(new SortAchievementStruct(d, k, (float)progression / d.Levels[k].Objective));
                 }
             }
         }

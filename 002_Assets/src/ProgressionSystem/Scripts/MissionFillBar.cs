@@ -10,7 +10,7 @@ public class MissionFillBar : MonoBehaviour
 
     public void SetFill(int current, int max, string completeText = null)
     {
-        float fill = (float)current / (float)max;
+        float fill = (float)current / max;
 
         _text.text = (fill == 1f && completeText != null) ? completeText : String.Format("{0}/{1}", current, max);
         _filling.fillAmount = Mathf.Clamp01(fill);

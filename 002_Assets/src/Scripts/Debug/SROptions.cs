@@ -17,7 +17,7 @@ public class SROptions
     [Category("Debug")]
     public void DeleteSave()
     {
-        SingletonMB<ProgressionManager>.instance.ClearJSON();
+        ProgressionManager.instance.ClearJSON();
         PlayerPrefs.DeleteAll();
         Application.Quit();
     }
@@ -52,7 +52,7 @@ public class SROptions
     [Category("Debug")]
     public void UnlockAllSkins()
     {
-        SingletonMB<SkinManager>.instance.UnlockAll();
+        SkinManager.instance.UnlockAll();
     }
 
     [Category("Debug")]
@@ -73,22 +73,22 @@ public class SROptions
     [Category("Debug")]
     public void UnlimitedCurrency()
     {
-        SingletonMB<StatsManager>.instance.AddCurrency(999999, false);
+        StatsManager.instance.AddCurrency(999999, false);
     }
 
     [Category("Debug")]
     public void SetHighScoreTo8000()
     {
-        SingletonMB<StatsManager>.instance.SetScore(8000);
-        SingletonMB<ProgressionManager>.instance.SetAchievementProgression("Highscore",8000);
-        SingletonMB<StatsManager>.instance.UpdateBestScore();
+        StatsManager.instance.SetScore(8000);
+        ProgressionManager.instance.SetAchievementProgression("Highscore",8000);
+        StatsManager.instance.UpdateBestScore();
     }
 
     [Category("Debug")]
     public void SetLastConnectionSubscriptionToYesterday()
     {
-        PlayerPrefs.SetInt("last_subscription_reward", System.DateTime.Now.DayOfYear - 1);
-        PlayerPrefs.SetInt("year_subscription_reward", System.DateTime.Now.Year);
+        PlayerPrefs.SetInt("last_subscription_reward", DateTime.Now.DayOfYear - 1);
+        PlayerPrefs.SetInt("year_subscription_reward", DateTime.Now.Year);
     }
     
 
@@ -102,9 +102,9 @@ public class SROptions
     [Category("Debug")]
     public void IncrementAllAchievements()
     {
-        for (int i = 0; i < SingletonMB<ProgressionManager>.instance.Data.Achievements.Length; i++)
+        for (int i = 0; i < ProgressionManager.instance.Data.Achievements.Length; i++)
         {
-            SingletonMB<ProgressionManager>.instance.IncrementAchievement(SingletonMB<ProgressionManager>.instance.Data.Achievements[i], 999999);
+            ProgressionManager.instance.IncrementAchievement(ProgressionManager.instance.Data.Achievements[i], 999999);
         }
     }
 
@@ -112,25 +112,25 @@ public class SROptions
     [Category("Debug")]
     public void SetBossesAsFought()
     {
-        SingletonMB<BossManager>.instance.DEBUG_SetAllBossesAsBeaten(true);
+        BossManager.instance.DEBUG_SetAllBossesAsBeaten(true);
     }
 
     [Category("Debug")]
     public void SetBossesAsNotFought()
     {
-        SingletonMB<BossManager>.instance.DEBUG_SetAllBossesAsBeaten(false);
+        BossManager.instance.DEBUG_SetAllBossesAsBeaten(false);
     }
 
     [Category("Debug")]
     public void SubscribePlayer()
     {
-        SingletonMB<ShopManager>.instance.Debug_GetSubscriptionItem().OnCheckSubscription(true);
+        ShopManager.instance.Debug_GetSubscriptionItem().OnCheckSubscription(true);
     }
 
     [Category("Debug")]
     public void UnsubscribePlayer()
     {
-        SingletonMB<ShopManager>.instance.Debug_GetSubscriptionItem().OnCheckSubscription(false);
+        ShopManager.instance.Debug_GetSubscriptionItem().OnCheckSubscription(false);
     }
 
     [Category("Notification")]

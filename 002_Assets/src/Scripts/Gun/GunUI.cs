@@ -8,7 +8,7 @@ public class GunUI : Gun
         _rigidbody = GetComponent<Rigidbody2D>();
         _initialRotation = transform.localRotation;
         _initialPositionGun = transform.position;
-        selectedSkinData = SingletonMB<SkinManager>.instance.GetSelectedSkin("Gun") as SGSkinData;
+        selectedSkinData = SkinManager.instance.GetSelectedSkin("Gun") as SGSkinData;
         EquipGun(selectedSkinData.gunData, false);
         SetLayerGunUI();
         SkinManager.onSkinSelected += OnGunSelected;

@@ -50,8 +50,8 @@ namespace SpinnyGun
 
         protected override void OnInitialize()
         {
-            GameMode<SpinnyGunMode>.onGameOver += SpinnyGunMode_onGameOver;
-            GameMode<SpinnyGunMode>.onPlay     += this.Close;
+            SpinnyGunMode.onGameOver += SpinnyGunMode_onGameOver;
+            SpinnyGunMode.onPlay     += this.Close;
             SpinnyGunMode.onBeforeSaveMeTimer  += OnBeforeSaveMeTimer;
             MainProcess.onModeChanged          += MainProcess_onStateChanged;
 
@@ -64,7 +64,7 @@ namespace SpinnyGun
 
             replayBtn.onClick.AddListener(delegate
             {
-                SingletonMB<SoundManager>.instance.PlaySfx("button", notSkippable:true);
+                SoundManager.instance.PlaySfx("button", notSkippable:true);
             });
 
             _player  = GameObject.FindGameObjectWithTag("Player").GetComponent<Gun>();
@@ -85,8 +85,8 @@ namespace SpinnyGun
 
         private void OnDestroy()
         {
-            GameMode<SpinnyGunMode>.onGameOver -= SpinnyGunMode_onGameOver;
-            GameMode<SpinnyGunMode>.onPlay     -= this.Close;
+            SpinnyGunMode.onGameOver -= SpinnyGunMode_onGameOver;
+            SpinnyGunMode.onPlay     -= this.Close;
             SpinnyGunMode.onBeforeSaveMeTimer  -= OnBeforeSaveMeTimer;
             MainProcess.onModeChanged          -= MainProcess_onStateChanged;
         }
@@ -167,12 +167,12 @@ namespace SpinnyGun
         //Animate Game over banner
         private IEnumerator Animate()
         {
-            StatsManager statsMgr = SingletonMB<StatsManager>.instance;
-            int stage             = SingletonMB<StatsManager>.instance.currentStage;
+            StatsManager statsMgr = StatsManager.instance;
+            int stage             = StatsManager.instance.currentStage;
             int score             = statsMgr.currentScore;
             int bestScore         = statsMgr.bestScore;
 
-            SingletonMB<LocalizationManager>.instance.SetStringToText(_stageXLocalizationKey, stageText, stage);
+            LocalizationManager.instance.SetStringToText(_stageXLocalizationKey, stageText, stage);
             scoreText.text        = score.ToString();
 
             replayBtn.transform.parent.parent.parent.parent.gameObject.SetActive(false);
@@ -300,7 +300,7 @@ namespace SpinnyGun
                     break;
             }
 
-            SingletonMB<LocalizationManager>.instance.SetStringToText(keyToUse, gameoverText);
+            LocalizationManager.instance.SetStringToText(keyToUse, gameoverText);
         }
 
         private IEnumerator ShowGameOverText(float duration)

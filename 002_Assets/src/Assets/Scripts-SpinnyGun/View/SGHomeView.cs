@@ -37,12 +37,12 @@ namespace SpinnyGun
 
         protected override void OnOpen()
         {
-            if (SingletonMB<StatsManager>.instance.bestScore > 0)
+            if (StatsManager.instance.bestScore > 0)
             {
                 bestScore.transform.parent.gameObject.SetActive(true);
             }
-            bestScore.text  = string.Format("Best: {0}", SingletonMB<StatsManager>.instance.bestScore);
-            bestStage.text  = string.Format("Stage {0}", SingletonMB<StatsManager>.instance.currentStage);
+            bestScore.text  = string.Format("Best: {0}", StatsManager.instance.bestScore);
+            bestStage.text  = string.Format("Stage {0}", StatsManager.instance.currentStage);
         }
     }
 }

@@ -26,45 +26,45 @@ public class BossSecretStage : BossStage
                 return true;
             case UnlockConditionBossSecret.LEVEL:
                 var levelObj = int.Parse(arg);
-                return levelObj <= SingletonMB<ProgressionManager>.instance.GetLevel();
+                return levelObj <= ProgressionManager.instance.GetLevel();
             case UnlockConditionBossSecret.NUMBER_GUNS_UNLOCKED:
                 var gunUnlockedNumberObj = int.Parse(arg);
-                return gunUnlockedNumberObj <= SingletonMB<SkinManager>.instance.GetAllUnlockedSkinsCount();
+                return gunUnlockedNumberObj <= SkinManager.instance.GetAllUnlockedSkinsCount();
             case UnlockConditionBossSecret.GUN_EQUIPPED:
                 return arg == skin.id;
             case UnlockConditionBossSecret.GUN_TYPE_RARITY_EQUIPED:
                 return skin.gunData.thisGunType.Contains(typeGun) && rarity == skin.Rarity;
             case UnlockConditionBossSecret.NUMBER_BOSS_DEFEATED:
-                var bossDefeatedAchivement = SingletonMB<ProgressionManager>.instance.GetAchievement("DefeatBosses");
-                var percentageBossDefeatedAchivement = SingletonMB<ProgressionManager>.instance.GetAchievementProgression(bossDefeatedAchivement);
+                var bossDefeatedAchivement = ProgressionManager.instance.GetAchievement("DefeatBosses");
+                var percentageBossDefeatedAchivement = ProgressionManager.instance.GetAchievementProgression(bossDefeatedAchivement);
                 var bossDefeatedNumberObj = int.Parse(arg);
                 return bossDefeatedNumberObj <= percentageBossDefeatedAchivement;
             case UnlockConditionBossSecret.NUMBER_GAME_PLAYED:
-                var playGamesAchievement = SingletonMB<ProgressionManager>.instance.GetAchievement("PlayGames");
-                var percentageGgamePlayAchivement = SingletonMB<ProgressionManager>.instance.GetAchievementProgression(playGamesAchievement);
+                var playGamesAchievement = ProgressionManager.instance.GetAchievement("PlayGames");
+                var percentageGgamePlayAchivement = ProgressionManager.instance.GetAchievementProgression(playGamesAchievement);
                 var gamePlayNumberObj = int.Parse(arg);
                 return gamePlayNumberObj <= percentageGgamePlayAchivement;
             case UnlockConditionBossSecret.HIGHSCORE:
-                var highScoreAchievement = SingletonMB<ProgressionManager>.instance.GetAchievement("Highscore");
-                var percentageHighScoreAchivement = SingletonMB<ProgressionManager>.instance.GetAchievementProgression(highScoreAchievement);
+                var highScoreAchievement = ProgressionManager.instance.GetAchievement("Highscore");
+                var percentageHighScoreAchivement = ProgressionManager.instance.GetAchievementProgression(highScoreAchievement);
                 var highscoreObj = int.Parse(arg);
                 return highscoreObj <= percentageHighScoreAchivement;
             case UnlockConditionBossSecret.NUMBER_MISSIONS_DONE:
-                var missionsAchivement = SingletonMB<ProgressionManager>.instance.GetAchievement("CompleteMissions");
-                var percentageMissionAchivement = SingletonMB<ProgressionManager>.instance.GetAchievementProgression(missionsAchivement);
+                var missionsAchivement = ProgressionManager.instance.GetAchievement("CompleteMissions");
+                var percentageMissionAchivement = ProgressionManager.instance.GetAchievementProgression(missionsAchivement);
                 var missionsNumberObj = int.Parse(arg);
                 return missionsNumberObj <= percentageMissionAchivement;
             case UnlockConditionBossSecret.NUMBER_ACHIEVEMENTS_DONE:
                 var numberAchievment = 0;
-                for (var achievementIndex = 0; achievementIndex < SingletonMB<ProgressionManager>.instance.Data.Achievements.Length; achievementIndex++)
+                for (var achievementIndex = 0; achievementIndex < ProgressionManager.instance.Data.Achievements.Length; achievementIndex++)
                 {
-                    var achievement = SingletonMB<ProgressionManager>.instance.Data.Achievements[achievementIndex];
-                    var progress = SingletonMB<ProgressionManager>.instance.GetAchievementProgression(achievement);
+                    var achievement = ProgressionManager.instance.Data.Achievements[achievementIndex];
+                    var progress = ProgressionManager.instance.GetAchievementProgression(achievement);
                     for (var i = 0; i < achievement.Levels.Length; i++)
                     {
-                        if (progress >= achievement.Levels[i].Objective || SingletonMB<ProgressionManager>.instance.GetAchievementSkipped(achievement, i))
+                        if (progress >= achievement.Levels[i].Objective || ProgressionManager.instance.GetAchievementSkipped(achievement, i))
                         {
-                            if (SingletonMB<ProgressionManager>.instance.GetAchievementClaimed(achievement, i))
+                            if (ProgressionManager.instance.GetAchievementClaimed(achievement, i))
                             {
                                 numberAchievment++;
                             }
@@ -92,43 +92,43 @@ public class BossSecretStage : BossStage
                 haveToBeUnlocked = true;
                 break;
             case UnlockConditionBossSecret.NUMBER_BOSS_DEFEATED:
-                var bossDefeatedAchivement = SingletonMB<ProgressionManager>.instance.GetAchievement("DefeatBosses");
-                var defeatedBoss = SingletonMB<ProgressionManager>.instance.GetAchievementProgression(bossDefeatedAchivement);
+                var bossDefeatedAchivement = ProgressionManager.instance.GetAchievement("DefeatBosses");
+                var defeatedBoss = ProgressionManager.instance.GetAchievementProgression(bossDefeatedAchivement);
                 var bossDefeatedNumberObj = int.Parse(arg);
                 haveToBeUnlocked = bossDefeatedNumberObj > defeatedBoss;
                 numberToHave = bossDefeatedNumberObj - defeatedBoss;
                 break;
             case UnlockConditionBossSecret.NUMBER_GAME_PLAYED:
-                var playGamesAchievement = SingletonMB<ProgressionManager>.instance.GetAchievement("PlayGames");
-                var gamePlayed = SingletonMB<ProgressionManager>.instance.GetAchievementProgression(playGamesAchievement);
+                var playGamesAchievement = ProgressionManager.instance.GetAchievement("PlayGames");
+                var gamePlayed = ProgressionManager.instance.GetAchievementProgression(playGamesAchievement);
                 var gamePlayNumberObj = int.Parse(arg);
                 haveToBeUnlocked = gamePlayNumberObj > gamePlayed;
                 numberToHave = gamePlayNumberObj - gamePlayed;
                 break;
             case UnlockConditionBossSecret.NUMBER_GUNS_UNLOCKED:
                 var gunUnlockedNumberObj = int.Parse(arg);
-                var gunUnlockedNumber = SingletonMB<SkinManager>.instance.GetAllUnlockedSkinsCount();
+                var gunUnlockedNumber = SkinManager.instance.GetAllUnlockedSkinsCount();
                 haveToBeUnlocked = gunUnlockedNumberObj > gunUnlockedNumber;
                 numberToHave = gunUnlockedNumberObj - gunUnlockedNumber;
                 break;
             case UnlockConditionBossSecret.NUMBER_MISSIONS_DONE:
-                var missionsAchivement = SingletonMB<ProgressionManager>.instance.GetAchievement("CompleteMissions");
-                var mission = SingletonMB<ProgressionManager>.instance.GetAchievementProgression(missionsAchivement);
+                var missionsAchivement = ProgressionManager.instance.GetAchievement("CompleteMissions");
+                var mission = ProgressionManager.instance.GetAchievementProgression(missionsAchivement);
                 var missionsNumberObj = int.Parse(arg);
                 haveToBeUnlocked = missionsNumberObj > mission;
                 numberToHave = missionsNumberObj - mission;
                 break;
             case UnlockConditionBossSecret.NUMBER_ACHIEVEMENTS_DONE:
                 var numberAchievment = 0;
-                for (var achievementIndex = 0; achievementIndex < SingletonMB<ProgressionManager>.instance.Data.Achievements.Length; achievementIndex++)
+                for (var achievementIndex = 0; achievementIndex < ProgressionManager.instance.Data.Achievements.Length; achievementIndex++)
                 {
-                    var achievement = SingletonMB<ProgressionManager>.instance.Data.Achievements[achievementIndex];
-                    var progress = SingletonMB<ProgressionManager>.instance.GetAchievementProgression(achievement);
+                    var achievement = ProgressionManager.instance.Data.Achievements[achievementIndex];
+                    var progress = ProgressionManager.instance.GetAchievementProgression(achievement);
                     for (var i = 0; i < achievement.Levels.Length; i++)
                     {
-                        if (progress >= achievement.Levels[i].Objective || SingletonMB<ProgressionManager>.instance.GetAchievementSkipped(achievement, i))
+                        if (progress >= achievement.Levels[i].Objective || ProgressionManager.instance.GetAchievementSkipped(achievement, i))
                         {
-                            if (SingletonMB<ProgressionManager>.instance.GetAchievementClaimed(achievement, i))
+                            if (ProgressionManager.instance.GetAchievementClaimed(achievement, i))
                             {
                                 numberAchievment++;
                             }
@@ -142,13 +142,13 @@ public class BossSecretStage : BossStage
                 break;
             case UnlockConditionBossSecret.LEVEL:
                 var levelObj = int.Parse(arg);
-                var level = SingletonMB<ProgressionManager>.instance.GetLevel();
+                var level = ProgressionManager.instance.GetLevel();
                 haveToBeUnlocked = levelObj > level;
                 numberToHave = levelObj;
                 break;
             case UnlockConditionBossSecret.HIGHSCORE:
-                var highScoreAchievement = SingletonMB<ProgressionManager>.instance.GetAchievement("Highscore");
-                var highscore = SingletonMB<ProgressionManager>.instance.GetAchievementProgression(highScoreAchievement);
+                var highScoreAchievement = ProgressionManager.instance.GetAchievement("Highscore");
+                var highscore = ProgressionManager.instance.GetAchievementProgression(highScoreAchievement);
                 var highscoreObj = int.Parse(arg);
                 haveToBeUnlocked = highscoreObj > highscore;
                 numberToHave = highscoreObj;
@@ -161,11 +161,11 @@ public class BossSecretStage : BossStage
 
         if (haveToBeUnlocked)
         {
-            SingletonMB<LocalizationManager>.instance.SetStringToText(keyLocaBoss, text, numberToHave);
+            LocalizationManager.instance.SetStringToText(keyLocaBoss, text, numberToHave);
         }
         else
         {
-            SingletonMB<LocalizationManager>.instance.SetStringToText(readyToBeEncounteredLocalizationKey, text);
+            LocalizationManager.instance.SetStringToText(readyToBeEncounteredLocalizationKey, text);
         }
     }
 }

@@ -59,7 +59,7 @@ public class SGBossView : View
     protected override void OnInitialize()
     {
         SpinnyGunMode.onStageChanged += SpinnyGunMode_onStageChanged;
-        GameMode<SpinnyGunMode>.onGameOver += SpinnyGunMode_onGameOver;
+        SpinnyGunMode.onGameOver += SpinnyGunMode_onGameOver;
         MainProcess.onModeChanged += OnModeChanged;
         Target.onHit += Target_onHit;
         ProgressionManager.onPlayerLevelUp += OnPlayerLevelUp;
@@ -102,7 +102,7 @@ public class SGBossView : View
     void OnDestroy()
     {
         SpinnyGunMode.onStageChanged -= SpinnyGunMode_onStageChanged;
-        GameMode<SpinnyGunMode>.onGameOver -= SpinnyGunMode_onGameOver;
+        SpinnyGunMode.onGameOver -= SpinnyGunMode_onGameOver;
         MainProcess.onModeChanged -= OnModeChanged;
         Target.onHit -= Target_onHit;
         ProgressionManager.onPlayerLevelUp -= OnPlayerLevelUp;

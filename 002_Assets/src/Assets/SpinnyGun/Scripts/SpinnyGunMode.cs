@@ -195,7 +195,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
 
 	public static void StaticInitListAvailableTargets()
 	{
-		MainProcess mainProcess = TORDATRA.TelbetorStarterKit.MainProcess.instance;
+		MainProcess mainProcess = MainProcess.instance;
 
 		if (mainProcess != null)
 		{
@@ -259,7 +259,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
 			}
 		}
 
-		int random = UnityEngine.Random.Range(0,targetsPossible.Count);
+		int random = Random.Range(0,targetsPossible.Count);
 		target = targetsPossible[random];
 
 		if(target == null)Debug.LogError("Null target");
@@ -295,7 +295,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
     {
         get
         {
-            return SingletonMB<StatsManager>.instance.currentStage;
+            return StatsManager.instance.currentStage;
         }
     }
 
@@ -408,8 +408,8 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
 		if (_player.equippedGun.pellets > 1 && _currentResolutionCheck == StageEndResolution.WrongTarget)
 			return false;
 
-		int bossBeatenNumber = SingletonMB<StatsManager>.instance.GetBossBeatenNumber();
-		int virtualCurrentLevelTitleId = SingletonMB<StatsManager>.instance.currentLevelsTmp + (SingletonMB<StatsManager>.instance.currentStage - 1) * (bossStageInterval - 1); // bossstage - 1 : because last level of the boss stage is the boss
+		int bossBeatenNumber = StatsManager.instance.GetBossBeatenNumber();
+		int virtualCurrentLevelTitleId = StatsManager.instance.currentLevelsTmp + (StatsManager.instance.currentStage - 1) * (bossStageInterval - 1); // bossstage - 1 : because last level of the boss stage is the boss
 
         return base.ShouldSaveMe() && _currentHitCount < _currentTargetCount && (virtualCurrentLevelTitleId >= _saveMeMinLevels);
 	}
@@ -444,21 +444,21 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
 			
 			if (_isBossStage)
 			{
-                SingletonMB<StatsManager>.instance.currentLevelsTmp = 0;
+                StatsManager.instance.currentLevelsTmp = 0;
                 if (_currentBoss != null)
                 {
-                    SingletonMB<BossManager>.instance.SetBossAsFought(_currentBoss, true);
+                    BossManager.instance.SetBossAsFought(_currentBoss, true);
                     CheckFortuneWheel();
-                    BossManager bossManager = SingletonMB<BossManager>.instance;
-                    if (!bossManager.HasUnlockedAllGuns() && bossManager.ComputeCurrentProgression(SingletonMB<StatsManager>.instance.GetBossBeatenNumber()) >= bossManager.currentBossCountToUnlock)
+                    BossManager bossManager = BossManager.instance;
+                    if (!bossManager.HasUnlockedAllGuns() && bossManager.ComputeCurrentProgression(StatsManager.instance.GetBossBeatenNumber()) >= bossManager.currentBossCountToUnlock)
                         bossManager.UnlockCurrentGun();
                 }
                 else
                     Debug.LogError("No boss but boss stage ?");
 
-                SingletonMB<StatsManager>.instance.AddScore(_bossRewardScore);
+                StatsManager.instance.AddScore(_bossRewardScore);
                 SGAchievements.Increment(SGAchievements.AchievementType.ReachScore, _bossRewardScore);
-                SingletonMB<StatsManager>.instance.currentStage++;
+                StatsManager.instance.currentStage++;
                 _process.StartCoroutine(BossRewardEndCoroutine());
 			}
             
@@ -476,7 +476,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
 		SGBossView bossView = ViewManager.instance.GetView<SGBossView>();
 		while (bossView.isClosing)
 			yield return null;
-		if (onBossRewardEnd != null) onBossRewardEnd(SingletonMB<StatsManager>.instance.currentScore == SingletonMB<StatsManager>.instance.bestScore);
+		if (onBossRewardEnd != null) onBossRewardEnd(StatsManager.instance.currentScore == StatsManager.instance.bestScore);
 	}
 
 
@@ -488,7 +488,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
 		_player.canFire(false);
 		_isCheckingGameOver = true;
 
-		GameOverManager cachedManager = SingletonMB<GameOverManager>.instance;
+		GameOverManager cachedManager = GameOverManager.instance;
 		if (cachedManager.ShouldSaveMe(ShouldSaveMe) == true)
 		{
 			hasBeenSavedWithSaveMe = true;
@@ -503,9 +503,9 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
 
 	IEnumerator DelayedSaveMeTimer(float waitTime)
 	{
-		if (SpinnyGunMode.onBeforeSaveMeTimer != null)
+		if (onBeforeSaveMeTimer != null)
 		{
-			SpinnyGunMode.onBeforeSaveMeTimer(waitTime);
+			onBeforeSaveMeTimer(waitTime);
 		}
 
 		float t = 0.0f;
@@ -515,7 +515,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
 			yield return null;
 		}
 
-		SingletonMB<GameOverManager>.instance.StartSaveMeTimer(Save, End);
+		GameOverManager.instance.StartSaveMeTimer(Save, End);
 		OnSaveMePrompted();
 	}
 	
@@ -548,17 +548,17 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
 				if (onExitFieverMode != null) onExitFieverMode(_streakCount);
 				_isInFeverMode = false;
 				_streakCount = 0;
-				SingletonMB<ProgressionManager>.instance.ResetMissionIfObjectiveNotReached("ReachShotstreak");
+				ProgressionManager.instance.ResetMissionIfObjectiveNotReached("ReachShotstreak");
 			}
 			else if (!_streakshotInvulnerability)
 			{
 				if (onExitFieverMode != null) onExitFieverMode(_streakCount);
 				_isInFeverMode = false;
 				_streakCount = 0;
-				SingletonMB<ProgressionManager>.instance.ResetMissionIfObjectiveNotReached("ReachShotstreak");
+				ProgressionManager.instance.ResetMissionIfObjectiveNotReached("ReachShotstreak");
 			}
 
-            SingletonMB<ProgressionManager>.instance.ResetMissionIfObjectiveNotReached("FinishStagesInARowWithoutMissingAShot");
+            ProgressionManager.instance.ResetMissionIfObjectiveNotReached("FinishStagesInARowWithoutMissingAShot");
 
             Vibration.Haptic(Haptic.FeedbackMode.VERY_SIMPLE, false);
             currentMissableBullets--;
@@ -566,7 +566,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
 				if (onExitFieverMode != null) onExitFieverMode(_streakCount);
 				_isInFeverMode = false;
 				_streakCount = 0;
-                SingletonMB<ProgressionManager>.instance.ResetMissionIfObjectiveNotReached("ReachShotstreak");
+                ProgressionManager.instance.ResetMissionIfObjectiveNotReached("ReachShotstreak");
                 if (_player.ammo == 0)
                 {
                     ResolveStageEnd(StageEndResolution.NoAmmo);
@@ -591,7 +591,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
                     _streakshotInvulnerabilityTimer = _streakshotInvulnerabilityDuration;
                 }
 			}
-            SingletonMB<ProgressionManager>.instance.SetAchievementProgression("ReachShotstreak", _streakCount);
+            ProgressionManager.instance.SetAchievementProgression("ReachShotstreak", _streakCount);
             if (_streakCount == 2)
 		    {
             	SGAchievements.Increment(SGAchievements.AchievementType.DoShotstreak, 1);
@@ -605,11 +605,11 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
 
             int addscore = (_streakCount > _maxShotstreakScoreReward) ? _maxShotstreakScoreReward : _streakCount;
 
-            SingletonMB<StatsManager>.instance.AddScore(addscore);
+            StatsManager.instance.AddScore(addscore);
             SGAchievements.Increment(SGAchievements.AchievementType.ReachScore, addscore);
             SGAchievements.Increment(SGAchievements.AchievementType.ReachShotstreak, 1);
             if (_streakCount > 1 && !_isBossStage) {
-				SingletonMB<StatsManager>.instance.AddCurrency(1,true);
+				StatsManager.instance.AddCurrency(1,true);
 		    	SGAchievements.Increment(SGAchievements.AchievementType.Coins, 1);
 		    }
 
@@ -618,10 +618,10 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
 			}
 			else if (target.hp == 0)
 			{
-				SingletonMB<StatsManager>.instance.AddCurrency(_bossReward, true);
+				StatsManager.instance.AddCurrency(_bossReward, true);
 		    	SGAchievements.Increment(SGAchievements.AchievementType.Coins, _bossReward);
 		    	SGAchievements.Increment(SGAchievements.AchievementType.Bosses, 1);
-				SingletonMB<StatsManager>.instance.AddBossBeaten();
+				StatsManager.instance.AddBossBeaten();
 				
 			}
 
@@ -646,9 +646,9 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
 
 		if(isInstantReplay){
 			_player.transform.localRotation = Quaternion.Euler(new Vector3(0,0,90));
-			TORDATRA.TelbetorStarterKit.MainProcess.instance.SetMode(1);
+			MainProcess.instance.SetMode(1);
 		}else{
-			TORDATRA.TelbetorStarterKit.MainProcess.instance.SetMode(0);
+			MainProcess.instance.SetMode(0);
 		}
 	}
 
@@ -656,7 +656,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
 		this.isPlaying = true;
         _streakCount = 0;
         
-        SingletonMB<StatsManager>.instance.currentStage = 1;
+        StatsManager.instance.currentStage = 1;
 		if (onPlayInitialization != null) onPlayInitialization();
 
 		_miniStageCount = _stagePoolIndex = _bossPoolIndex = 0;
@@ -673,7 +673,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
 		SetNextStage(true);
         InitialMissionProgression();
 
-        SingletonMB<AdsManager>.instance.ResetTimerInterstitial(true);
+        AdsManager.instance.ResetTimerInterstitial(true);
 
         isFortuneWheelAvailable = false;
     }
@@ -689,7 +689,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
     void SetNextStage(bool firstStage){
         if(firstStage){
             superSecretBossPoolsAvailable = _superSecretBossPools.ToList();
-            SingletonMB<StatsManager>.instance.currentLevelsTmp = 0;
+            StatsManager.instance.currentLevelsTmp = 0;
         }
 
 		if(_bossPhaseCoroutine != null)
@@ -725,31 +725,31 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
             }
             else
             {
-                SGSkinData equippedSkin = SingletonMB<SkinManager>.instance.GetSelectedSkin("Gun") as SGSkinData;
+                SGSkinData equippedSkin = SkinManager.instance.GetSelectedSkin("Gun") as SGSkinData;
                 
                 bool isOneStageOk = false;
                 List<BossSecretStage> potentialBosses = new List<BossSecretStage>();
                 foreach (BossSecretStage bossToMeet in superSecretBossPoolsAvailable) {
-                    if (!SingletonMB<BossManager>.instance.GetIfBossHasBeenBeaten(bossToMeet.id) && bossToMeet.IsThisBossMeetable(equippedSkin)) {
+                    if (!BossManager.instance.GetIfBossHasBeenBeaten(bossToMeet.id) && bossToMeet.IsThisBossMeetable(equippedSkin)) {
                         potentialBosses.Add(bossToMeet);                          
                         isOneStageOk = true;
                     }
                 }
                 //Is it the first time we discover a boss : We select it
-                if (isOneStageOk && _probabilityPercentFirstDiscoverSecretBoss > UnityEngine.Random.Range(0.0f, 100.0f))
+                if (isOneStageOk && _probabilityPercentFirstDiscoverSecretBoss > Random.Range(0.0f, 100.0f))
                 {  
                     isOverrideStage = true;
-                    int intRand = UnityEngine.Random.Range(0, potentialBosses.Count);
+                    int intRand = Random.Range(0, potentialBosses.Count);
                     currentStage = potentialBosses[intRand];
 				    superSecretBossPoolsAvailable.Remove(potentialBosses[intRand]);  
                 } 
                 //Or Is It the second time (random to select a super secret boss)
-                if (!isOverrideStage && _probabilityPercentSecretBoss > UnityEngine.Random.Range(0.0f, 100.0f))
+                if (!isOverrideStage && _probabilityPercentSecretBoss > Random.Range(0.0f, 100.0f))
                 {
                     List<BossSecretStage> potentialBossesOverriding = new List<BossSecretStage>();
                     foreach (BossSecretStage bossToMeet in superSecretBossPoolsAvailable)
                     {            
-                        if (SingletonMB<BossManager>.instance.GetIfBossHasBeenBeaten(bossToMeet.id) || bossToMeet.IsThisBossMeetable(equippedSkin))
+                        if (BossManager.instance.GetIfBossHasBeenBeaten(bossToMeet.id) || bossToMeet.IsThisBossMeetable(equippedSkin))
                         {                                                    
                             potentialBossesOverriding.Add(bossToMeet); 
                         }
@@ -757,7 +757,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
                     if(potentialBossesOverriding.Count > 0)
                     {
                         isOverrideStage = true;
-                        int intRand = UnityEngine.Random.Range(0, potentialBossesOverriding.Count);
+                        int intRand = Random.Range(0, potentialBossesOverriding.Count);
                         currentStage = potentialBossesOverriding[intRand];
 				        superSecretBossPoolsAvailable.Remove(potentialBossesOverriding[intRand]); 
                     }
@@ -772,15 +772,15 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
 
 		}else{
 
-            int bossBeatenNumber = SingletonMB<StatsManager>.instance.GetBossBeatenNumber();
-            int virtualCurrentLevelTitleId = SingletonMB<StatsManager>.instance.currentLevelsTmp + bossBeatenNumber * (bossStageInterval - 1); // bossstage - 1 : because last level of the boss stage is the boss
+            int bossBeatenNumber = StatsManager.instance.GetBossBeatenNumber();
+            int virtualCurrentLevelTitleId = StatsManager.instance.currentLevelsTmp + bossBeatenNumber * (bossStageInterval - 1); // bossstage - 1 : because last level of the boss stage is the boss
             bool isInFirstGamesLevelsPools = virtualCurrentLevelTitleId < _firstGamesLevelsPools.Count;
 
             int virtualCurrentLevelTitleIdPostTuto = -1;
             bool isInFirstGamesPostTutoLevelsPools = false;
             if (!isInFirstGamesLevelsPools)
             {
-                virtualCurrentLevelTitleIdPostTuto = SingletonMB<StatsManager>.instance.currentLevelsTmp + (SingletonMB<StatsManager>.instance.currentStage - 1) * (bossStageInterval - 1); // bossstage - 1 : because last level of the boss stage is the boss
+                virtualCurrentLevelTitleIdPostTuto = StatsManager.instance.currentLevelsTmp + (StatsManager.instance.currentStage - 1) * (bossStageInterval - 1); // bossstage - 1 : because last level of the boss stage is the boss
                 isInFirstGamesPostTutoLevelsPools = virtualCurrentLevelTitleIdPostTuto < _firstGamesPostTutoLevelsPools.Count;
             }            
             if (isInFirstGamesLevelsPools) //the tutorial levels
@@ -795,11 +795,11 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
             {
                 usableStagePool = _stagePools;
             }
-            SingletonMB<StatsManager>.instance.currentLevelsTmp++;
+            StatsManager.instance.currentLevelsTmp++;
         }
 
 		if(!isOverrideStage){
-			StagePool stagePool = GetPoolFromProba(usableStagePool,SingletonMB<StatsManager>.instance.currentStage - 1);
+			StagePool stagePool = GetPoolFromProba(usableStagePool,StatsManager.instance.currentStage - 1);
 			stagePool.SetStagesAvailable();
 			int limiter = 0;
 
@@ -811,7 +811,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
 			{
 				while (currentStage == null)
 				{
-					int rand = UnityEngine.Random.Range(0, stagePool.GetAvailableStages().Count);
+					int rand = Random.Range(0, stagePool.GetAvailableStages().Count);
 
 					Stage candidate = stagePool.GetAvailableStages()[rand];
 					if (_isBossStage)
@@ -920,7 +920,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
 						c += d.proba[d.proba.Count - 1];
 				}
 			}
-			float p = UnityEngine.Random.Range(0f, c);
+			float p = Random.Range(0f, c);
 
 			foreach (StagePool d in pools)
 			{
@@ -1039,7 +1039,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
         }
         spawnedTargets.Clear();
         SetPlayedGunsPref();
-        SingletonMB<ProgressionManager>.instance.GameEnded();
+        ProgressionManager.instance.GameEnded();
 		isPlaying = false;
         _player.canFire(true);
 		
@@ -1129,15 +1129,15 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
 
     private void InitialMissionProgression()
     {
-        SingletonMB<ProgressionManager>.instance.GameStarted();
+        ProgressionManager.instance.GameStarted();
 		SGAchievements.Increment(SGAchievements.AchievementType.Games, 1);
-        SingletonMB<ProgressionManager>.instance.ResetMissionIfObjectiveNotReached("FinishStagesInARowWithoutMissingAShot");
-        SingletonMB<ProgressionManager>.instance.ResetMissionIfObjectiveNotReached("ReachShotstreak");
+        ProgressionManager.instance.ResetMissionIfObjectiveNotReached("FinishStagesInARowWithoutMissingAShot");
+        ProgressionManager.instance.ResetMissionIfObjectiveNotReached("ReachShotstreak");
 
 
-        if (SingletonMB<ProgressionManager>.instance.IsDailyMission("PlayWithDifferentGuns"))
+        if (ProgressionManager.instance.IsDailyMission("PlayWithDifferentGuns"))
         {
-            string currentGunId = (SingletonMB<SkinManager>.instance.GetSelectedSkin("Gun") as SGSkinData).id;
+            string currentGunId = (SkinManager.instance.GetSelectedSkin("Gun") as SGSkinData).id;
 
             if (_mission_playedWithGuns.IndexOf(currentGunId) < 0)
             {
@@ -1162,7 +1162,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
 
     private void GetPlayedGunsPref()
     {
-        if (SingletonMB<ProgressionManager>.instance.IsDailyMission("PlayWithDifferentGuns"))
+        if (ProgressionManager.instance.IsDailyMission("PlayWithDifferentGuns"))
         {
             string result = PlayerPrefs.GetString(_mission_playedGunsKey, string.Empty);
             string[] splits = result.Split('|');

@@ -192,7 +192,7 @@ public class Bullet : PoolableItem
 
         if(collider.GetComponent<BulletCollider>() != null)
         {
-            SingletonMB<SoundManager>.instance.PlaySfx("bounce");
+            SoundManager.instance.PlaySfx("bounce");
             Bounce(collider.transform, 2, true);
         }
         else if (onCollision != null)
@@ -394,12 +394,12 @@ public class Bullet : PoolableItem
         {
             if (_impactSound != null)
             {
-                SingletonMB<SoundManager>.instance.PlaySfx(_impactSound, true, 1f, false, true);
+                SoundManager.instance.PlaySfx(_impactSound, true, 1f, false, true);
             }
         }
         else if (_isNotBossImpactSound != null)
         {
-            SingletonMB<SoundManager>.instance.PlaySfx(_isNotBossImpactSound, true, 1f, false, true);
+            SoundManager.instance.PlaySfx(_isNotBossImpactSound, true, 1f, false, true);
         }
     }
 

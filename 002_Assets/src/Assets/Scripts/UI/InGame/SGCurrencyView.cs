@@ -45,8 +45,8 @@ public sealed class SGCurrencyView : View
 		SpinnyGunMode.onStreak += SpinnyGunMode_onStreak;
 		SpinnyGunMode.onStageChanged += OnStageChanged;
 
-		GameMode<SpinnyGunMode>.onGameOver += OnGameOver;
-		GameMode<SpinnyGunMode>.onPlay += OnPlay;
+		SpinnyGunMode.onGameOver += OnGameOver;
+		SpinnyGunMode.onPlay += OnPlay;
 		SpinnyGunMode.onBossRewardEnd += OnGameOver;
 
 		ProgressionManager.onGlobalMissionClaimed += MissionPage_onClaimGlobalReward;
@@ -72,8 +72,8 @@ public sealed class SGCurrencyView : View
 		SpinnyGunMode.onStreak -= SpinnyGunMode_onStreak;
 		SpinnyGunMode.onStageChanged -= OnStageChanged;
 
-		GameMode<SpinnyGunMode>.onGameOver -= OnGameOver;
-		GameMode<SpinnyGunMode>.onPlay -= OnPlay;
+		SpinnyGunMode.onGameOver -= OnGameOver;
+		SpinnyGunMode.onPlay -= OnPlay;
 		SpinnyGunMode.onBossRewardEnd -= OnGameOver;
 
 		ProgressionManager.onGlobalMissionClaimed -= MissionPage_onClaimGlobalReward;
@@ -240,7 +240,7 @@ public sealed class SGCurrencyView : View
 			yield return null;
 		}
 
-		duration = coin.anchoredPosition.magnitude / (_coinMoveSpeed * 1.0f);
+		duration = coin.anchoredPosition.magnitude / _coinMoveSpeed;
 		Vector2 src = coin.anchoredPosition;
 		Vector2 dst = Vector2.zero;
 		for (float t = 0.0f; t <= duration && gameObject.activeInHierarchy; t += Time.deltaTime)

@@ -27,8 +27,8 @@ public sealed class SGXpView : View
         ProgressionManager.onXPSkinUnlocked += OnXPSkinUnlocked;
         SGAchievementsPage.onClaim += OnAchievementsClaimed;
         ProgressionManager.onGlobalMissionClaimed += OnGlobalMissionClaimed;
-        GameMode<SpinnyGunMode>.onGameOver += OnGameOver;
-        GameMode<SpinnyGunMode>.onPlay += OnPlay;
+        SpinnyGunMode.onGameOver += OnGameOver;
+        SpinnyGunMode.onPlay += OnPlay;
         SpinnyGunMode.onBossRewardEnd += OnGameOver;
         _button.onClick.AddListener(ShowLevelRecapPopup);            
     }
@@ -55,8 +55,8 @@ public sealed class SGXpView : View
         ProgressionManager.onXPSkinUnlocked -= OnXPSkinUnlocked;
         SGAchievementsPage.onClaim -= OnAchievementsClaimed;
         ProgressionManager.onGlobalMissionClaimed -= OnGlobalMissionClaimed;
-        GameMode<SpinnyGunMode>.onGameOver -= OnGameOver;
-        GameMode<SpinnyGunMode>.onPlay -= OnPlay;
+        SpinnyGunMode.onGameOver -= OnGameOver;
+        SpinnyGunMode.onPlay -= OnPlay;
         SpinnyGunMode.onBossRewardEnd -= OnGameOver;
     }
 

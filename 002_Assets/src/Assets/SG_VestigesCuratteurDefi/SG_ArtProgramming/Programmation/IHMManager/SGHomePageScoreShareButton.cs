@@ -70,10 +70,10 @@ public class SGHomePageScoreShareButton : ScoreShareButton
 
         var animationParameters = new UIAnimationsManager.AnimationParameters(_currencyReward, _initialPosition, _destination, _prefabToSpawn);
 
-        SingletonMB<UIAnimationsManager>.instance.SpawnAndMove(animationParameters, false);
+        UIAnimationsManager.instance.SpawnAndMove(animationParameters, false);
 
         yield return new WaitForSeconds(0.4f);
 
-        SingletonMB<StatsManager>.instance.AddCurrency(_currencyReward, false);
+        StatsManager.instance.AddCurrency(_currencyReward, false);
     }
 }

@@ -15,16 +15,16 @@ public class SGRewardedVideoButton : RewardedVideoButton
 
     protected override void Callback()
     {
-        SingletonMB<AdsManager>.instance.ShowCurrencyRewardedVideo(RewardedVideoCallback);
+        AdsManager.instance.ShowCurrencyRewardedVideo(RewardedVideoCallback);
     }
 
     private void RewardedVideoCallback(bool result)
     {
         if (result)
         {
-            var animationParameters = new UIAnimationsManager.AnimationParameters(SingletonMB<AdsManager>.instance.rewardedVideoCurrency, initialPosition, destination, prefabToSpawn);
+            var animationParameters = new UIAnimationsManager.AnimationParameters(AdsManager.instance.rewardedVideoCurrency, initialPosition, destination, prefabToSpawn);
 
-            SingletonMB<UIAnimationsManager>.instance.SpawnAndMove(animationParameters, false);
+            UIAnimationsManager.instance.SpawnAndMove(animationParameters, false);
         }
     }
 }

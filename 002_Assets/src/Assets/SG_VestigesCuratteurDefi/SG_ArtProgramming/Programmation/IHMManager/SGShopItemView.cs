@@ -50,16 +50,16 @@ public class SGShopItemView : MonoBehaviour
 
         if (data.type == ShopItemType.RewardedVideo)
         {
-            SingletonMB<LocalizationManager>.instance.SetStringToText(_freeLocalizationKey, thisItemPriceText);
+            LocalizationManager.instance.SetStringToText(_freeLocalizationKey, thisItemPriceText);
             thisItemImage.sprite = data.spriteOverride;
-            thisItemContent.text = SingletonMB<AdsManager>.instance.rewardedVideoCurrency.ToString();
+            thisItemContent.text = AdsManager.instance.rewardedVideoCurrency.ToString();
         }
         else
         {
-            var item = SingletonMB<ShopManager>.instance.GetItem(data.shopItemId);
+            var item = ShopManager.instance.GetItem(data.shopItemId);
             thisItemImage.sprite = item.sprite;
 
-            SingletonMB<LocalizationManager>.instance.SetStringUnTranslated(item.GetPriceString(), thisItemPriceText);
+            LocalizationManager.instance.SetStringUnTranslated(item.GetPriceString(), thisItemPriceText);
 
             if (data.type == ShopItemType.Currency)
             {

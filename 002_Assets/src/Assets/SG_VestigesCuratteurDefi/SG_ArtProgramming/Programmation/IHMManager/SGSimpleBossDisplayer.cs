@@ -132,7 +132,7 @@ namespace TORDATRA.TelbetorStarterKit
 
             if (_bossName != null)
             {
-                SingletonMB<LocalizationManager>.instance.SetStringToText(bossStage.bossNameKey, _bossName);
+                LocalizationManager.instance.SetStringToText(bossStage.bossNameKey, _bossName);
             }
 
             if(bossStage.bossSprite == null || bossStage.bossHp == 0)
@@ -260,8 +260,8 @@ namespace TORDATRA.TelbetorStarterKit
 
                     if(_bossMask != null)
                     {
-                        var bossRarity = SingletonMB<BossManager>.instance.GetRarityFromDifficulty(_thisbossData.bossdifficulty);
-                        var maskRarityColor = SingletonMB<RarityManager>.instance.GetRarityColor(bossRarity);
+                        var bossRarity = BossManager.instance.GetRarityFromDifficulty(_thisbossData.bossdifficulty);
+                        var maskRarityColor = RarityManager.instance.GetRarityColor(bossRarity);
 
                         _bossMask.color = new Color(maskRarityColor.r, maskRarityColor.g, maskRarityColor.b, _bossMask.color.a);
                     }
@@ -301,9 +301,9 @@ namespace TORDATRA.TelbetorStarterKit
             }                
             if (_unlockSecretBossText != null)
             {
-                if (SingletonMB<BossManager>.instance.GetBossRarity(boss.stageBoss.id) == SkinRarity.Legendary && !boss.hasBeenBeaten)
+                if (BossManager.instance.GetBossRarity(boss.stageBoss.id) == SkinRarity.Legendary && !boss.hasBeenBeaten)
                 {
-                    var bossSecretStage = SingletonMB<BossManager>.instance.GetBossSecretStageFromBoss(boss.stageBoss.id);
+                    var bossSecretStage = BossManager.instance.GetBossSecretStageFromBoss(boss.stageBoss.id);
                     if (bossSecretStage == null)
                     {
                         Debug.LogError("Boss secret but not secret ? " + boss.stageBoss.bossNameKey);

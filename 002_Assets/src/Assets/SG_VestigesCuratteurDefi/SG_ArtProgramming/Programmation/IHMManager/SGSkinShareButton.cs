@@ -17,24 +17,24 @@ public class SGSkinShareButton : ShareButton
             switch(skinData.Rarity)
             {
                 case SkinRarity.Common:
-                    displayName = SingletonMB<LocalizationManager>.instance.HardGetLocalizedString((int)LocalizationKey._1016_RARITY_SKIN_COMMON);
+                    displayName = LocalizationManager.instance.HardGetLocalizedString((int)LocalizationKey._1016_RARITY_SKIN_COMMON);
                     break;
                 case SkinRarity.Rare:
-                    displayName = SingletonMB<LocalizationManager>.instance.HardGetLocalizedString((int)LocalizationKey._1017_RARITY_SKIN_RARE);
+                    displayName = LocalizationManager.instance.HardGetLocalizedString((int)LocalizationKey._1017_RARITY_SKIN_RARE);
                     break;
                 case SkinRarity.Legendary:
-                    displayName = SingletonMB<LocalizationManager>.instance.HardGetLocalizedString((int)LocalizationKey._1018_RARITY_SKIN_LEGENDARY);
+                    displayName = LocalizationManager.instance.HardGetLocalizedString((int)LocalizationKey._1018_RARITY_SKIN_LEGENDARY);
                     break;
                 default:
-                    displayName = SingletonMB<LocalizationManager>.instance.HardGetLocalizedString((int)LocalizationKey._1015_RARITY_SKIN_DEFAULT);
+                    displayName = LocalizationManager.instance.HardGetLocalizedString((int)LocalizationKey._1015_RARITY_SKIN_DEFAULT);
                     break;
             }
 
-            skinName = SingletonMB<LocalizationManager>.instance.HardGetLocalizedString(skinData.displayNameKey);
+            skinName = LocalizationManager.instance.HardGetLocalizedString(skinData.displayNameKey);
         }
 
-        var viral = SingletonMB<ViralityManager>.instance;
-        var text = string.Format(SingletonMB<LocalizationManager>.instance.HardGetLocalizedString(_shareLocalizationKey), displayName, skinName, viral.nonWsTitle, viral.storeUrl);
+        var viral = ViralityManager.instance;
+        var text = string.Format(LocalizationManager.instance.HardGetLocalizedString(_shareLocalizationKey), displayName, skinName, viral.nonWsTitle, viral.storeUrl);
         return text;
     }
 

@@ -9,8 +9,8 @@ namespace TORDATRA.TelbetorStarterKit
 	{
 		protected override string GetText()
 		{
-			var viral = SingletonMB<ViralityManager>.instance;
-			return string.Format(SingletonMB<LocalizationManager>.instance.HardGetLocalizedString(_shareLocalizationKey), SingletonMB<StatsManager>.instance.bestScore, viral.nonWsTitle, viral.storeUrl);
+			var viral = ViralityManager.instance;
+			return string.Format(LocalizationManager.instance.HardGetLocalizedString(_shareLocalizationKey), StatsManager.instance.bestScore, viral.nonWsTitle, viral.storeUrl);
 		}
 	}
 }

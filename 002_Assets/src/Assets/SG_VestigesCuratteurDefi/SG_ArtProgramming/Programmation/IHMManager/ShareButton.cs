@@ -19,13 +19,13 @@ namespace TORDATRA.TelbetorStarterKit
 
 		protected virtual string GetText()
 		{
-			var viral = SingletonMB<ViralityManager>.instance;
-			return string.Format(SingletonMB<LocalizationManager>.instance.HardGetLocalizedString(_shareLocalizationKey), viral.nonWsTitle, viral.storeUrl);
+			var viral = ViralityManager.instance;
+			return string.Format(LocalizationManager.instance.HardGetLocalizedString(_shareLocalizationKey), viral.nonWsTitle, viral.storeUrl);
 		}
 
 		private void OnShareButtonClicked()
 		{
-			SingletonMB<ViralityManager>.instance.Share(GetText());
+			ViralityManager.instance.Share(GetText());
 		}
 	}
 }

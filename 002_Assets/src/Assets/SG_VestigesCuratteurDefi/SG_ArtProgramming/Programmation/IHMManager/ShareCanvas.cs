@@ -22,7 +22,7 @@ namespace CaldeLin
 
         private void SayCheese()
         {
-            _scoreDisplay.text = SingletonMB<StatsManager>.instance.currentScore.ToString();
+            _scoreDisplay.text = StatsManager.instance.currentScore.ToString();
 
             StartCoroutine(DelayedScreenshot());
         }
@@ -31,7 +31,7 @@ namespace CaldeLin
         {
             yield return new WaitForSecondsRealtime(_screenshotDelay);
 
-            SingletonMB<ViralityManager>.instance.CaptureScreenshot();
+            ViralityManager.instance.CaptureScreenshot();
         }
     }
 }

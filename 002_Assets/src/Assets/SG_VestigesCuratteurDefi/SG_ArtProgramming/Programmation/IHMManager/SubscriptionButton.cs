@@ -20,7 +20,7 @@ public class SubscriptionButton : ButtonController
 
     private void SubscriptionButtonCallback()
     {
-        var item = SingletonMB<ShopManager>.instance.GetItem(subscriptionShopItemId);
+        var item = ShopManager.instance.GetItem(subscriptionShopItemId);
 
         item.Buy(SuccessfullSubscriptionCallback, true);
     }

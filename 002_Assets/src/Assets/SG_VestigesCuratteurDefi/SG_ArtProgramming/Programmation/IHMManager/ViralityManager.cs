@@ -69,13 +69,13 @@ namespace TORDATRA.TelbetorStarterKit
 
 			new NativeShare()
 				.AddFile(Path.Combine(Application.persistentDataPath, SCREENSHOT_FILE_NAME))
-				.SetText(GetScoreText(SingletonMB<StatsManager>.instance.currentScore))
+				.SetText(GetScoreText(StatsManager.instance.currentScore))
 				.Share();
 		}
 
 		private string GetScoreText(int score)
 		{
-			return string.Format(SingletonMB<LocalizationManager>.instance.HardGetLocalizedString(_scoreShareLocalizationKey), score, _nonWsTitle, _storeUrl);
+			return string.Format(LocalizationManager.instance.HardGetLocalizedString(_scoreShareLocalizationKey), score, _nonWsTitle, _storeUrl);
 		}
 
 		#endregion

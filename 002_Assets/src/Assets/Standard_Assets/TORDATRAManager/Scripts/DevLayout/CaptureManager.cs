@@ -59,7 +59,7 @@ namespace TORDATRA.TelbetorStarterKit
         public void AddStage()
         {
             var stagesToAdd = 3;
-            SingletonMB<StatsManager>.instance.currentStage += stagesToAdd;
+            StatsManager.instance.currentStage += stagesToAdd;
             var inGameView = GameObject.FindObjectOfType<SpinnyGun.SGInGameView>();
             if (inGameView != null)
             {
@@ -70,13 +70,13 @@ namespace TORDATRA.TelbetorStarterKit
         public void AddHighscore()
         {
             var pointsToAdd = 17;
-            SingletonMB<StatsManager>.instance.SetScore(SingletonMB<StatsManager>.instance.bestScore + pointsToAdd);
+            StatsManager.instance.SetScore(StatsManager.instance.bestScore + pointsToAdd);
         }
 
         public void AddCash()
         {
             var amount = 478;
-            SingletonMB<StatsManager>.instance.AddCurrency(amount, false);
+            StatsManager.instance.AddCurrency(amount, false);
         }
 
         public void TakeScreenShotAfterXSecondsShoot(float seconds)

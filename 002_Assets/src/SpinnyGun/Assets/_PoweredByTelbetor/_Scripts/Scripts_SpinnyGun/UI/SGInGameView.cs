@@ -71,8 +71,8 @@ namespace SpinnyGun
 
         protected override void OnInitialize()
         {
-            GameMode<SpinnyGunMode>.onPlay += CheckOpen;
-            GameMode<SpinnyGunMode>.onGameOver += SpinnyGunMode_onGameOver;
+            SpinnyGunMode.onPlay += CheckOpen;
+            SpinnyGunMode.onGameOver += SpinnyGunMode_onGameOver;
             SpinnyGunMode.onStreak += SpinnyGunMode_onStreak;
             SpinnyGunMode.onEnterFieverMode += SpinnyGunMode_onEnterFever;
             SpinnyGunMode.onExitFieverMode += SpinnyGunMode_onExitFever;
@@ -98,8 +98,8 @@ namespace SpinnyGun
 
         private void OnDestroy()
         {
-            GameMode<SpinnyGunMode>.onPlay -= CheckOpen;
-            GameMode<SpinnyGunMode>.onGameOver -= SpinnyGunMode_onGameOver;
+            SpinnyGunMode.onPlay -= CheckOpen;
+            SpinnyGunMode.onGameOver -= SpinnyGunMode_onGameOver;
             SpinnyGunMode.onStreak -= SpinnyGunMode_onStreak;
             SpinnyGunMode.onEnterFieverMode -= SpinnyGunMode_onEnterFever;
             SpinnyGunMode.onExitFieverMode -= SpinnyGunMode_onExitFever;
@@ -224,7 +224,7 @@ namespace SpinnyGun
 
         private void PlaceNotif(RectTransform rectTransform, Vector3 position)
         {
-            rectTransform.anchoredPosition = (Vector2)(position * _worldToCanvas);
+            rectTransform.anchoredPosition = position * _worldToCanvas;
             _viewController.StartCoroutine(MoveScoreAdd(rectTransform.GetComponent<CanvasGroup>()));
         }
 
