@@ -62,8 +62,8 @@ public class SGSkinPopup : Popup
 
         Canvas.ForceUpdateCanvases();
 
-        LocalizationManager.instance.SetStringToText((LocalizationKey)1028, _titleTextUI);
-        LocalizationManager.instance.SetStringToText((LocalizationKey)1029, _mainBtnText);
+        LocalizationManager.instance.SetStringToText(LocalizationKey._1028_NEW_GUN_TITLE, _titleTextUI);
+        LocalizationManager.instance.SetStringToText(LocalizationKey._1029_NEW_GUN_BUTTON, _mainBtnText);
 
         _image.transform.parent.gameObject.SetActive(true);
         _image.color = new Color(1f, 1f, 1f, 1f);

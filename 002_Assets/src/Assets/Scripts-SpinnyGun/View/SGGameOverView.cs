@@ -147,7 +147,7 @@ namespace SpinnyGun
 
         private void MainProcess_onStateChanged(Mode newState, Mode previousState)
         {
-            if (newState.id != 1)
+            if (newState.id != (int)CoreMode.Gameplay)
             {
                 Close();
             }

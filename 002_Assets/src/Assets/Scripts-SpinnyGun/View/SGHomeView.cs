@@ -25,7 +25,7 @@ namespace SpinnyGun
 
         private void MainProcess_onStateChanged(Mode newState, Mode previousState)
         {
-            if (newState.id == 0)
+            if (newState.id == (int)CoreMode.Home)
             {
                 Open();
             }

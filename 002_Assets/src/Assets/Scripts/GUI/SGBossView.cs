@@ -75,7 +75,7 @@ public class SGBossView : View
 
     public void OnButtonNewStageClicked()
     {
-        MainProcess.instance.SetMode(1);
+        MainProcess.instance.SetMode((int)CoreMode.Gameplay);
         hackFlagNoPauseInterstitial = false;
         _camera.enabled = true;
         _gunCamera.enabled = true;
@@ -85,7 +85,7 @@ public class SGBossView : View
 
     void OnModeChanged(Mode newMode, Mode previousMode)
     {
-        if (isOpen && newMode.id != 1 && previousMode.id == 1)
+        if (isOpen && newMode.id != (int)CoreMode.Gameplay && previousMode.id == (int)CoreMode.Gameplay)
             CloseThis();
     }
 

@@ -646,9 +646,9 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
 
 		if(isInstantReplay){
 			_player.transform.localRotation = Quaternion.Euler(new Vector3(0,0,90));
-			MainProcess.instance.SetMode(1);
+			MainProcess.instance.SetMode((int)CoreMode.Gameplay);
 		}else{
-			MainProcess.instance.SetMode(0);
+			MainProcess.instance.SetMode((int)CoreMode.Home);
 		}
 	}
 
