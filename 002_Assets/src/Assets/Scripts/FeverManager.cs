@@ -81,8 +81,7 @@ public class FeverManager: SingletonMB<FeverManager>
 	
 	public float GetTimeSinceLastStreakIncreased()
 	{
-		float output =  (Time.time - lastTimeStreak) / timeStreak;
-		return output;
+		return (Time.time - lastTimeStreak) / timeStreak;
 	}
 
 	void OnPause() {

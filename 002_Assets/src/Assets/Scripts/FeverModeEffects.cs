@@ -224,8 +224,7 @@ public class FeverModeEffects : MonoBehaviour
 
         alphaBackground = Mathf.Lerp(0, 0.5f, (feverLevel - (_spinnyGunMode.fieverModeEnterCap - 1)) / (5));
         
-        float alphaLifeTimeSparks = Mathf.Lerp(0.2f, 0.4f, Mathf.Clamp01((feverLevel - (_spinnyGunMode.fieverModeEnterCap - 1)) / (4)) * 2);
-        lifeTimeSparks = alphaLifeTimeSparks;
+        lifeTimeSparks = Mathf.Lerp(0.2f, 0.4f, Mathf.Clamp01((feverLevel - (_spinnyGunMode.fieverModeEnterCap - 1)) / (4)) * 2);
         
         if (_cameraBackground == null)
         {
@@ -239,8 +238,7 @@ public class FeverModeEffects : MonoBehaviour
             _originalRailColor = _track.color;
         }
         
-        float alphaTrack = Mathf.Lerp(0, 1, Mathf.Clamp01((feverLevel - (_spinnyGunMode.fieverModeEnterCap - 1)) / (4)) * 2);
-        this.alphaTrack = alphaTrack;
+        alphaTrack = Mathf.Lerp(0, 1, Mathf.Clamp01((feverLevel - (_spinnyGunMode.fieverModeEnterCap - 1)) / (4)) * 2);
         ApplyFever();
     }
 

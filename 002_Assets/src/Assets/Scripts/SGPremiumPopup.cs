@@ -43,7 +43,6 @@ public class SGPremiumPopup : Popup
 
     public void FormatTexts()
     {
-        var shopItem = SGVipItem.subscriptionID;
         _mainButtonTextContainer.text = string.Format(_mainButtonTextContainer.GetLocalizedString(), _shopItem.GetPriceString());
         _privacyTermTextContainer.text = string.Format(_privacyTermTextContainer.GetLocalizedString(), _shopItem.GetPriceString(), _subscriptionReward.amount);
         __fourthBulletPointTextContainer.text = string.Format("+{0}", _subscriptionReward.amount);

@@ -209,7 +209,6 @@ public class SGPremiumSkinTestPopup : Popup {
 
     private void UpdateVideoCount(SGPremiumGunItem gunItem)
     {
-        var video = gunItem.GetCurrentVideoProgression();
-        LocalizationManager.instance.SetStringToText(_advertisementButtonTextId, _advertisementButtonText, video , gunItem.videoAmount);
+        LocalizationManager.instance.SetStringToText(_advertisementButtonTextId, _advertisementButtonText, gunItem.GetCurrentVideoProgression(), gunItem.videoAmount);
     }
 }

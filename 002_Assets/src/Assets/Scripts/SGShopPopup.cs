@@ -59,8 +59,7 @@ public class SGShopPopup : Popup
         }
         else if (itemData.type == ShopItemType.NoAds)
         {
-            var available = ShopManager.instance.GetItem(itemData.shopItemId);
-            available.Buy(Queue , true);
+            ShopManager.instance.GetItem(itemData.shopItemId).Buy(Queue , true);
         }
         else if (itemData.type == ShopItemType.RewardedVideo)
         {

@@ -19,8 +19,6 @@ public abstract class PoolableItem : MonoBehaviour
     public static PoolableItem InstantiateNewPoolableItem(PoolableItem itemToInstantiate,
         Vector3 position = new Vector3(), Quaternion rotation = new Quaternion())
     {
-        var poolableItem = Instantiate(itemToInstantiate, position, rotation);
-
-        return poolableItem;
+        return Instantiate(itemToInstantiate, position, rotation);
     }
 }

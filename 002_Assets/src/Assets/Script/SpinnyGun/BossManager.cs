@@ -28,8 +28,7 @@ public class BossManager : SingletonMB<BossManager>
             return -1;
         }
         
-        BossRarityProperties[] tmpRaceProperties = _rarityProperties;
-        foreach (var prop in tmpRaceProperties)
+        foreach (var prop in _rarityProperties)
         {
             if (prop.rarity == rarity)
             {
@@ -47,9 +46,7 @@ public class BossManager : SingletonMB<BossManager>
             return SkinRarity.COMMON;
         }
         
-        BossRarityProperties[] tmpRaceProperties = _rarityProperties;
-        
-        foreach (var prop in tmpRaceProperties)
+        foreach (var prop in _rarityProperties)
         {
             if (prop.difficultyLevel == difficulty)
             {
@@ -67,8 +64,7 @@ public class BossManager : SingletonMB<BossManager>
             return 0;
         }
         
-        BossRarityProperties[] tmpRaceProperties = _rarityProperties;
-        foreach (var prop in tmpRaceProperties)
+        foreach (var prop in _rarityProperties)
         {
             if (prop.rarity == bossRarity)
             {
@@ -244,9 +240,7 @@ public class BossManager : SingletonMB<BossManager>
 
         }
 
-        BossStageDatas newBoss = new BossStageDatas(castedStage, minStage, hasBeenBeaten, GetPrefabBossFromStage(castedStage));
-            
-        return newBoss;
+        return new BossStageDatas(castedStage, minStage, hasBeenBeaten, GetPrefabBossFromStage(castedStage));
     }
 
     public bool GetIfBossHasBeenBeaten(string bossId)
@@ -289,10 +283,7 @@ public class BossManager : SingletonMB<BossManager>
                         BossStage castedStage = st as BossStage;
                         if (castedStage != null)
                         {
-                            BossStageDatas newBoss = AnalyseBoss(castedStage, pool.bossDifficulty);
-                    
-
-                            bossesStages.Add(newBoss);
+                            bossesStages.Add(AnalyseBoss(castedStage, pool.bossDifficulty));
                         }
                     }
                 }
@@ -378,9 +369,7 @@ public class BossManager : SingletonMB<BossManager>
             bossSum += _gunsToUnlock[i].bossCountToKill;
         }
 
-        int result = killedBossesCount - bossSum;
-        
-        return result;
+        return killedBossesCount - bossSum;
     }
 }
 

@@ -48,8 +48,7 @@ public class ScoreView : View
             StopCoroutine(_currentBackflipTextAnim);
         }
 
-        var backflipText = _backflipText.GetComponent<Text>();
-        backflipText.text = "Backflip X1!";
+        _backflipText.GetComponent<Text>().text = "Backflip X1!";
         
         _currentBackflipTextAnim = StartCoroutine(ShowBackflipText());
     }
@@ -61,8 +60,7 @@ public class ScoreView : View
             StopCoroutine(_currentBackflipTextAnim);
         }
 
-        var backflipText = _backflipText.GetComponent<Text>();
-        backflipText.text = "Rock Strike!";
+        _backflipText.GetComponent<Text>().text = "Rock Strike!";
         
         _currentBackflipTextAnim = StartCoroutine(ShowBackflipText());
     }
@@ -74,8 +72,7 @@ public class ScoreView : View
             StopCoroutine(_currentBackflipTextAnim);
         }
 
-        var backflipText = _backflipText.GetComponent<Text>();
-        backflipText.text = "Rock Bounce!";
+        _backflipText.GetComponent<Text>().text = "Rock Bounce!";
         
         _currentBackflipTextAnim = StartCoroutine(ShowBackflipText());
     }

@@ -199,8 +199,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
 
 		if (mainProcess != null)
 		{
-			SpinnyGunMode mod = mainProcess.GetMode<SpinnyGunMode>();
-			mod.InitListAvailableTargets();
+			mainProcess.GetMode<SpinnyGunMode>().InitListAvailableTargets();
 		}
 	}
 
@@ -488,8 +487,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
 		_player.canFire(false);
 		_isCheckingGameOver = true;
 
-		GameOverManager cachedManager = GameOverManager.instance;
-		if (cachedManager.ShouldSaveMe(ShouldSaveMe) == true)
+		if (GameOverManager.instance.ShouldSaveMe(ShouldSaveMe) == true)
 		{
 			hasBeenSavedWithSaveMe = true;
 			_process.StartCoroutine(DelayedSaveMeTimer(1.6f));

@@ -59,8 +59,7 @@ public sealed class SGCurrencyView : View
 		SGShopPopup.onCoinsBought += SGShopPopup_OnCoinsBought;
 		_coinButton.onClick.AddListener(OpenPopup);
 
-		float cameraOrthographicSize = Camera.main.orthographicSize;
-		_worldToCanvas = 960 / cameraOrthographicSize;
+		_worldToCanvas = 960 / Camera.main.orthographicSize;
 		_cameraPosition = Camera.main.transform.position;
 		_mode = MainProcess.instance.GetMode<SpinnyGunMode>((int)Mode.ModeID.NORMAL);
 		OnGameOver(false);

@@ -71,9 +71,7 @@ public class SGHeader : MonoBehaviour
         {
             t += Time.deltaTime;
 
-            var currentAlpha = Mathf.Lerp(alpha, 0, t / duration);
-
-            _canvaGroup.alpha = currentAlpha;
+            _canvaGroup.alpha = Mathf.Lerp(alpha, 0, t / duration);
 
             yield return null;
         }
@@ -107,9 +105,7 @@ public class SGHeader : MonoBehaviour
         {
             t += Time.deltaTime;
 
-            var currentAlpha = Mathf.Lerp(alpha, 1, t / duration);
-
-            _canvaGroup.alpha = currentAlpha;
+            _canvaGroup.alpha = Mathf.Lerp(alpha, 1, t / duration);
 
             yield return null;
         }

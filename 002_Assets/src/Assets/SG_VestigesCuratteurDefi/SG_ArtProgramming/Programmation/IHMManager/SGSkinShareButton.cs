@@ -34,8 +34,7 @@ public class SGSkinShareButton : ShareButton
         }
 
         var viral = ViralityManager.instance;
-        var text = string.Format(LocalizationManager.instance.HardGetLocalizedString(_shareLocalizationKey), displayName, skinName, viral.nonWsTitle, viral.storeUrl);
-        return text;
+        return string.Format(LocalizationManager.instance.HardGetLocalizedString(_shareLocalizationKey), displayName, skinName, viral.nonWsTitle, viral.storeUrl);
     }
 
     public void SetParameters(SGSkinData skinData)
