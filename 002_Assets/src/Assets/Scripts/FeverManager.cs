@@ -36,7 +36,7 @@ public class FeverManager: SingletonMB<FeverManager>
 
 	}
 
-	private void OnExitFieverMode(int a)
+	private void OnExitFieverMode(int streakCount)
 	{
 		EndStreak();
 	}

@@ -103,7 +103,7 @@ public class StageStaging : MonoBehaviour
         SetAlphaBoss(0f);
     }
 
-    private void Target_onHit(Target obj)
+    private void Target_onHit(Target target)
     {
         _cameraShaker.Shake();
     }
@@ -191,7 +191,7 @@ public class StageStaging : MonoBehaviour
         }
     }
 
-    private void SpinnyGunMode_onGameOver(bool a)
+    private void SpinnyGunMode_onGameOver(bool isNewBestScore)
     {
         _bossFlag = false;
         StartCoroutine(AnimGameOver());
@@ -439,10 +439,10 @@ public class StageStaging : MonoBehaviour
         
         if(_bossScript.bossInstantiated != null)
         {
-            var _bossSprite = _bossScript.bossInstantiated.GetComponentsInChildren<SpriteRenderer>();
-            if(_bossSprite.Length > 0)
+            var bossSprites = _bossScript.bossInstantiated.GetComponentsInChildren<SpriteRenderer>();
+            if(bossSprites.Length > 0)
             {
-                _startAlphaBoss = _bossSprite[0].color.a;
+                _startAlphaBoss = bossSprites[0].color.a;
             }
         }
         else
@@ -455,7 +455,7 @@ public class StageStaging : MonoBehaviour
 
     private void LateUpdate()
     {
-        float duration = 0.5f;
+        float fadeDuration = 0.5f;
         if (_gunRenderer == null || _gunRenderer.Length == 0 || _gunRenderer[0] == null)
         {
             _gunRenderer = _player.GetComponentsInChildren<SpriteRenderer>(true);
@@ -473,13 +473,13 @@ public class StageStaging : MonoBehaviour
                         hasSettedAlpha = false;
                         if (renderer.color.a > _targetAlphaGun)
                         {
-                            duration = _gunFadeOutDuration;
+                            fadeDuration = _gunFadeOutDuration;
                         }
                         else
                         {
-                            duration = _gunFadeInDuration;
+                            fadeDuration = _gunFadeInDuration;
                         }
-                        float a = Mathf.Lerp(_startAlphaGun, _targetAlphaGun, _currentTimeAlphaGun / duration);
+                        float a = Mathf.Lerp(_startAlphaGun, _targetAlphaGun, _currentTimeAlphaGun / fadeDuration);
 
                         renderer.color = new Color(renderer.color.r, renderer.color.g, renderer.color.b, a);
                         if (a == 0f && renderer.enabled == true)
@@ -499,22 +499,22 @@ public class StageStaging : MonoBehaviour
 
         if (!hasReachAnimBoss && _bossScript != null && _bossScript.bossInstantiated != null)
         {
-            var _bossSprite = _bossScript.bossInstantiated.GetComponentsInChildren<SpriteRenderer>(true);
+            var bossSprites = _bossScript.bossInstantiated.GetComponentsInChildren<SpriteRenderer>(true);
 
-            if (_bossSprite.Length > 0)
+            if (bossSprites.Length > 0)
             {
-                if (_bossSprite[0].color.a != _targetAlphaBoss)
+                if (bossSprites[0].color.a != _targetAlphaBoss)
                 {
-                    if (_bossSprite[0].color.a > _targetAlphaBoss)
+                    if (bossSprites[0].color.a > _targetAlphaBoss)
                     {
-                        duration = _gunFadeOutDuration;
+                        fadeDuration = _gunFadeOutDuration;
                     }
                     else
                     {
-                        duration = _gunFadeInDuration;
+                        fadeDuration = _gunFadeInDuration;
                     }
 
-                    float valueBetween0and1 = _currentTimeAlphaBoss / duration;
+                    float valueBetween0and1 = _currentTimeAlphaBoss / fadeDuration;
                     float a = Mathf.Lerp(_startAlphaBoss, _targetAlphaBoss, valueBetween0and1);
 
                     if (a == _targetAlphaBoss)
@@ -552,14 +552,14 @@ public class StageStaging : MonoBehaviour
 
                     if (_targetAlphaBoss == 0f || _bossScript.normalAlphaColorsSpritesBoss.Count == 0)
                     {
-                        foreach (SpriteRenderer renderer in _bossSprite)
+                        foreach (SpriteRenderer renderer in bossSprites)
                         {
                             renderer.color = new Color(renderer.color.r, renderer.color.g, renderer.color.b, a);
                         }
                     }
                     else
                     {
-                        foreach (SpriteRenderer renderer in _bossSprite)
+                        foreach (SpriteRenderer renderer in bossSprites)
                         {
                             if (_bossScript.normalAlphaColorsSpritesBoss.ContainsKey(renderer))
                             {
@@ -589,13 +589,13 @@ public class StageStaging : MonoBehaviour
                 {
                     if (_bossScript._bossSprite.color.a > _targetAlphaBoss)
                     {
-                        duration = _gunFadeOutDuration;
+                        fadeDuration = _gunFadeOutDuration;
                     }
                     else
                     {
-                        duration = _gunFadeInDuration;
+                        fadeDuration = _gunFadeInDuration;
                     }
-                    float a = Mathf.Lerp(_startAlphaBoss, _targetAlphaBoss, _currentTimeAlphaBoss / duration);
+                    float a = Mathf.Lerp(_startAlphaBoss, _targetAlphaBoss, _currentTimeAlphaBoss / fadeDuration);
                     
                     _bossScript._bossSprite.color = new Color(_bossScript._bossSprite.color.r, _bossScript._bossSprite.color.g, _bossScript._bossSprite.color.b, a);
                     if (_bossScript._questionMarkSprite != null)

@@ -190,8 +190,8 @@ public class Target : MonoBehaviour
         }
     }
 
-    bool CheckProgression01(float a) => a <= 1;
-    bool CheckInversedProgression01(float a) => a >= 0;
+    bool CheckProgression01(float progression) => progression <= 1;
+    bool CheckInversedProgression01(float progression) => progression >= 0;
 
     protected float _cooldown = -1;
     bool Cooldown(){
@@ -266,12 +266,12 @@ public class Target : MonoBehaviour
     {
         float t = 0;
         float originalSize = transform.localScale.x;
-        var alpha = originalSize;
+        var scale = originalSize;
         var savedTPInTime = _bossPhase.tpDatas.tpInTime;
         while (this != null && t < savedTPInTime)
         {
-            alpha = originalSize * (1 - t / savedTPInTime);
-            transform.localScale = new Vector3(alpha, alpha, 1);
+            scale = originalSize * (1 - t / savedTPInTime);
+            transform.localScale = new Vector3(scale, scale, 1);
             t += Time.deltaTime;
             Cooldown();
             yield return null;
@@ -304,8 +304,8 @@ public class Target : MonoBehaviour
         var savedTPOutTime = _bossPhase.tpDatas.tpOutTime;
         while (this != null && t < savedTPOutTime)
         {
-            alpha = originalSize * (t / savedTPOutTime);
-            transform.localScale = new Vector3(alpha, alpha, 1);
+            scale = originalSize * (t / savedTPOutTime);
+            transform.localScale = new Vector3(scale, scale, 1);
             t += Time.deltaTime;
             Cooldown();
             yield return null;
@@ -374,11 +374,11 @@ public class Target : MonoBehaviour
                     SetTarget(true, rigibodyHitter);
                 }
             } else {
-                foreach (var bullets in _stuckBullets)
+                foreach (var stuckBullet in _stuckBullets)
                 {
-                    if (bullets != null)
+                    if (stuckBullet != null)
                     {
-                        bullets.OnBossDestroyedWithBulletStuck(transform);
+                        stuckBullet.OnBossDestroyedWithBulletStuck(transform);
                     }
                 }
 
@@ -596,7 +596,7 @@ public class Target : MonoBehaviour
         if(!editor){
             Destroy(this.gameObject, 3f);
         }
-        var _otherPos = positionHitter.normalized;
+        var hitterDirection = positionHitter.normalized;
         if(_piecesDestroyed.Count == 0)
             return;
         if(parentDestroyed == null){
@@ -606,20 +606,20 @@ public class Target : MonoBehaviour
         localPositionDestroyedPieces.Clear();
         localRotationDestroyedPieces.Clear();
 			
-        foreach (var PARTICLE in _piecesDestroyed)
+        foreach (var piece in _piecesDestroyed)
         {
-            localPositionDestroyedPieces.Add(PARTICLE.transform.localPosition);
-            localRotationDestroyedPieces.Add(PARTICLE.transform.localRotation);
-            PARTICLE.SetActive(true);
-            var direction = PARTICLE.transform.position - transform.position;
+            localPositionDestroyedPieces.Add(piece.transform.localPosition);
+            localRotationDestroyedPieces.Add(piece.transform.localRotation);
+            piece.SetActive(true);
+            var direction = piece.transform.position - transform.position;
             var dir = new Vector2(direction.x, direction.y);
-            var res = dir * multiplierForce - new Vector2(_otherPos.x, _otherPos.y) * Random.Range(multiplierForceRandomMin, multiplierForceRandomMax) + offsetForce;
-            PARTICLE.GetComponent<Rigidbody2D>().AddForce(res, ForceMode2D.Impulse);
-            PARTICLE.GetComponent<Rigidbody2D>().angularVelocity = Random.Range(randomAngularVelocityMin, randomAngularVelocityMax);
-            PARTICLE.transform.SetParent(null);
-            pieces.Add(PARTICLE);
+            var force = dir * multiplierForce - new Vector2(hitterDirection.x, hitterDirection.y) * Random.Range(multiplierForceRandomMin, multiplierForceRandomMax) + offsetForce;
+            piece.GetComponent<Rigidbody2D>().AddForce(force, ForceMode2D.Impulse);
+            piece.GetComponent<Rigidbody2D>().angularVelocity = Random.Range(randomAngularVelocityMin, randomAngularVelocityMax);
+            piece.transform.SetParent(null);
+            pieces.Add(piece);
             if(!editor)
-                Destroy(PARTICLE.gameObject, 5f);
+                Destroy(piece.gameObject, 5f);
                     
         }
     }
@@ -645,12 +645,12 @@ public class Target : MonoBehaviour
 	private IEnumerator RotatePieceRandom(Transform piece){
         yield return null;
         var duration = 5f;
-        var randomTicks = Random.Range(-angleRandom, angleRandom);
+        var randomAngle = Random.Range(-angleRandom, angleRandom);
         var currentDuration = 0f;
         while(currentDuration < duration)
         {
             currentDuration += Time.deltaTime;
-            piece.Rotate(piece.forward, randomTicks);
+            piece.Rotate(piece.forward, randomAngle);
             yield return null;
         }
     }

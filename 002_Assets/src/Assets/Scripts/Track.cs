@@ -142,24 +142,24 @@ public class Track : MonoBehaviour
 		if(targets == null)
 			return;
 		
-		foreach(SpawnableTarget stt in targets){
+		foreach(SpawnableTarget spawnableTarget in targets){
 			Target target = null;
-			if(stt.typeTarget == Target.TargetType.RANDOM_BALL){
-				target = Instantiate(SpinnyGunMode.GetRandomTarget(stt.sizeTarget), transform);
+			if(spawnableTarget.typeTarget == Target.TargetType.RANDOM_BALL){
+				target = Instantiate(SpinnyGunMode.GetRandomTarget(spawnableTarget.sizeTarget), transform);
 			}
 			else {
-				target = Instantiate(stt.oldPrefab, transform);
+				target = Instantiate(spawnableTarget.oldPrefab, transform);
 			}
 			
-			var timer = Random.Range(stt.minSpawn, stt.maxSpawn);
+			var initialT = Random.Range(spawnableTarget.minSpawn, spawnableTarget.maxSpawn);
 			
-			target.transform.localPosition = (Vector2.Lerp(minT, maxT, timer)).normalized*_radiusCircle;
+			target.transform.localPosition = (Vector2.Lerp(minT, maxT, initialT)).normalized*_radiusCircle;
 			if(!target.disableRotation){
 				target.transform.rotation = Quaternion.LookRotation(target.transform.position - this.transform.position, target.transform.forward) * Quaternion.AngleAxis(-90, Vector3.right);
 				
 			}
 			
-			target.SetTrack(this, timer, speed, _player);
+			target.SetTrack(this, initialT, speed, _player);
 			outSpawnedTargets.Add(target);
 		}
 	}

@@ -264,13 +264,13 @@ public class BossManager : SingletonMB<BossManager>
     {
         List<BossStageDatas> bossesStages = new List<BossStageDatas>();
         
-        List<SpinnyGunMode> bb = MainProcess.instance.GetAllModes<SpinnyGunMode>();
+        List<SpinnyGunMode> spinnyGunModes = MainProcess.instance.GetAllModes<SpinnyGunMode>();
        
         _dictionnaryBossToDifficulty = new Dictionary<string, uint>();
 
         List<Stage> stagesAlreadyGotten = new List<Stage>();
         
-        foreach (SpinnyGunMode sp in bb)
+        foreach (SpinnyGunMode sp in spinnyGunModes)
         {
             
             foreach (StagePool pool in sp.GetBossPools())

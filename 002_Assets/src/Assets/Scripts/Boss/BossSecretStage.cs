@@ -36,24 +36,24 @@ public class BossSecretStage : BossStage
                 return skin.gunData.thisGunType.Contains(typeGun) && rarity == skin.Rarity;
             case UnlockConditionBossSecret.NUMBER_BOSS_DEFEATED:
                 var bossDefeatedAchivement = ProgressionManager.instance.GetAchievement("DefeatBosses");
-                var percentageBossDefeatedAchivement = ProgressionManager.instance.GetAchievementProgression(bossDefeatedAchivement);
+                var defeatedBoss = ProgressionManager.instance.GetAchievementProgression(bossDefeatedAchivement);
                 var bossDefeatedNumberObj = int.Parse(arg);
-                return bossDefeatedNumberObj <= percentageBossDefeatedAchivement;
+                return bossDefeatedNumberObj <= defeatedBoss;
             case UnlockConditionBossSecret.NUMBER_GAME_PLAYED:
                 var playGamesAchievement = ProgressionManager.instance.GetAchievement("PlayGames");
-                var percentageGgamePlayAchivement = ProgressionManager.instance.GetAchievementProgression(playGamesAchievement);
+                var gamePlayed = ProgressionManager.instance.GetAchievementProgression(playGamesAchievement);
                 var gamePlayNumberObj = int.Parse(arg);
-                return gamePlayNumberObj <= percentageGgamePlayAchivement;
+                return gamePlayNumberObj <= gamePlayed;
             case UnlockConditionBossSecret.HIGHSCORE:
                 var highScoreAchievement = ProgressionManager.instance.GetAchievement("Highscore");
-                var percentageHighScoreAchivement = ProgressionManager.instance.GetAchievementProgression(highScoreAchievement);
+                var highscore = ProgressionManager.instance.GetAchievementProgression(highScoreAchievement);
                 var highscoreObj = int.Parse(arg);
-                return highscoreObj <= percentageHighScoreAchivement;
+                return highscoreObj <= highscore;
             case UnlockConditionBossSecret.NUMBER_MISSIONS_DONE:
                 var missionsAchivement = ProgressionManager.instance.GetAchievement("CompleteMissions");
-                var percentageMissionAchivement = ProgressionManager.instance.GetAchievementProgression(missionsAchivement);
+                var mission = ProgressionManager.instance.GetAchievementProgression(missionsAchivement);
                 var missionsNumberObj = int.Parse(arg);
-                return missionsNumberObj <= percentageMissionAchivement;
+                return missionsNumberObj <= mission;
             case UnlockConditionBossSecret.NUMBER_ACHIEVEMENTS_DONE:
                 var numberAchievment = 0;
                 for (var achievementIndex = 0; achievementIndex < ProgressionManager.instance.Data.Achievements.Length; achievementIndex++)

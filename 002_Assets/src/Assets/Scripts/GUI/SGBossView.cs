@@ -122,7 +122,7 @@ public class SGBossView : View
         }
     }
 
-    void SpinnyGunMode_onGameOver(bool a)
+    void SpinnyGunMode_onGameOver(bool isNewBestScore)
     {
         _bossFlag = false;
         _isGameOver = true;

@@ -905,41 +905,41 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>{
 			return pools[0];
 		else
 		{
-			float c = 0;
+			float totalProba = 0;
 
 			//Get the total 
-			foreach (StagePool d in pools)
+			foreach (StagePool pool in pools)
 			{
-				if (d.proba.Count != 0)
+				if (pool.proba.Count != 0)
 				{
-					if (indexProba < d.proba.Count)
-						c += d.proba[indexProba];
+					if (indexProba < pool.proba.Count)
+						totalProba += pool.proba[indexProba];
 					else
-						c += d.proba[d.proba.Count - 1];
+						totalProba += pool.proba[pool.proba.Count - 1];
 				}
 			}
-			float p = Random.Range(0f, c);
+			float roll = Random.Range(0f, totalProba);
 
-			foreach (StagePool d in pools)
+			foreach (StagePool pool in pools)
 			{
 				float value = 0;
-				if (d.proba.Count != 0)
+				if (pool.proba.Count != 0)
 				{
-					if (indexProba < d.proba.Count)
-						value = d.proba[indexProba];
+					if (indexProba < pool.proba.Count)
+						value = pool.proba[indexProba];
 					else
-						value = d.proba[d.proba.Count - 1];
+						value = pool.proba[pool.proba.Count - 1];
 				}
 
-				if (p <= value)
-					return d;
+				if (roll <= value)
+					return pool;
 				else
-					p -= value;
+					roll -= value;
             }
             
 
 
-            Debug.LogError("Proba bug " + p + " / " + c + " " + pools.Length);
+            Debug.LogError("Proba bug " + roll + " / " + totalProba + " " + pools.Length);
 			return default(StagePool);
 		}
 	}

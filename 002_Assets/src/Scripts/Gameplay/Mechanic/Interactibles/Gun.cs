@@ -129,7 +129,7 @@ public class Gun : MonoBehaviour
     {
         _currentStreakIndex = 0;
         UpdateFever();
-        lastTimeFeverSetted = -1;
+        lastFeverLifetime = -1;
     }
 
     private void OnStreakIncreased(int currentStreakIndex)
@@ -144,7 +144,7 @@ public class Gun : MonoBehaviour
         }
         UpdateFever();
     }
-    private float lastTimeFeverSetted = -1;
+    private float lastFeverLifetime = -1;
     private void SetFever(float lifetime, int feverLevel)
     {
         float delta = 0.001f;
@@ -153,9 +153,9 @@ public class Gun : MonoBehaviour
             lifetime = delta;
         }
 
-        if (lifetime == lastTimeFeverSetted)
+        if (lifetime == lastFeverLifetime)
             return;
-        lastTimeFeverSetted = lifetime;
+        lastFeverLifetime = lifetime;
 
         ParticleSystem partSys = _feverMuzzleParticles;
         if (partSys == null)
@@ -443,9 +443,9 @@ public class Gun : MonoBehaviour
             shell.pelletsCount = _currentGun.pellets;
             for (int pelletIdx = 0; pelletIdx < _currentGun.pellets; pelletIdx += 1)
             {
-                float equippedSpread = Random.Range(-halfSpread, halfSpread);
+                float pelletAngle = Random.Range(-halfSpread, halfSpread);
 
-                var spreadRot = Quaternion.AngleAxis(equippedSpread, Vector3.forward) * direction;
+                var spreadRot = Quaternion.AngleAxis(pelletAngle, Vector3.forward) * direction;
 
                 firedBullet = LaunchBullet(bullet, muzzle.position, spreadRot, shell, ammoLogic);
             }
@@ -538,13 +538,13 @@ public class Gun : MonoBehaviour
             if (routineSound != null)
                 return;
 
-            routineSound = StartCoroutine(StartMusic(_currentGun.fireSoundStart, _currentGun.fireSoundLoop));
+            routineSound = StartCoroutine(StartFireSound(_currentGun.fireSoundStart, _currentGun.fireSoundLoop));
         }
     }
 
     private Coroutine routineSound;
 
-    IEnumerator StartMusic(AudioClip intro, AudioClip loop)
+    IEnumerator StartFireSound(AudioClip intro, AudioClip loop)
     {
         SoundManager.instance.PlaySfx(intro, true, 1f, false, true);
         yield return new WaitForSeconds(intro.length);

@@ -65,27 +65,27 @@ namespace TORDATRA.TelbetorStarterKit
         // Update is called once per frame
         void Update()
         {
-            Transform sprite = null;
+            Transform bossTransform = null;
 
             if(bossInstantiated != null)
             {
-                sprite = bossInstantiated.transform;
+                bossTransform = bossInstantiated.transform;
             }
             else if(_bossSprite != null)
             {
-                sprite = _bossSprite.transform;
+                bossTransform = _bossSprite.transform;
             }
 
-            if(sprite != null)
+            if(bossTransform != null)
             {
                 if (timeShaking < timeShakingMax && timeShaking >= 0)
                 {
-                    sprite.transform.localPosition = new Vector3(Mathf.Sin(Time.time * shakingSpeed)/shakingAmplitude, 0, 0);
+                    bossTransform.localPosition = new Vector3(Mathf.Sin(Time.time * shakingSpeed)/shakingAmplitude, 0, 0);
                     timeShaking += Time.deltaTime;
                 }
-                else if (sprite.transform.localPosition != Vector3.zero)
+                else if (bossTransform.localPosition != Vector3.zero)
                 {
-                    sprite.transform.localPosition = Vector3.zero;
+                    bossTransform.localPosition = Vector3.zero;
                 }
             }
         }

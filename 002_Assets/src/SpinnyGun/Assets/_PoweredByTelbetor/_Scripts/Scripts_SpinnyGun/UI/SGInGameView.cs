@@ -242,9 +242,9 @@ namespace SpinnyGun
 
             var addInstance = Instantiate(scoreAdd, transform);
 
-            var awardedMoney = streak > _mode.maxShotstreakScoreReward ? _mode.maxShotstreakScoreReward : streak;
+            var awardedScore = streak > _mode.maxShotstreakScoreReward ? _mode.maxShotstreakScoreReward : streak;
 
-            addInstance.text = string.Format("+{0}", awardedMoney);
+            addInstance.text = string.Format("+{0}", awardedScore);
 
             addInstance.transform.GetChild(0).gameObject.SetActive(false);
 
@@ -499,10 +499,10 @@ namespace SpinnyGun
 
             if (animNoMoreAmmoBar != null && animNoMoreAmmoBar.isActiveAndEnabled)
             {
-                var tempVal = value <= valueAnimNoMoreAmmoBar;
-                if (tempVal != activated)
+                var isAmmoLow = value <= valueAnimNoMoreAmmoBar;
+                if (isAmmoLow != activated)
                 {
-                    if (tempVal)
+                    if (isAmmoLow)
                     {
                         animNoMoreAmmoBar.SetTrigger("End");
                     }
@@ -510,7 +510,7 @@ namespace SpinnyGun
                     {
                         animNoMoreAmmoBar.SetTrigger("Normal");
                     }
-                    activated = tempVal;
+                    activated = isAmmoLow;
                 }
             }
         }
