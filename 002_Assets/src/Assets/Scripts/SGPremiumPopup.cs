@@ -109,8 +109,8 @@ public class SGPremiumPopup : Popup
     private IEnumerator DelayedSkinPopup()
     {
         yield return null;
-        var skinPopup2 = PopupView.GetPopup<SGSkinPopup>();
-        skinPopup2.SetParameters(_shopItem.additionnalSkins[currentShowedAdditionalSkin]);
+        var skinPopup = PopupView.GetPopup<SGSkinPopup>();
+        skinPopup.SetParameters(_shopItem.additionnalSkins[currentShowedAdditionalSkin]);
         PopupView.ShowPopup<SGSkinPopup>();
 
         yield return null;

@@ -42,27 +42,27 @@ public class SGPremiumSkinTestPopup : Popup {
         _advertisementButton.onClick.AddListener(OnAdvertisementClicked);
 
         EventTrigger trigger = _fireButton.gameObject.AddComponent<EventTrigger>();
-            var pointerDown = new EventTrigger.Entry();
-            pointerDown.eventID = EventTriggerType.PointerUp;
-            pointerDown.callback.AddListener((e) =>
+            var pointerUp = new EventTrigger.Entry();
+            pointerUp.eventID = EventTriggerType.PointerUp;
+            pointerUp.callback.AddListener((e) =>
             {
                 if (onFireStop != null)
                 {
                     onFireStop();
                 }
             });
-            trigger.triggers.Add(pointerDown);
+            trigger.triggers.Add(pointerUp);
 
-            var pointerUp = new EventTrigger.Entry();
-            pointerUp.eventID = EventTriggerType.PointerDown;
-            pointerUp.callback.AddListener((e) =>
+            var pointerDown = new EventTrigger.Entry();
+            pointerDown.eventID = EventTriggerType.PointerDown;
+            pointerDown.callback.AddListener((e) =>
             {
                 if (onFire != null)
                 {
                     onFire();
                 }
             });
-            trigger.triggers.Add(pointerUp);
+            trigger.triggers.Add(pointerDown);
     }
 
     protected override void OnShow()

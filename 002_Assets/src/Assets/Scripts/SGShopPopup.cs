@@ -37,9 +37,9 @@ public class SGShopPopup : Popup
                 continue;
             }
             var go = Instantiate(prefabIAPItem, shopItems.containerItems);
-            SGShopItemView v = go.GetComponent<SGShopItemView>();
-            v.SetData(_items[i], OnClickedItem , _backgroundImage);
-            shopItems.items.Add(v);
+            SGShopItemView itemView = go.GetComponent<SGShopItemView>();
+            itemView.SetData(_items[i], OnClickedItem , _backgroundImage);
+            shopItems.items.Add(itemView);
 
             if (_items[i].type == ShopItemType.NoAds)
             {
@@ -53,9 +53,9 @@ public class SGShopPopup : Popup
     {
         if (itemData.type == ShopItemType.CoinBag)
         {
-            var available = ShopManager.instance.GetItem<CurrencyItem>(itemData.shopItemId);
-            _buyingCoinsAmount = available.amount;
-            available.Buy(OnCoinsBought, true);
+            var currencyItem = ShopManager.instance.GetItem<CurrencyItem>(itemData.shopItemId);
+            _buyingCoinsAmount = currencyItem.amount;
+            currencyItem.Buy(OnCoinsBought, true);
         }
         else if (itemData.type == ShopItemType.NoAds)
         {

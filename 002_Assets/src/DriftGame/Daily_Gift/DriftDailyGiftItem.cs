@@ -16,8 +16,8 @@ public class DriftDailyGiftItem : DailyGiftItem
             _dayBulletBackground.color = _todayColor;
         }
 
-        var isSecretGiftReward = reward as SGSecretGiftReward;
-        if (isSecretGiftReward != null)
+        var secretGiftReward = reward as SGSecretGiftReward;
+        if (secretGiftReward != null)
         {
             _secretBallz.SetActive(true);
             _currencyText.gameObject.SetActive(false);

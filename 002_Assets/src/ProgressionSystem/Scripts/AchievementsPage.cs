@@ -101,63 +101,63 @@ public class AchievementsPage : Page
 
     private void ReorderAchievementsByCompletion()
     {
-        List<SortAchievementStruct> toClaim = new List<SortAchievementStruct>();
+        List<SortAchievementStruct> claimedAchievements = new List<SortAchievementStruct>();
         List<SortAchievementStruct> inProgressAchievements = new List<SortAchievementStruct>();
 
         _currentlyDoneAchievements = 0;
 
         for (int i = 0; i < ProgressionManager.instance.Data.Achievements.Length; ++i)
         {
-            AchievementData d = ProgressionManager.instance.Data.Achievements[i];
-            int progression = ProgressionManager.instance.GetAchievementProgression(d);
+            AchievementData achievement = ProgressionManager.instance.Data.Achievements[i];
+            int progression = ProgressionManager.instance.GetAchievementProgression(achievement);
 
-            for (int k = 0; k < d.Levels.Length; ++k)
+            for (int k = 0; k < achievement.Levels.Length; ++k)
             {
-                if (progression >= d.Levels[k].Objective || ProgressionManager.instance.GetAchievementSkipped(d, k))
+                if (progression >= achievement.Levels[k].Objective || ProgressionManager.instance.GetAchievementSkipped(achievement, k))
                 {
-                    if (ProgressionManager.instance.GetAchievementClaimed(d, k))
+                    if (ProgressionManager.instance.GetAchievementClaimed(achievement, k))
                     {
-                        toClaim.Add(new SortAchievementStruct(d, k, 100f));
+                        claimedAchievements.Add(new SortAchievementStruct(achievement, k, 100f));
                         _currentlyDoneAchievements++;
                     }
                     else
                     {
-                        inProgressAchievements.Add(new SortAchievementStruct(d, k, 100f));
+                        inProgressAchievements.Add(new SortAchievementStruct(achievement, k, 100f));
                     }
                 }
                 else
                 {
-                    inProgressAchievements.Add(new SortAchievementStruct(d, k, (float)progression / d.Levels[k].Objective));
+                    inProgressAchievements.Add(new SortAchievementStruct(achievement, k, (float)progression / achievement.Levels[k].Objective));
                 }
             }
         }
 
-        toClaim.Sort(SortAchievementByLevel);
+        claimedAchievements.Sort(SortAchievementByLevel);
         inProgressAchievements.Sort(SortAchievementByProgression);
 
-        int indexStart = 0;
-        for (int i = 0; i < toClaim.Count; ++i)
+        int itemIndex = 0;
+        for (int i = 0; i < claimedAchievements.Count; ++i)
         {
-            LocalizationKey description = ProgressionManager.instance.GetAchievementDescription(toClaim[i].data);
-            int progression = ProgressionManager.instance.GetAchievementProgression(toClaim[i].data);
-            int objective = ProgressionManager.instance.GetAchievementObjective(toClaim[i].data, toClaim[i].level);
-            bool claimed = ProgressionManager.instance.GetAchievementClaimed(toClaim[i].data, toClaim[i].level);
-            int reward = ProgressionManager.instance.GetAchievementReward(toClaim[i].data, toClaim[i].level);
-            int xpReward = ProgressionManager.instance.GetAchievementXPReward(toClaim[i].data, toClaim[i].level);
-            bool skipped = ProgressionManager.instance.GetAchievementSkipped(toClaim[i].data, toClaim[i].level);
+            LocalizationKey description = ProgressionManager.instance.GetAchievementDescription(claimedAchievements[i].data);
+            int progression = ProgressionManager.instance.GetAchievementProgression(claimedAchievements[i].data);
+            int objective = ProgressionManager.instance.GetAchievementObjective(claimedAchievements[i].data, claimedAchievements[i].level);
+            bool claimed = ProgressionManager.instance.GetAchievementClaimed(claimedAchievements[i].data, claimedAchievements[i].level);
+            int reward = ProgressionManager.instance.GetAchievementReward(claimedAchievements[i].data, claimedAchievements[i].level);
+            int xpReward = ProgressionManager.instance.GetAchievementXPReward(claimedAchievements[i].data, claimedAchievements[i].level);
+            bool skipped = ProgressionManager.instance.GetAchievementSkipped(claimedAchievements[i].data, claimedAchievements[i].level);
 
-            _achievementItems[indexStart].Set(description, progression, objective, claimed, reward, xpReward, skipped);
+            _achievementItems[itemIndex].Set(description, progression, objective, claimed, reward, xpReward, skipped);
 
-            if (_achievementItems[indexStart].transform.parent != _completedContainer)
+            if (_achievementItems[itemIndex].transform.parent != _completedContainer)
             {
-                _achievementItems[indexStart].transform.SetParent(_completedContainer);
+                _achievementItems[itemIndex].transform.SetParent(_completedContainer);
             }
             else
             {
-                _achievementItems[indexStart].transform.SetSiblingIndex(i);
+                _achievementItems[itemIndex].transform.SetSiblingIndex(i);
             }
 
-            indexStart++;
+            itemIndex++;
         }
 
         for (int i = 0; i < inProgressAchievements.Count; ++i)
@@ -170,24 +170,24 @@ public class AchievementsPage : Page
             int xpReward = ProgressionManager.instance.GetAchievementXPReward(inProgressAchievements[i].data, inProgressAchievements[i].level);
             bool skipped = ProgressionManager.instance.GetAchievementSkipped(inProgressAchievements[i].data, inProgressAchievements[i].level);
 
-            _achievementItems[indexStart].Set(description, progression, objective, claimed, reward, xpReward, skipped);
+            _achievementItems[itemIndex].Set(description, progression, objective, claimed, reward, xpReward, skipped);
 
-            int indexStart_delegate = indexStart;
+            int itemIndex_delegate = itemIndex;
             int i_delegate = i;
-            _achievementItems[indexStart].skipButton().onClick.RemoveAllListeners();
-            _achievementItems[indexStart].skipButton().onClick.AddListener(() => { OnSkipItem(_achievementItems[indexStart_delegate], inProgressAchievements[i_delegate].data, inProgressAchievements[i_delegate].level); });
-            _achievementItems[indexStart].skipButton().onClick.AddListener(() => { SoundManager.instance.PlaySfx(_soundName); });
+            _achievementItems[itemIndex].skipButton().onClick.RemoveAllListeners();
+            _achievementItems[itemIndex].skipButton().onClick.AddListener(() => { OnSkipItem(_achievementItems[itemIndex_delegate], inProgressAchievements[i_delegate].data, inProgressAchievements[i_delegate].level); });
+            _achievementItems[itemIndex].skipButton().onClick.AddListener(() => { SoundManager.instance.PlaySfx(_soundName); });
 
-            if (_achievementItems[indexStart].transform.parent != _inProgressContainer)
+            if (_achievementItems[itemIndex].transform.parent != _inProgressContainer)
             {
-                _achievementItems[indexStart].transform.SetParent(_inProgressContainer);
+                _achievementItems[itemIndex].transform.SetParent(_inProgressContainer);
             }
             else
             {
-                _achievementItems[indexStart].transform.SetSiblingIndex(i);
+                _achievementItems[itemIndex].transform.SetSiblingIndex(i);
             }
 
-            indexStart++;
+            itemIndex++;
         }
     }
 
@@ -263,22 +263,22 @@ public class AchievementsPage : Page
         }
     }
 
-    protected virtual IEnumerator MoveTab(bool goToCompleted)
+    protected virtual IEnumerator MoveTab(bool goToInProgress)
     {
         Vector2 viewportPosition = _movingSections.localPosition;
         float viewportTarget = viewportPosition.x < 0f ? 0f : -_movingSections.rect.width;
 
-        if (viewportTarget == 0f && !goToCompleted)
+        if (viewportTarget == 0f && !goToInProgress)
         {
             yield break;
         }
 
-        if (viewportTarget < 0f && goToCompleted)
+        if (viewportTarget < 0f && goToInProgress)
         {
             yield break;
         }
 
-        AdaptTabsButtons(goToCompleted);
+        AdaptTabsButtons(goToInProgress);
 
         const float duration = 0.3f;
 

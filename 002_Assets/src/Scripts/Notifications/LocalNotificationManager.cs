@@ -29,35 +29,35 @@ public class LocalNotificationManager : MonoBehaviour
 	
 	private void SendNotifications()
 	{
-		List<int> _list = new List<int>();
+		List<int> _notificationIds = new List<int>();
 		
 		CancelNotifications();
 
 		int _missionsToClaimNumber = ProgressionManager.instance.GetNotClaimedMissionsNumber();
 		TimeSpan _timeBeforeNewMissions = ProgressionManager.instance.GetTimeBeforeNextDailyMission();
 
-		_list.Add(
+		_notificationIds.Add(
 			NotificationManager.Send(
 				_timeBeforeNewMissions,
 				LocalizationManager.instance.HardGetLocalizedString(_missionTitle),
 				LocalizationManager.instance.HardGetLocalizedString(_missionDescription),
 				new Color32(10, 120, 200, 255),
 				true,
-				_list
+				_notificationIds
 			)
 		);
         if (_dailyGift != null)
         {
 
             TimeSpan _timeBeforeNewGift = _dailyGift.GetTimeSpanUntilNextReward();
-            _list.Add(
+            _notificationIds.Add(
                 NotificationManager.Send(
                     _timeBeforeNewGift,
                     LocalizationManager.instance.HardGetLocalizedString(_dailyGiftTitle),
                     LocalizationManager.instance.HardGetLocalizedString(_dailyGiftDescription),
                     new Color32(10, 120, 200, 255),
                     true,
-                    _list
+                    _notificationIds
                 )
             );
         }
@@ -65,14 +65,14 @@ public class LocalNotificationManager : MonoBehaviour
         if (_fortuneWheelContainer != null)
         {
             TimeSpan _timeBeforeWheelAvailable = _fortuneWheelContainer.GetRemainingTimeUntilNextFreeSpin();
-            _list.Add(
+            _notificationIds.Add(
                 NotificationManager.Send(
                     _timeBeforeWheelAvailable,
                     LocalizationManager.instance.HardGetLocalizedString(_shrinkingWheelTitle),
                     LocalizationManager.instance.HardGetLocalizedString(_shrinkingWheelDescription),
                     new Color32(10, 120, 200, 255),
                     true,
-                    _list
+                    _notificationIds
                 )
             );
         }

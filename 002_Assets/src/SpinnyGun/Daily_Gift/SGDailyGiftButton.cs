@@ -82,13 +82,13 @@ public class SGDailyGiftButton : DailyGiftButton<SGDailyGiftPopup>
         _hasCheckedNumberOfDailySession = true;
 
         var epoch = (int)(DateTime.UtcNow - EPOCH).TotalSeconds;
-        var nextReward = PlayerPrefs.GetInt(NEXT_FIRST_DAILY_SESSION, 0);
+        var nextFirstDailySession = PlayerPrefs.GetInt(NEXT_FIRST_DAILY_SESSION, 0);
 
-        if (epoch >= nextReward)
+        if (epoch >= nextFirstDailySession)
         {
             var now = DateTime.Now;
-            var midnight = new DateTime(now.Year, now.Month, now.Day, 9, 00, 0).AddDays(1);
-            PlayerPrefs.SetInt(NEXT_FIRST_DAILY_SESSION, (int)(midnight.ToUniversalTime() - EPOCH).TotalSeconds);
+            var tomorrowAtNine = new DateTime(now.Year, now.Month, now.Day, 9, 00, 0).AddDays(1);
+            PlayerPrefs.SetInt(NEXT_FIRST_DAILY_SESSION, (int)(tomorrowAtNine.ToUniversalTime() - EPOCH).TotalSeconds);
             PlayerPrefs.SetInt(VIP_OFFER_POPUP_FLAG, 0);
         }
         else
@@ -96,8 +96,8 @@ public class SGDailyGiftButton : DailyGiftButton<SGDailyGiftPopup>
             bool hasShownVipOffer = PlayerPrefs.GetInt(VIP_OFFER_POPUP_FLAG, 0) != 0;
             if (hasShownVipOffer) return;
 
-            var timespanSinceLastSession = _dailyGift.GetDaysSinceLastSession();
-            if (timespanSinceLastSession < 1) // if player didn't already get the reward refresh
+            var daysSinceLastSession = _dailyGift.GetDaysSinceLastSession();
+            if (daysSinceLastSession < 1) // if player didn't already get the reward refresh
             {
                 PlayerPrefs.SetInt(VIP_OFFER_POPUP_FLAG, 1);
 

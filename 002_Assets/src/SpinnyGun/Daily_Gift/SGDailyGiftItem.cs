@@ -26,7 +26,7 @@ public class SGDailyGiftItem : DailyGiftItem
     public override void SetParameters(int day, DailyGiftReward reward, int currentDayReward, TimeSpan timeSpanUntilReward)
     {
         _secretGunObject.SetActive(false);
-        var isSecretGiftReward = reward as SGSecretGiftReward;
+        var secretGiftReward = reward as SGSecretGiftReward;
 
         if (_dayText != null)
         {
@@ -83,9 +83,9 @@ public class SGDailyGiftItem : DailyGiftItem
             SetRewardTakenElements();
         }
 
-        if (isSecretGiftReward != null)
+        if (secretGiftReward != null)
         {
-            if (!isSecretGiftReward.IsGunGiftRewarded())
+            if (!secretGiftReward.IsGunGiftRewarded())
             {
                 _rewardAmount.SetActive(false);
                 _rewardTakenIcon.SetActive(false);

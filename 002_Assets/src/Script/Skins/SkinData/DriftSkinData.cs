@@ -23,8 +23,8 @@ namespace CaldeLin
 
         public override void Apply(Renderer renderer)
         {
-            SpriteRenderer sprite = renderer as SpriteRenderer;
-            sprite.sprite = Sprite;
+            SpriteRenderer spriteRenderer = renderer as SpriteRenderer;
+            spriteRenderer.sprite = Sprite;
         }
         
         public SkinRarity GetRarity()

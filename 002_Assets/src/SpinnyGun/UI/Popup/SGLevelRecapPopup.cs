@@ -39,10 +39,10 @@ public class SGLevelRecapPopup : Popup
             {
                 atLeastOneSkinLeft = true;
                 LevelBadgeManager.LevelBadge badge = LevelBadgeManager.instance.GetBadgeFromLevel(skinLevel);
-                Sprite skin = (ProgressionManager.instance.skinsToUnlock[i].skin as SGSkinData).sprite;
+                Sprite gunSprite = (ProgressionManager.instance.skinsToUnlock[i].skin as SGSkinData).sprite;
                 SGLevelRecapItem item = Instantiate(_sgLevelRecapItem, _itemsParent);
                 Color skinColor = RarityManager.instance.GetRarityColor((ProgressionManager.instance.skinsToUnlock[i].skin as SGSkinData).Rarity);
-                item.SetParameters(skinLevel, badge.badge, skin, skinColor);
+                item.SetParameters(skinLevel, badge.badge, gunSprite, skinColor);
             }
         }
 

@@ -46,7 +46,7 @@ public sealed class SGStoreView : StoreView
     {
         foreach (var container in _containers)
         {
-            SkinItemView notOwnedItem = null;
+            SkinItemView defaultItem = null;
 
             foreach (var skin in SkinManager.instance.GetSkins(container.poolName))
             {
@@ -58,13 +58,13 @@ public sealed class SGStoreView : StoreView
                 instance.transform.SetParent(container.parent, false);
 
                 if (SkinManager.instance.IsDefault(skin))
-                    notOwnedItem = instance;
+                    defaultItem = instance;
 
                 instance.Init(skin);
             }
 
-            if (notOwnedItem != null)
-                notOwnedItem.transform.SetAsFirstSibling();
+            if (defaultItem != null)
+                defaultItem.transform.SetAsFirstSibling();
         }
     }
 

@@ -72,12 +72,12 @@ public sealed class SGXpView : View
         if (SGLevelPopup.isPlayerUnlockingASkin)
             return;
 
-        int playerLevel = ProgressionManager.instance.GetLevelsBeforeNextUnlockableSkin();
+        int levelsBeforeNextSkin = ProgressionManager.instance.GetLevelsBeforeNextUnlockableSkin();
         SkinData playerXpSkin = ProgressionManager.instance.GetNextUnlockableSkin();
         var levelPopup = PopupView.GetPopup<SGLevelPopup>();
         if(!MainProcess.instance.GetMode<SpinnyGunMode>().isPlaying)
         {
-            levelPopup.SetParameters(playerLevel, playerXpSkin as SGSkinData, false);
+            levelPopup.SetParameters(levelsBeforeNextSkin, playerXpSkin as SGSkinData, false);
             if(!ViewManager.instance.GetView<PopupView>().isOpen)
             {
                 PopupView.ShowPopup<SGLevelPopup>();

@@ -54,7 +54,7 @@ namespace TORDATRA.TelbetorStarterKit
             shouldRemoveNotifications = !shouldRemoveNotifications;
         }
 
-        bool streak;
+        bool isFeverForced;
 
         public void AddStage()
         {
@@ -101,7 +101,7 @@ namespace TORDATRA.TelbetorStarterKit
 
         public void ChangeFever()
         {
-            if (!streak)
+            if (!isFeverForced)
             {
                 _mode.ForceEnterFeverMode(10);
             }
@@ -110,7 +110,7 @@ namespace TORDATRA.TelbetorStarterKit
                 _mode.ForceExitFeverMode();
             }
 
-            streak = !streak;
+            isFeverForced = !isFeverForced;
             
         }
 
@@ -118,20 +118,20 @@ namespace TORDATRA.TelbetorStarterKit
         public void RemoveUI()
         {
             UIShouldBeRemoved = true;
-            var xp =FindObjectOfType<SGXpView>();
-            if (xp != null)
+            var xpView =FindObjectOfType<SGXpView>();
+            if (xpView != null)
             {
-                xp.gameObject.SetActive(false);
+                xpView.gameObject.SetActive(false);
             }
-            var cur = FindObjectOfType<SGCurrencyView>();
-            if (cur != null)
+            var currencyView = FindObjectOfType<SGCurrencyView>();
+            if (currencyView != null)
             {
-                cur.gameObject.SetActive(false);
+                currencyView.gameObject.SetActive(false);
             }
 
-            var ui = FindObjectOfType<SpinnyGun.SGInGameView>();
-            if (ui != null)
-            foreach (Transform item in ui.transform)
+            var inGameView = FindObjectOfType<SpinnyGun.SGInGameView>();
+            if (inGameView != null)
+            foreach (Transform item in inGameView.transform)
             {
                 if (item.gameObject.name == "BestScore")
                 {
