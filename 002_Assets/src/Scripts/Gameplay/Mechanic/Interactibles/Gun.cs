@@ -274,11 +274,11 @@ public class Gun : MonoBehaviour
         _feverMuzzleParticlesFirstStep.Clear();
         if (_currentGun.feverMuzzleParticles != null)
         {
-            foreach (var tr in _currentGun.feverMuzzleParticles.transform)
+            foreach (Transform tr in _currentGun.feverMuzzleParticles.transform)
             {
-                if(((Transform)tr).tag == "FeverInit")
+                if(tr.tag == "FeverInit")
                 {
-                    _feverMuzzleParticlesFirstStep.Add(((Transform)tr).GetComponent<ParticleSystem>());
+                    _feverMuzzleParticlesFirstStep.Add(tr.GetComponent<ParticleSystem>());
                     break;
                 }
             }
